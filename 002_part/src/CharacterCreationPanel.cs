@@ -851,9 +851,10 @@ public class CharacterCreationPanel : UIPanel, IUIGeneral
     /// </summary>
     private void OnClickArms()
     {
-        // currentPetAnimation is never advanced here, so every press plays the same entry of
-        // m_CurrentPlayerPet. The list must hold at least two entries, or this index throws.
+        // Each press plays the current entry of m_CurrentPlayerPet, then moves on to the next,
+        // wrapping after the last.
         mCharacterEnity.SetData((int)m_CurrentPlayerPet[currentPetAnimation], false, -1);
+        currentPetAnimation = (currentPetAnimation + 1) % m_CurrentPlayerPet.Count;
     }
     
     public void OnClickClose()
@@ -914,10 +915,13 @@ public class CharacterCreationPanel : UIPanel, IUIGeneral
     }
     private void AddNewAccount()
     {
-        // m_Index is the account slot given to Open(int). It must be a valid index into Account,
-        // or this throws.
-        PlayerDataHolder.accountId = Singleton<DataCenterHotfix>.Instance.Account[m_Index].cdkey;
-        PlayerDataHolder.accountPwd = Singleton<DataCenterHotfix>.Instance.Account[m_Index].pass;
+        // m_Index is the account slot given to Open(int). The empty create slot comes right after
+        // the saved accounts, so it holds no account to read.
+        if (m_Index < Singleton<DataCenterHotfix>.Instance.Account.Count)
+        {
+            PlayerDataHolder.accountId = Singleton<DataCenterHotfix>.Instance.Account[m_Index].cdkey;
+            PlayerDataHolder.accountPwd = Singleton<DataCenterHotfix>.Instance.Account[m_Index].pass;
+        }
         // If there is no connection yet, CreateNewFlag is set before connecting, presumably so the
         // creation request can go out once connected. A loading screen with a 5 second timeout is
         // shown meanwhile.

@@ -490,10 +490,10 @@ public class RouteSelectPanel : UIPanel, IUIGeneral
             }
         }
 
-        // m_GroupIndex is a list index but is used here as a toggle position; both are the same
-        // only when no earlier group was skipped. Turning it on fires the listener, which fills
-        // the server rows.
-        m_Tog_Menus[m_GroupIndex].IsOn = true;
+        // m_GroupIndex is a list index; the toggle that shows it is the one whose SignInt holds it,
+        // since unnamed groups get no toggle. Turning it on fires the listener, which fills the
+        // server rows.
+        m_Tog_Menus[System.Math.Max(0, System.Array.FindIndex(m_Tog_Menus, t => t.gameObject.activeSelf && t.SignInt == m_GroupIndex))].IsOn = true;
     }
 
     private void OnClickReturnCallback()

@@ -34,8 +34,9 @@ namespace UnityEngine
         /// <summary>Runs frames of deltaTime until the condition holds or the frames run out.</summary>
         public static bool RunUntil(Func<bool> condition, int maxFrames = 300, float deltaTime = 1f / 30f)
         {
-            for (int i = 0; i < maxFrames && !condition(); i++)
+            for (int i = 0; i < maxFrames; i++)
             {
+                if (condition()) return true;
                 RunFrame(deltaTime);
                 if (s_Posted.IsEmpty) System.Threading.Thread.Sleep(1);
             }

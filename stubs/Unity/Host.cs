@@ -9,10 +9,10 @@ namespace UnityEngine
 {
     public static class Host
     {
-        /// <summary>The last active object whose path ends with the given "Name" or "Parent/Name".</summary>
+        /// <summary>The last object, active or not, whose path ends with the given "Name" or "Parent/Name".</summary>
         public static GameObject Find(string path)
         {
-            return GameObject.AllObjects().LastOrDefault(g => g.activeInHierarchy && PathOf(g).EndsWith("/" + path));
+            return GameObject.AllObjects().LastOrDefault(g => PathOf(g).EndsWith("/" + path));
         }
 
         public static string PathOf(GameObject go)

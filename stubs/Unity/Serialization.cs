@@ -3,7 +3,7 @@
 // Resources.AssetRoot: its first line names the root component, then one line per entry,
 // "Name Type", in order; lines indented under an entry belong to it. An entry's object is put in the
 // parent's ReferenceMap list when the parent component has one, else in the parent's field of that
-// name. Art is blank: a sprite, texture or atlas path gives an empty object named after the path.
+// name; "name=value" pairs after the type set the entry's properties. Art is blank: a sprite, texture or atlas path gives an empty object named after the path.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -126,10 +126,20 @@ namespace UnityEngine
                 else if (typeof(Transform).IsAssignableFrom(type)) entry = go.transform;
                 else entry = Attach(go, type);
                 Assign(parent.owner, parts[0], entry);
+                for (int k = 2; k < parts.Length; k++) SetValue(entry, parts[k]);
                 parents.Push((indent, entry is GameObject || entry is Transform ? null : entry, go));
             }
             root.SetRoot(false);
             return root;
+        }
+
+        /// <summary>Sets a "name=value" property of an entry, as the prefab's serialized values would.</summary>
+        private static void SetValue(Object entry, string assignment)
+        {
+            string[] kv = assignment.Split('=');
+            PropertyInfo prop = entry.GetType().GetProperty(kv[0]);
+            if (prop == null) throw new InvalidOperationException("view: " + entry.GetType().Name + " has no property " + kv[0]);
+            prop.SetValue(entry, Convert.ChangeType(kv[1], prop.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
         }
 
         private static Component Attach(GameObject go, Type type)

@@ -1,0 +1,21 @@
+using TMPro;
+using UnityEngine.UI;
+
+/// <summary>The game's button: a Button with the game's own look.</summary>
+public class CustomButton : Button
+{
+}
+
+/// <summary>The game's toggle: labels for the on and off states and a caller-defined tag.</summary>
+public class CustomToggle : Toggle
+{
+    public TextMeshProUGUI Txt_Name;
+    public TextMeshProUGUI Txt_UnName;
+    public int SignInt;
+
+    public bool IsOn
+    {
+        get { return isOn; }
+        set { isOn = value; }
+    }
+}

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>The short tips shown over the screen, newest last.</summary>
+public class NotifyManager : Manager<NotifyManager>
+{
+    public readonly List<string> Tips = new List<string>();
+
+    public void Tip(string msg, bool important = true)
+    {
+        Tips.Add(msg);
+        Debug.Log("tip: " + msg);
+    }
+}
+
+/// <summary>The sound effects: the audio device is not part of the client, so it only keeps what was played.</summary>
+public class AudioUtil
+{
+    public readonly List<int> PlayedSE = new List<int>();
+
+    public void PlaySE(int id)
+    {
+        PlayedSE.Add(id);
+    }
+}
