@@ -73,15 +73,6 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             if (type == typeof(Transform)) return transform;
-            if (type == typeof(RectTransform) && !(transform is RectTransform))
-            {
-                var rect = new RectTransform();
-                transform.CopyTo(rect);
-                m_Components[m_Components.IndexOf(transform)] = rect;
-                rect.m_GameObject = this;
-                transform = rect;
-                return rect;
-            }
             Component c = AddComponentUnregistered(type);
             if (c is Behaviour b) Engine.Register(b);
             return c;
