@@ -48,8 +48,17 @@ public class GameStart : MonoBehaviour
         DataCenterHotfix.serverList.ListServer = Settings.Servers;
         Singleton<DataCenterHotfix>.Instance.Account = Settings.Accounts;
 
+        // The multi-client record lives in the OS's app-data folder; on Unix that follows XDG_CONFIG_HOME.
+        System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Settings.DataFolder);
+        GameConfig.LoadSystemConfig(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(SettingsFile)), "SystemConfig.ini"));
+        new GameObject("CameraManager").AddComponent<CameraManager>().transform.SetParent(transform);
+
         _ = Manager<NetManager>.Instance;
         _ = Manager<LoginManager>.Instance;
+        _ = Manager<TimeManager>.Instance;
+        _ = Manager<RoleManager>.Instance;
+        _ = Manager<TeamManager>.Instance;
+        _ = Manager<MultiClientManager>.Instance;
         UIManager.GetUIPanel<ScreenClickEffectPanel>().Open();
         UIManager.GetUIPanel<RouteSelectPanel>().Open();
         Manager<LoginManager>.Instance.ShowRoute();

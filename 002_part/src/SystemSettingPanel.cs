@@ -916,8 +916,9 @@ public class SystemSettingPanel : UIPanel,IUIGeneral
     }
 
     /// <summary>
-    /// Syncs the sliders with playerfs for the edited character only. A slider is touched only when
-    /// its value differs, so each changeFlag set is consumed by exactly one listener call.
+    /// Reloads playerfs from the edited character's flags and syncs the sliders with it. A slider is
+    /// touched only when its value differs, so each changeFlag set is consumed by exactly one
+    /// listener call.
     /// </summary>
     private void setData(string uid)
     {
@@ -925,6 +926,7 @@ public class SystemSettingPanel : UIPanel,IUIGeneral
         {
             return;
         }
+        playerfs = PlayerDataHolder.GetPlayerFromUid(uid).etcFlag;
 
         for (int i = 0; i < m_SwitchSlider.Count; i++)
         {

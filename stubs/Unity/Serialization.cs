@@ -126,20 +126,26 @@ namespace UnityEngine
                 else if (typeof(Transform).IsAssignableFrom(type)) entry = go.transform;
                 else entry = Attach(go, type);
                 Assign(parent.owner, parts[0], entry);
-                for (int k = 2; k < parts.Length; k++) SetValue(entry, parts[k]);
+                for (int k = 2; k < parts.Length; k++) SetValue(entry, parts[k], root);
                 parents.Push((indent, entry is GameObject || entry is Transform ? null : entry, go));
             }
             root.SetRoot(false);
             return root;
         }
 
-        /// <summary>Sets a "name=value" property of an entry, as the prefab's serialized values would.</summary>
-        private static void SetValue(Object entry, string assignment)
+        /// <summary>
+        /// Sets a "name=value" property of an entry, as the prefab's serialized values would; a component
+        /// property takes the component of the object of that name built before it (e.g. "group=BattleGroup").
+        /// </summary>
+        private static void SetValue(Object entry, string assignment, GameObject root)
         {
             string[] kv = assignment.Split('=');
             PropertyInfo prop = entry.GetType().GetProperty(kv[0]);
             if (prop == null) throw new InvalidOperationException("view: " + entry.GetType().Name + " has no property " + kv[0]);
-            prop.SetValue(entry, Convert.ChangeType(kv[1], prop.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
+            if (typeof(Component).IsAssignableFrom(prop.PropertyType))
+                prop.SetValue(entry, root.SelfAndDescendants().First(g => g.name == kv[1]).GetComponent(prop.PropertyType));
+            else
+                prop.SetValue(entry, Convert.ChangeType(kv[1], prop.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
         }
 
         private static Component Attach(GameObject go, Type type)

@@ -6,6 +6,7 @@ public class PlayerData
 {
     public string uid;
     public string name;
+    public int head;
     public PROTO_CHAR_FS etcFlag;
     public int repairBattle;
     public long gold;

@@ -3,6 +3,30 @@ using UnityEngine;
 /// <summary>Requests about the player's own character.</summary>
 public class RoleManager : Manager<RoleManager>
 {
+    protected override void OnInit()
+    {
+        Manager<NetManager>.Instance.Register(LSSPROTO.LSSPROTO_PLAYER_DATA_FUNC, OnPlayerData);
+    }
+
+    protected override void OnDestroy()
+    {
+        Manager<NetManager>.Instance.Unregister(LSSPROTO.LSSPROTO_PLAYER_DATA_FUNC, OnPlayerData);
+    }
+
+    /// <summary>The characters' data; the first time the main player is known its settings are applied.</summary>
+    private void OnPlayerData(byte[] data)
+    {
+        bool first = PlayerDataHolder.playerData == null;
+        PlayerDataHolder.UpdatePlayers(NetManager.ReadMsg<Proto_SC_PlayerData>(data));
+        if (first && PlayerDataHolder.playerData != null) SystemSettingPanel.initSystem();
+    }
+
+    /// <summary>Sends the character's flag word (PROTO_CHAR_FS).</summary>
+    public void SendConfig(int flags, string uid)
+    {
+        Manager<NetManager>.Instance.SendMessage(LSSPROTO.LSSPROTO_CONFIG_FUNC, new Proto_CS_Config { Flag = flags, Uid = uid });
+    }
+
     /// <summary>Shows how much of a currency the character holds.</summary>
     public void ShowMoneyTips(string uid, PROTO_CURRENCY type, Vector2 position, bool showAdd)
     {

@@ -61,4 +61,10 @@ public class Com_PlayerHead : IUIGeneral
     {
         m_Img_Box.sprite = Resources.Load<Sprite>("assets/res/ui/headbox/" + type + "_" + level + ".png");
     }
+
+    public void SetData(PlayerData player)
+    {
+        SetHead(player.head);
+        m_Txt_Name.text = player.name;
+    }
 }

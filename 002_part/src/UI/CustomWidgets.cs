@@ -19,3 +19,9 @@ public class CustomToggle : Toggle
         set { isOn = value; }
     }
 }
+
+/// <summary>The game's dropdown, turned by Rotation_Z degrees to fit its panel.</summary>
+public class TMP_CustomDropdown : TMP_Dropdown
+{
+    public float Rotation_Z;
+}

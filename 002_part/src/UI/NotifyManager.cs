@@ -11,6 +11,12 @@ public class NotifyManager : Manager<NotifyManager>
         Tips.Add(msg);
         Debug.Log("tip: " + msg);
     }
+
+    /// <summary>Opens the confirm box; confirming closes it and calls callbackConfirm.</summary>
+    public void ShowMessageBox(string content, string txt_confirm = "", System.Action callbackConfirm = null)
+    {
+        UIManager.GetUIPanel<MessageBoxPanel>().Open(content, txt_confirm, callbackConfirm);
+    }
 }
 
 /// <summary>The sound effects: the audio device is not part of the client, so it only keeps what was played.</summary>
