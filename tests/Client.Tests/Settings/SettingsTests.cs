@@ -13,6 +13,7 @@ public class SettingsTests : SettingsFixture
     [Fact]
     public void SwitchesShowTheFlagsAndSendTheChangedFlagWord()
     {
+        Assert.Equal((1, 1), (PlayerPrefs.GetInt("muteMusic"), PlayerPrefs.GetInt("BattleLook")));
         OpenSettings();
         Assert.Equal("设 置", Text("Txt_Title"));
         Assert.Equal((1f, 0f, 1f, 10f), (Value("USld_Party"), Value("USld_Duel"), Value("USld_Music"), Value("USld_Sound")));
