@@ -50,6 +50,8 @@ public class GameStart : MonoBehaviour
 
         _ = Manager<NetManager>.Instance;
         _ = Manager<LoginManager>.Instance;
+        _ = Manager<ItemManager>.Instance;
+        Manager<NetManager>.Instance.Register(LSSPROTO.LSSPROTO_SERVER_TIME_FUNC, TimeManager.OnServerTime);
         UIManager.GetUIPanel<ScreenClickEffectPanel>().Open();
         UIManager.GetUIPanel<RouteSelectPanel>().Open();
         Manager<LoginManager>.Instance.ShowRoute();

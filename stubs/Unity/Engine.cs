@@ -47,6 +47,7 @@ namespace UnityEngine
         {
             FrameCount++;
             Time.Advance(deltaTime);
+            Input.BeginFrame();
             while (s_Posted.TryDequeue(out Action action)) action();
             foreach (MonoBehaviour mb in Live())
             {

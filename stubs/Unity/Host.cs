@@ -39,6 +39,15 @@ namespace UnityEngine
             else throw new InvalidOperationException(path + " can't be clicked");
         }
 
+        /// <summary>A pointer click on the active object's click handler (a component that is no Selectable).</summary>
+        public static void PointerClick(string path)
+        {
+            GameObject go = GameObject.AllObjects().LastOrDefault(g => g.activeInHierarchy && PathOf(g).EndsWith("/" + path));
+            var handler = go?.GetComponent<EventSystems.IPointerClickHandler>();
+            if (handler == null) throw new InvalidOperationException("no active click handler named " + path);
+            handler.OnPointerClick(new EventSystems.PointerEventData { position = Input.mousePosition });
+        }
+
         public static void SetToggle(string path, bool on) => Target<Toggle>(path).isOn = on;
 
         public static void SetSlider(string path, float value) => Target<Slider>(path).value = value;

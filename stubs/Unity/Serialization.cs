@@ -3,7 +3,9 @@
 // Resources.AssetRoot: its first line names the root component, then one line per entry,
 // "Name Type", in order; lines indented under an entry belong to it. An entry's object is put in the
 // parent's ReferenceMap list when the parent component has one, else in the parent's field of that
-// name; "name=value" pairs after the type set the entry's properties. Art is blank: a sprite, texture or atlas path gives an empty object named after the path.
+// name, and a GameObject entry with no such field is a plain child; "name=value" pairs after the type
+// set the entry's properties, and "+Type" adds a further component to the entry's (or the root's)
+// object. Art is blank: a sprite, texture or atlas path gives an empty object named after the path.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -109,7 +111,9 @@ namespace UnityEngine
         {
             string[] lines = File.ReadAllLines(file).Where(l => l.Trim().Length > 0 && !l.TrimStart().StartsWith("#")).ToArray();
             var root = new GameObject(Path.GetFileNameWithoutExtension(file), typeof(RectTransform));
-            Component rootComponent = Attach(root, FindType(lines[0].Trim()));
+            string[] head = lines[0].Trim().Split(' ');
+            Component rootComponent = Attach(root, FindType(head[0]));
+            foreach (string extra in head.Skip(1)) Attach(root, FindType(extra.Substring(1)));
             var parents = new Stack<(int indent, object owner, GameObject go)>();
             parents.Push((-1, rootComponent, root));
             for (int i = 1; i < lines.Length; i++)
@@ -126,7 +130,11 @@ namespace UnityEngine
                 else if (typeof(Transform).IsAssignableFrom(type)) entry = go.transform;
                 else entry = Attach(go, type);
                 Assign(parent.owner, parts[0], entry);
-                for (int k = 2; k < parts.Length; k++) SetValue(entry, parts[k]);
+                for (int k = 2; k < parts.Length; k++)
+                {
+                    if (parts[k][0] == '+') Attach(go, FindType(parts[k].Substring(1)));
+                    else SetValue(entry, parts[k]);
+                }
                 parents.Push((indent, entry is GameObject || entry is Transform ? null : entry, go));
             }
             root.SetRoot(false);
@@ -164,6 +172,7 @@ namespace UnityEngine
                 return;
             }
             PropertyInfo prop = owner.GetType().GetProperty(name);
+            if (prop == null && entry is GameObject) return;
             if (prop == null || !prop.CanWrite) throw new InvalidOperationException("view: " + owner.GetType().Name + " has no field " + name);
             prop.SetValue(owner, entry);
         }

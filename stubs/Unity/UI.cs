@@ -61,6 +61,13 @@ namespace UnityEngine.UI
         public bool interactable { get; set; } = true;
         public Graphic targetGraphic { get; set; }
 
+        /// <summary>The target graphic as an Image; a prefab points it at the Image beside the widget.</summary>
+        public Image image
+        {
+            get { return targetGraphic as Image ?? GetComponent<Image>(); }
+            set { targetGraphic = value; }
+        }
+
         public bool IsInteractable() => interactable && isActiveAndEnabled;
     }
 

@@ -31,6 +31,10 @@ namespace cfg
         public Player.TbNamePreConfig GetTbNamePreConfig() => Load<Player.TbNamePreConfig>("TbNamePreConfig");
         public Player.TbNameMidConfig GetTbNameMidConfig() => Load<Player.TbNameMidConfig>("TbNameMidConfig");
         public Player.TbNameEndConfig GetTbNameEndConfig() => Load<Player.TbNameEndConfig>("TbNameEndConfig");
+        public Item.TbItemConfig GetTbItemConfig() => Load<Item.TbItemConfig>("TbItemConfig");
+        public Item.TbItemTypeConfig GetTbItemTypeConfig() => Load<Item.TbItemTypeConfig>("TbItemTypeConfig");
+        public Item.TbCurrencyTypeConfig GetTbCurrencyTypeConfig() => Load<Item.TbCurrencyTypeConfig>("TbCurrencyTypeConfig");
+        public Message.TbMsgConfig GetTbMsgConfig() => Load<Message.TbMsgConfig>("TbMsgConfig");
     }
 }
 

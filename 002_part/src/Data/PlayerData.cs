@@ -15,6 +15,8 @@ public class PlayerData
     public long lockCrystal;
     public long integralNum;
     public int petResetItemNum;
+    /// <summary>0 while the character has no security code.</summary>
+    public int lockFlag;
 }
 
 [Flags]
@@ -44,7 +46,10 @@ public enum PROTO_CURRENCY
     PROTO_CURRENCY_CRYSTAL = 2,
     PROTO_CURRENCY_BIND_CRYSTAL = 3,
     PROTO_CURRENCY_CARD = 4,
-    PROTO_CURRENCY_ITEMSTONE = 5
+    PROTO_CURRENCY_ITEMSTONE = 5,
+    PROTO_CURRENCY_SHARE_POINT = 11,
+    /// <summary>Crystal and bound crystal together.</summary>
+    PROTO_CURRENCY_CRYSTAL_ALL = 12
 }
 
 public enum UpdateType

@@ -11,6 +11,8 @@ namespace Moli
         Bottom,
         Normal,
         Panel,
+        Popup,
+        PopUp,
         Error
     }
 
@@ -18,7 +20,10 @@ namespace Moli
     public enum EUIRepelType
     {
         None = 0,
-        Never = 1
+        Never = 1,
+        RepelOthers = 2,
+        PenetrationOther = 4,
+        Single_NotC_Single = 8
     }
 }
 
@@ -128,6 +133,9 @@ public static class UIManager
     private static readonly Dictionary<Type, UIPanel> s_Panels = new Dictionary<Type, UIPanel>();
     private static readonly List<UIPanel> s_Open = new List<UIPanel>();
     private static GameObject s_Root;
+
+    /// <summary>The camera that draws the UI; screen points are tested against it.</summary>
+    public static Camera UICamera { get; set; }
 
     /// <summary>The open panels, oldest first.</summary>
     public static IReadOnlyList<UIPanel> OpenPanels => s_Open;

@@ -18,6 +18,40 @@ public class RoleManager : Manager<RoleManager>
         Manager<NotifyManager>.Instance.Tip(type + ": " + amount, false);
     }
 
+    /// <summary>The currency's sprite name, also its glyph's name in the text sprite sheet.</summary>
+    public string GetCurrenyResName(PROTO_CURRENCY type)
+    {
+        return "com_icon_" + type.ToString().Substring("PROTO_CURRENCY_".Length).ToLowerInvariant();
+    }
+
+    public string GetCurrenyRes(PROTO_CURRENCY type)
+    {
+        return "assets/res/art/ui/atlastex/common_moli/" + GetCurrenyResName(type) + ".png";
+    }
+
+    /// <summary>How much of the currency the character holds.</summary>
+    public int GetCurrenyNum(string uid, PROTO_CURRENCY type)
+    {
+        PlayerData player = PlayerDataHolder.GetPlayerFromUid(uid);
+        if (player == null) return 0;
+        return (int)(type switch
+        {
+            PROTO_CURRENCY.PROTO_CURRENCY_GOLD => player.gold,
+            PROTO_CURRENCY.PROTO_CURRENCY_CRYSTAL => player.crystal,
+            PROTO_CURRENCY.PROTO_CURRENCY_BIND_CRYSTAL => player.lockCrystal,
+            PROTO_CURRENCY.PROTO_CURRENCY_CRYSTAL_ALL => player.crystal + player.lockCrystal,
+            PROTO_CURRENCY.PROTO_CURRENCY_SHARE_POINT => player.integralNum,
+            PROTO_CURRENCY.PROTO_CURRENCY_CARD => player.vigor,
+            _ => player.petResetItemNum
+        });
+    }
+
+    /// <summary>Locks an item or pet slot (Type names which).</summary>
+    public void SendSecurityInfo(Proto_CS_Lock info)
+    {
+        Manager<NetManager>.Instance.SendMessage(LSSPROTO.LSSPROTO_SECURITY_FUNC, info);
+    }
+
     public void SendOpenVigor(string uid)
     {
         Manager<NetManager>.Instance.SendMessage(LSSPROTO.LSSPROTO_OPEN_VIGOR_FUNC, new Proto_CS_Uid { Uid = uid });
