@@ -59,6 +59,7 @@ public class GameStart : MonoBehaviour
         _ = Manager<RoleManager>.Instance;
         _ = Manager<TeamManager>.Instance;
         _ = Manager<MultiClientManager>.Instance;
+        _ = Manager<ItemManager>.Instance;
         UIManager.GetUIPanel<ScreenClickEffectPanel>().Open();
         UIManager.GetUIPanel<RouteSelectPanel>().Open();
         Manager<LoginManager>.Instance.ShowRoute();
