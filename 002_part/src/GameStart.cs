@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
+using PathologicalGames;
 using UnityEngine;
 
 /// <summary>The client's settings file: the server address and list, the saved accounts and the client's folders.</summary>
@@ -11,6 +12,7 @@ public class ClientSettings
     public string AssetFolder = ".";
     public string ConfigFolder = "assets/config";
     public string DataFolder = ".";
+    public string MapFolder = "maps";
     public List<ServerGroupInfo> Servers = new List<ServerGroupInfo>();
     public List<AccountInfo> Accounts = new List<AccountInfo>();
 
@@ -22,6 +24,7 @@ public class ClientSettings
         settings.AssetFolder = Path.Combine(dir, settings.AssetFolder);
         settings.ConfigFolder = Path.Combine(dir, settings.ConfigFolder);
         settings.DataFolder = Path.Combine(dir, settings.DataFolder);
+        settings.MapFolder = Path.Combine(dir, settings.MapFolder);
         return settings;
     }
 }
@@ -47,12 +50,34 @@ public class GameStart : MonoBehaviour
         NetSettings.Port = Settings.Port;
         DataCenterHotfix.serverList.ListServer = Settings.Servers;
         Singleton<DataCenterHotfix>.Instance.Account = Settings.Accounts;
+        GlobalDefine.MAP_PATH = Settings.MapFolder;
+        CreateMapScene();
 
         _ = Manager<NetManager>.Instance;
         _ = Manager<LoginManager>.Instance;
         UIManager.GetUIPanel<ScreenClickEffectPanel>().Open();
         UIManager.GetUIPanel<RouteSelectPanel>().Open();
         Manager<LoginManager>.Instance.ShowRoute();
+    }
+
+    /// <summary>The scene's map objects: the camera, the "MapEntity" pool, the map and its weather.</summary>
+    private void CreateMapScene()
+    {
+        new GameObject("Main Camera", typeof(Camera), typeof(CameraManager)).transform.SetParent(transform);
+        SpawnPool pool = PoolManager.Pools.Create("MapEntity");
+        pool.transform.SetParent(transform);
+        foreach (string name in new[] { "Tile", "Object", "Warp" })
+        {
+            var prefab = new GameObject(name, typeof(SpriteRenderer));
+            prefab.SetActive(false);
+            prefab.transform.SetParent(pool.transform);
+            pool.prefabs[name] = prefab.transform;
+        }
+        cfg.ConfigManager.Instance.GetTbMapInfoConfig();
+        MapManager.Preload();
+        MapManager map = Instantiate(Resources.Load<GameObject>("assets/res/prefabs/map/mapmanager.prefab"), transform).GetComponent<MapManager>();
+        map.transform.Find("BattleMapRoot").SetParent(transform);
+        Instantiate(Resources.Load<GameObject>("assets/res/prefabs/map/mapeffectmanager.prefab"), transform);
     }
 
     private void Update()

@@ -51,5 +51,20 @@ namespace UnityEngine
         }
 
         public static void Select(string path, int index) => Target<TMP_Dropdown>(path).value = index;
+
+        /// <summary>Presses a mouse button at a screen point; overUI tells whether a UI object is under it.</summary>
+        public static void MouseDown(int button, Vector3 screenPos, bool overUI = false)
+        {
+            MouseMove(screenPos, overUI);
+            Input.s_Down[button] = true;
+        }
+
+        public static void MouseUp(int button) => Input.s_Up[button] = true;
+
+        public static void MouseMove(Vector3 screenPos, bool overUI = false)
+        {
+            Input.mousePosition = screenPos;
+            Input.s_OverUI = overUI;
+        }
     }
 }

@@ -160,6 +160,7 @@ namespace UnityEngine
             FieldInfo field = Fields(owner.GetType()).FirstOrDefault(f => f.Name == name || f.Name == "m_" + name);
             if (field != null)
             {
+                if (field.FieldType == typeof(GameObject) && entry is Component c) entry = c.gameObject;
                 field.SetValue(owner, entry);
                 return;
             }

@@ -321,5 +321,10 @@ namespace UnityEngine
     {
         public Texture2D texture { get; set; }
         public Rect rect { get; set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border, bool generateFallbackPhysicsShape)
+        {
+            return new Sprite { texture = texture, rect = rect, name = texture.name };
+        }
     }
 }

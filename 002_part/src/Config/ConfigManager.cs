@@ -11,7 +11,7 @@ namespace cfg
     }
 
     /// <summary>Loads each config table from its JSON file (the table's name, lower case) in the config folder, once.</summary>
-    public class ConfigManager : Manager<ConfigManager>
+    public partial class ConfigManager : Manager<ConfigManager>
     {
         public static string ConfigFolder;
 

@@ -129,6 +129,9 @@ public static class UIManager
     private static readonly List<UIPanel> s_Open = new List<UIPanel>();
     private static GameObject s_Root;
 
+    /// <summary>Whether the pointer is over the UI, so a click belongs to it and not to the map.</summary>
+    public static bool IsClickUI() => UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject();
+
     /// <summary>The open panels, oldest first.</summary>
     public static IReadOnlyList<UIPanel> OpenPanels => s_Open;
 

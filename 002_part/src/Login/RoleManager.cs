@@ -27,4 +27,10 @@ public class RoleManager : Manager<RoleManager>
     {
         Manager<NetManager>.Instance.SendMessage(LSSPROTO.LSSPROTO_PLAYER_UPDATE_FUNC, new Proto_CS_PlayerUpdate { Type = type });
     }
+
+    /// <summary>Asks the server to run the event of a cell the player stepped on.</summary>
+    public void SendMapEvent(MapEventType type, int eventId, int x, int y)
+    {
+        Manager<NetManager>.Instance.SendMessage(LSSPROTO.LSSPROTO_MAP_EVENT_FUNC, new Proto_CS_MapEvent { Type = (int)type, EventId = eventId, X = x, Y = y });
+    }
 }

@@ -14,7 +14,7 @@ public class NotifyManager : Manager<NotifyManager>
 }
 
 /// <summary>The sound effects: the audio device is not part of the client, so it only keeps what was played.</summary>
-public class AudioUtil
+public partial class AudioUtil
 {
     public readonly List<int> PlayedSE = new List<int>();
 

@@ -1,0 +1,325 @@
+using System;
+using System.Collections.Generic;
+using Hotfix.Core;
+using UnityEngine;
+
+/// <summary>Where the signed-in character stands, and the server it plays on.</summary>
+public static partial class PlayerDataHolder
+{
+    public static int serverNumber;
+    public static Vector2Int location;
+}
+
+public enum CharacterEntityType
+{
+    Player,
+    NPC,
+    Vender
+}
+
+/// <summary>What the server told of a character on the map; default is the invalid value.</summary>
+public struct CharacterData
+{
+    public int objindex;
+    public int x;
+    public int y;
+    public CharacterEntityType charEntityType;
+    /// <summary>Set when the server removed the character from view (an enemy beaten, an NPC gone).</summary>
+    public bool hide;
+
+    public bool IsValid()
+    {
+        return objindex > 0;
+    }
+
+    public bool IsHide()
+    {
+        return hide;
+    }
+}
+
+/// <summary>The characters the server has shown on the current map.</summary>
+public static class EntityDataHolder
+{
+    public static readonly List<CharacterData> Datas = new List<CharacterData>();
+
+    public static CharacterData Find(Func<CharacterData, bool> match)
+    {
+        foreach (CharacterData data in Datas)
+        {
+            if (match(data))
+                return data;
+        }
+        return default;
+    }
+}
+
+/// <summary>The live entities on the map.</summary>
+public static class EntityContainer
+{
+    internal static readonly List<EntityBase> s_Entities = new List<EntityBase>();
+
+    public static T Find<T>(Func<T, bool> match) where T : EntityBase
+    {
+        foreach (EntityBase entity in s_Entities)
+        {
+            if (entity is T t && entity != null && match(t))
+                return t;
+        }
+        return null;
+    }
+}
+
+public class EntityBase : MonoBehaviour
+{
+    public Vector2Int location { get; protected set; }
+
+    protected virtual void Awake()
+    {
+        EntityContainer.s_Entities.Add(this);
+    }
+
+    protected virtual void OnDestroy()
+    {
+        EntityContainer.s_Entities.Remove(this);
+    }
+
+    /// <summary>Puts the entity on a cell.</summary>
+    public virtual void SetLocation(Vector2Int cell)
+    {
+        location = cell;
+        transform.position = MapManager.LocationToWorldPosWithDepth(cell);
+    }
+}
+
+public class NPCEntity : EntityBase
+{
+    public CharacterData data;
+
+    /// <summary>Talks to (or engages) the character of that index.</summary>
+    public static void SendNPCMessage(int objindex)
+    {
+        Manager<NetManager>.Instance.SendMessage(LSSPROTO.LSSPROTO_NPC_MESSAGE_FUNC, new Proto_CS_NpcMessage { ObjIndex = objindex });
+    }
+
+    /// <summary>A click on a cell that holds an NPC talks to it.</summary>
+    public static void checkNpcDown(Vector2Int location)
+    {
+        NPCEntity npc = EntityContainer.Find<NPCEntity>(t => t.location == location);
+        if (npc != null && npc.data.IsValid())
+            SendNPCMessage(npc.data.objindex);
+    }
+}
+
+public enum EWalkError
+{
+    None,
+    NoPath,
+    Stopped
+}
+
+/// <summary>A walk order: where to and whom to tell on arrival.</summary>
+public struct WalkRequestInfo
+{
+    public bool isValid;
+    public int id;
+    public Vector2Int target;
+    public Action<bool, EWalkError> onReach;
+
+    public void Destroy()
+    {
+        isValid = false;
+        onReach = null;
+    }
+}
+
+/// <summary>
+/// An entity's walking: a request gets its route from MapManager.FindPath, then the entity steps
+/// one cell each StepTime seconds; OnPathNodeBegin is raised before each step.
+/// </summary>
+public class WalkSystem
+{
+    public const float StepTime = 0.2f;
+    private static int s_LastId;
+
+    public readonly MEvent<int, int, Vector2Int> OnPathNodeBegin = new MEvent<int, int, Vector2Int>();
+    private readonly EntityBase m_Entity;
+    private WalkRequestInfo m_Request;
+    private List<Vector2Int> m_Path;
+    private int m_Node;
+    private float m_StepLeft;
+    private IDisposable m_Finding;
+
+    public WalkSystem(EntityBase entity)
+    {
+        m_Entity = entity;
+    }
+
+    public bool IsMoving => m_Request.isValid;
+
+    public int MoveTo(Vector2Int target, Action<bool, EWalkError> onReach)
+    {
+        var request = new WalkRequestInfo { isValid = true, id = ++s_LastId, target = target, onReach = onReach };
+        MoveTo(request);
+        return request.id;
+    }
+
+    /// <summary>Starts (or resumes) a request from the current cell; a running one is replaced.</summary>
+    public void MoveTo(WalkRequestInfo request)
+    {
+        Stop();
+        m_Request = request;
+        m_Finding = MonoSingleton<MapManager>.instance.FindPath(m_Entity.location, request.target, path =>
+        {
+            m_Finding = null;
+            if (path.Count < 2)
+            {
+                Finish(path.Count == 0 && m_Entity.location != request.target ? EWalkError.NoPath : EWalkError.None);
+                return;
+            }
+            m_Path = path;
+            m_Node = 0;
+            MonoSingleton<MapManager>.instance.SetPathNavigate(path);
+        });
+        if (m_Finding == null)
+            Finish(EWalkError.NoPath);
+    }
+
+    /// <summary>Stops on the cell reached and hands back the request, to resume it later.</summary>
+    public WalkRequestInfo SaveAndStopCurRequest()
+    {
+        WalkRequestInfo saved = m_Request;
+        Stop();
+        return saved;
+    }
+
+    private void Stop()
+    {
+        m_Finding?.Dispose();
+        m_Finding = null;
+        if (m_Path != null)
+        {
+            m_Entity.SetLocation(m_Entity.location);
+            MonoSingleton<MapManager>.instance.ClearAllPathNavigate();
+        }
+        m_Path = null;
+        m_Request = default;
+    }
+
+    private void Finish(EWalkError error)
+    {
+        Action<bool, EWalkError> onReach = m_Request.onReach;
+        Stop();
+        onReach?.Invoke(error == EWalkError.None, error);
+    }
+
+    public void Update(float deltaTime)
+    {
+        if (m_Path == null)
+            return;
+        if (m_StepLeft <= 0)
+        {
+            if (m_Node + 1 >= m_Path.Count)
+            {
+                Finish(EWalkError.None);
+                return;
+            }
+            int id = m_Request.id;
+            m_Node++;
+            OnPathNodeBegin.Dispatch(id, m_Node, m_Path[m_Node]);
+            if (m_Path == null || m_Request.id != id)
+                return;
+            m_StepLeft = StepTime;
+            (m_Entity as CharacterEntity)?.LookAtLocation(m_Path[m_Node]);
+        }
+        m_StepLeft -= deltaTime;
+        Vector3 from = MapManager.LocationToWorldPosWithDepth(m_Path[m_Node - 1]);
+        Vector3 to = MapManager.LocationToWorldPosWithDepth(m_Path[m_Node]);
+        m_Entity.transform.position = Vector3.Lerp(from, to, 1 - Mathf.Max(m_StepLeft, 0) / StepTime);
+        if (m_StepLeft <= 0)
+            m_Entity.SetLocation(m_Path[m_Node]);
+    }
+}
+
+/// <summary>A walking character; the player's one also moves the map view and the camera.</summary>
+public class CharacterEntity : EntityBase
+{
+    public WalkSystem walkSys { get; private set; }
+    public EDirection direction { get; private set; } = EDirection.Down;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        walkSys = new WalkSystem(this);
+    }
+
+    private void Update()
+    {
+        walkSys.Update(Time.deltaTime);
+    }
+
+    public int MoveTo(Vector2Int target, Action<bool, EWalkError> onReach)
+    {
+        return walkSys.MoveTo(target, onReach);
+    }
+
+    public void LookAtLocation(Vector2Int cell)
+    {
+        if (cell != location)
+            direction = (cell - location).DiamondVector2IntToDirection();
+    }
+
+    public override void SetLocation(Vector2Int cell)
+    {
+        base.SetLocation(cell);
+        if (Manager<PlayerManager>.Instance.playerEntity != this)
+            return;
+        PlayerDataHolder.location = cell;
+        MonoSingleton<MapManager>.instance.DrawMapAtLocation(cell);
+        MonoSingleton<CameraManager>.instance.SetCameraPos(transform.position);
+    }
+}
+
+/// <summary>The signed-in character on the map.</summary>
+public class PlayerManager : Manager<PlayerManager>
+{
+    public CharacterEntity playerEntity { get; private set; }
+    public WalkSystem walkSystem => playerEntity.walkSys;
+
+    /// <summary>Puts the player on the map at a cell and hooks it to the map's input.</summary>
+    public CharacterEntity CreatePlayerEntity(Vector2Int cell)
+    {
+        playerEntity = new GameObject("Player").AddComponent<CharacterEntity>();
+        playerEntity.SetLocation(cell);
+        MapManager map = MonoSingleton<MapManager>.instance;
+        if (map != null && map.AStar != null)
+            map.InitPlayerReference();
+        return playerEntity;
+    }
+
+    protected override void OnDestroy()
+    {
+        if (playerEntity != null)
+            UnityEngine.Object.Destroy(playerEntity.gameObject);
+    }
+}
+
+public enum WindowButtonType
+{
+    Yes,
+    No
+}
+
+/// <summary>The NPC dialogs: which button the player chose last.</summary>
+public class NpcManager : Manager<NpcManager>
+{
+    public WindowButtonType LastSelect;
+}
+
+/// <summary>The NPC message window.</summary>
+public class UI_WindowsMessage : PlainPanel
+{
+    public UI_WindowsMessage() : base(EUILayer.Panel)
+    {
+    }
+}
