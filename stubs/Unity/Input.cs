@@ -1,35 +1,32 @@
-// Stand-in for the Unity engine's pointer input, Camera, RectTransformUtility and Vector2Int. The
-// host presses a mouse button at a screen point with Input.Press; the press is seen by the next
-// frame's updates only. Screen points are the UI's own coordinates (the camera does no projection).
-using System;
-
+// Stand-in for the Unity engine's mouse input, EventSystem pointer test and RectTransformUtility: the host
+// presses, releases and moves the mouse (Host.MouseDown/MouseUp/MouseMove, or Input.Press); a press or
+// release is seen by the next frame only. Screen points are the UI's own coordinates.
 namespace UnityEngine
 {
     public static class Input
     {
-        private static bool s_Down;
-        private static bool s_Pending;
+        internal static readonly bool[] s_Down = new bool[3], s_Up = new bool[3];
+        internal static bool s_OverUI;
 
-        public static Vector3 mousePosition { get; private set; }
+        static Input()
+        {
+            Engine.Ticks += () =>
+            {
+                System.Array.Clear(s_Down, 0, 3);
+                System.Array.Clear(s_Up, 0, 3);
+            };
+        }
+
+        public static Vector3 mousePosition { get; internal set; }
+        public static bool GetMouseButtonDown(int button) => s_Down[button];
+        public static bool GetMouseButtonUp(int button) => s_Up[button];
 
         /// <summary>Presses button 0 at the point for the next frame.</summary>
         public static void Press(Vector2 position)
         {
             mousePosition = position;
-            s_Pending = true;
+            s_Down[0] = true;
         }
-
-        internal static void BeginFrame()
-        {
-            s_Down = s_Pending;
-            s_Pending = false;
-        }
-
-        public static bool GetMouseButtonDown(int button) => button == 0 && s_Down;
-    }
-
-    public class Camera : Behaviour
-    {
     }
 
     public static class RectTransformUtility
@@ -42,14 +39,15 @@ namespace UnityEngine
             return r.Contains(screenPoint);
         }
     }
+}
 
-    public struct Vector2Int
+namespace UnityEngine.EventSystems
+{
+    public class EventSystem
     {
-        public int x, y;
-        public Vector2Int(int x, int y) { this.x = x; this.y = y; }
-        public static Vector2Int one => new Vector2Int(1, 1);
-        public static Vector2Int FloorToInt(Vector2 v) => new Vector2Int((int)Math.Floor(v.x), (int)Math.Floor(v.y));
-        public static Vector2Int operator +(Vector2Int a, Vector2Int b) => new Vector2Int(a.x + b.x, a.y + b.y);
-        public static Vector2Int operator *(Vector2Int a, int d) => new Vector2Int(a.x * d, a.y * d);
+        public static EventSystem current { get; } = new EventSystem();
+
+        /// <summary>Whether the pointer is over a UI object, as the host reported it.</summary>
+        public bool IsPointerOverGameObject() => Input.s_OverUI;
     }
 }

@@ -137,6 +137,9 @@ public static class UIManager
     /// <summary>The camera that draws the UI; screen points are tested against it.</summary>
     public static Camera UICamera { get; set; }
 
+    /// <summary>Whether the pointer is over the UI, so a click belongs to it and not to the map.</summary>
+    public static bool IsClickUI() => UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject();
+
     /// <summary>The open panels, oldest first.</summary>
     public static IReadOnlyList<UIPanel> OpenPanels => s_Open;
 

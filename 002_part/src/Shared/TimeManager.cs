@@ -27,4 +27,21 @@ public class TimeManager : Manager<TimeManager>
         s_ServerTime = NetManager.ReadMsg<Proto_SC_ServerTime>(data).Time;
         s_SyncedAt = Time.time;
     }
+
+    /// <summary>Real seconds of one in-game day; its four sections are of equal length.</summary>
+    public const int NR_DAY_SECONDS = 3600;
+
+    /// <summary>The in-game day section now.</summary>
+    public static TimeSection getNRTime()
+    {
+        return (TimeSection)(GetServerTime() % NR_DAY_SECONDS * 4 / NR_DAY_SECONDS);
+    }
+}
+
+public enum TimeSection
+{
+    Morning,
+    MidDay,
+    Noon,
+    Night
 }
