@@ -813,14 +813,16 @@ public class ItemInfoPanel : UIPanel,IUIGeneral
             }
 
             //是否有时间限制
+            m_Timer.Stop();
             if (info.ExpiredDate > 0 || info.ExpireSec > 0)
             {
                 m_Obj_TimeCountDown.SetActive(true);
 
                 if (info.ExpireSec > 0)
                 {
-                    // The timer is restarted for each item shown. The immediate call fills the
-                    // text at once instead of waiting for the first one-second tick.
+                    // The timer is restarted for each item with ExpireSec and stopped above for
+                    // any other. The immediate call fills the text at once instead of waiting for
+                    // the first one-second tick.
                     m_Timer.ReStart();
                     OnTimeCountDown();
                 }
@@ -864,11 +866,11 @@ public class ItemInfoPanel : UIPanel,IUIGeneral
             else
             {
                 // With a nonzero modify the value is shown as a percentage relative to 100. For
-                // example, 115 shows "+15%", 100 shows "0%" and 85 shows "-15%". In this branch
-                // _obj is not activated, so the row keeps whatever active state it already had.
+                // example, 115 shows "+15%", 100 shows "0%" and 85 shows "-15%".
                 int ups = value - 100;
 
                 tmp.text = ups > 0 ? string.Format("+{0}%", ups) : string.Format("{0}%", ups);
+                _obj.SetActive(true);
             }
 
             return true;
@@ -957,6 +959,8 @@ public class ItemInfoPanel : UIPanel,IUIGeneral
         }
 
         m_HideCallback = _hidecallback;
+        m_Timer.Stop();
+        m_Obj_TimeCountDown.SetActive(false);
         m_Obj_ItemUse.SetActive(false);
         m_Obj_EquipUse.SetActive(false);
         m_Obj_Warehouse.SetActive(false);
@@ -1275,8 +1279,11 @@ public class ItemInfoPanel : UIPanel,IUIGeneral
     //道具信息进行了更新
     private void OnItemDataChanged(string uid)
     {
-        // Only the lock icon is refreshed when inventory data changes. The rest of the tooltip
-        // keeps the values from the last SetData, matched by slot index.
+        // Only the lock icon is refreshed, and only while it is shown (a bag item of the selected
+        // character). The rest of the tooltip keeps the values from the last SetData, matched by
+        // slot index.
+        if (uid != PlayerDataHolder.SelectPlayerUid || !m_Btn_Security.gameObject.activeSelf)
+            return;
         var pack = PlayerDataHolder.GetItemDatasFromUid(uid);
         foreach (var pData in pack)
         {

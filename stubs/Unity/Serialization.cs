@@ -3,9 +3,11 @@
 // Resources.AssetRoot: its first line names the root component, then one line per entry,
 // "Name Type", in order; lines indented under an entry belong to it. An entry's object is put in the
 // parent's ReferenceMap list when the parent component has one, else in the parent's field of that
-// name, and a GameObject entry with no such field is a plain child; "name=value" pairs after the type
-// set the entry's properties, and "+Type" adds a further component to the entry's (or the root's)
-// object. Art is blank: a sprite, texture or atlas path gives an empty object named after the path.
+// name, and a GameObject entry with no such field is a plain child. Lines under a GameObject or
+// Transform entry are its children in the tree and belong to that entry's own parent. "name=value"
+// pairs after the type set the entry's properties, and "+Type" adds a further component to the
+// entry's (or the root's) object. Art is blank: a sprite, texture or atlas path gives an empty object
+// named after the path.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -135,7 +137,7 @@ namespace UnityEngine
                     if (parts[k][0] == '+') Attach(go, FindType(parts[k].Substring(1)));
                     else SetValue(entry, parts[k]);
                 }
-                parents.Push((indent, entry is GameObject || entry is Transform ? null : entry, go));
+                parents.Push((indent, entry is GameObject || entry is Transform ? parent.owner : entry, go));
             }
             root.SetRoot(false);
             return root;

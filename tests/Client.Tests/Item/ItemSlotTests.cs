@@ -15,6 +15,24 @@ public class ItemSlotTests : IDisposable
         m_Client.Dispose();
     }
 
+    /// <summary>Connects as the login would, with character u1 selected and the server's clock at now.</summary>
+    public static void Enter(ClientHarness client, int now)
+    {
+        Manager<NetManager>.Instance.Connect();
+        client.Received<Proto_CS_Login>(LSSPROTO.LSSPROTO_LOGIN_FUNC);
+        PlayerDataHolder.Players["u1"] = new PlayerData { uid = "u1", gold = 500, crystal = 90, lockCrystal = 10 };
+        PlayerDataHolder.MainPlayerUid = PlayerDataHolder.SelectPlayerUid = "u1";
+        client.Send(LSSPROTO.LSSPROTO_SERVER_TIME_FUNC, new Proto_SC_ServerTime { Time = now });
+    }
+
+    public static void Leave(ClientHarness client)
+    {
+        UIManager.CloseAll();
+        PlayerDataHolder.Players.Clear();
+        PlayerDataHolder.MainPlayerUid = PlayerDataHolder.SelectPlayerUid = null;
+        client.Dispose();
+    }
+
     public static Proto_ItemData Item(int id, int pile = 1, PROTO_ITEM_FLAG flg = PROTO_ITEM_FLAG.PROTO_ITEM_FLAG_APPRAISAL, uint type = 40) =>
         new Proto_ItemData { Id = id, Name = "item" + id, Pile = pile, Grano = id * 10, UseFlag = true, Type = type, Flg = flg, Equip = new Proto_EquipData() };
 
