@@ -143,12 +143,14 @@ namespace UnityEngine
             return root;
         }
 
-        /// <summary>Sets a "name=value" property of an entry, as the prefab's serialized values would.</summary>
+        /// <summary>Sets a "name=value" property of an entry (or of a component beside it), as the prefab's serialized values would.</summary>
         private static void SetValue(Object entry, string assignment)
         {
             string[] kv = assignment.Split('=');
             PropertyInfo prop = entry.GetType().GetProperty(kv[0]);
-            if (prop == null) throw new InvalidOperationException("view: " + entry.GetType().Name + " has no property " + kv[0]);
+            if (prop == null && entry is Component c)
+                entry = c.GetComponents<Component>().FirstOrDefault(o => (prop = o.GetType().GetProperty(kv[0])) != null);
+            if (prop == null) throw new InvalidOperationException("view: no property " + kv[0]);
             prop.SetValue(entry, Convert.ChangeType(kv[1], prop.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
         }
 

@@ -11,6 +11,12 @@ public class NotifyManager : Manager<NotifyManager>
         Tips.Add(msg);
         Debug.Log("tip: " + msg);
     }
+
+    /// <summary>Asks to confirm a purchase; onConfirm runs when it is confirmed.</summary>
+    public void ShowBuyItemPanel(string title, PROTO_CURRENCY currency, int totalPrice, int num, System.Action onConfirm, Proto_ItemData item)
+    {
+        UIManager.GetUIPanel<BuyItemPanel>().Open(title, currency, totalPrice, num, onConfirm, item);
+    }
 }
 
 /// <summary>The sound effects: the audio device is not part of the client, so it only keeps what was played.</summary>
