@@ -52,6 +52,7 @@ public class GameStart : MonoBehaviour
         _ = Manager<LoginManager>.Instance;
         _ = Manager<ItemManager>.Instance;
         _ = Manager<ShopManager>.Instance;
+        _ = Manager<RechargeManager>.Instance;
         Manager<NetManager>.Instance.Register(LSSPROTO.LSSPROTO_SERVER_TIME_FUNC, TimeManager.OnServerTime);
         UIManager.GetUIPanel<ScreenClickEffectPanel>().Open();
         UIManager.GetUIPanel<RouteSelectPanel>().Open();

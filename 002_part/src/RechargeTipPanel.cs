@@ -132,6 +132,7 @@ public class RechargeTipPanel : UIPanel, IUIGeneral
         {
             Manager<NotifyManager>.Instance.Tip("数据错误");
             Close();
+            return;
         }
         Open();
     }

@@ -5,7 +5,7 @@
 // parent's ReferenceMap list when the parent component has one, else in the parent's field of that
 // name, and a GameObject entry with no such field is a plain child. Lines under a GameObject or
 // Transform entry are its children in the tree and belong to that entry's own parent. "name=value"
-// pairs after the type set the entry's properties, and "+Type" adds a further component to the
+// pairs after the type set the entry's properties (a Vector2 as "x,y"), and "+Type" adds a further component to the
 // entry's (or the root's) object. Art is blank: a sprite, texture or atlas path gives an empty object
 // named after the path.
 using System;
@@ -148,10 +148,12 @@ namespace UnityEngine
         {
             string[] kv = assignment.Split('=');
             PropertyInfo prop = entry.GetType().GetProperty(kv[0]);
-            if (prop == null && entry is Component c)
-                entry = c.GetComponents<Component>().FirstOrDefault(o => (prop = o.GetType().GetProperty(kv[0])) != null);
+            GameObject go = entry as GameObject ?? (entry as Component)?.gameObject;
+            if (prop == null) entry = go.GetComponents<Component>().FirstOrDefault(o => (prop = o.GetType().GetProperty(kv[0])) != null);
             if (prop == null) throw new InvalidOperationException("view: no property " + kv[0]);
-            prop.SetValue(entry, Convert.ChangeType(kv[1], prop.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
+            var culture = System.Globalization.CultureInfo.InvariantCulture;
+            string[] xy = kv[1].Split(',');
+            prop.SetValue(entry, prop.PropertyType == typeof(Vector2) ? new Vector2(float.Parse(xy[0], culture), float.Parse(xy[1], culture)) : Convert.ChangeType(kv[1], prop.PropertyType, culture));
         }
 
         private static Component Attach(GameObject go, Type type)

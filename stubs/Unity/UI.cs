@@ -311,8 +311,11 @@ namespace UnityEngine
         public int height { get; set; }
     }
 
+    /// <summary>A texture's pixels, row 0 at the bottom; EncodeToPNG writes them as a PNG file's bytes.</summary>
     public class Texture2D : Texture
     {
+        private Color32[] m_Pixels = new Color32[0];
+
         public Texture2D()
         {
         }
@@ -321,6 +324,29 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
+            m_Pixels = new Color32[width * height];
+        }
+
+        public Color32[] GetPixels32() => (Color32[])m_Pixels.Clone();
+        public void SetPixels32(Color32[] colors) => m_Pixels = (Color32[])colors.Clone();
+        public Color GetPixel(int x, int y) => m_Pixels[y * width + x];
+
+        public void Apply()
+        {
+        }
+
+        public byte[] EncodeToPNG()
+        {
+            var png = BigGustave.PngBuilder.Create(width, height, true);
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                {
+                    Color32 c = m_Pixels[y * width + x];
+                    png.SetPixel(new BigGustave.Pixel(c.r, c.g, c.b, c.a, false), x, height - 1 - y);
+                }
+            using var stream = new System.IO.MemoryStream();
+            png.Save(stream);
+            return stream.ToArray();
         }
     }
 

@@ -137,6 +137,14 @@ public static class UIManager
     /// <summary>The camera that draws the UI; screen points are tested against it.</summary>
     public static Camera UICamera { get; set; }
 
+    /// <summary>A screenshot of the area at its size; the stand-in screen draws no art, so it is white.</summary>
+    public static void CaptureScreenTexture(Action<Texture2D> callback, RectTransform area)
+    {
+        var shot = new Texture2D((int)area.sizeDelta.x, (int)area.sizeDelta.y);
+        shot.SetPixels32(Enumerable.Repeat(new Color32(255, 255, 255, 255), shot.width * shot.height).ToArray());
+        callback(shot);
+    }
+
     /// <summary>The open panels, oldest first.</summary>
     public static IReadOnlyList<UIPanel> OpenPanels => s_Open;
 

@@ -121,3 +121,11 @@ namespace PROTOCOL.Game
 namespace DarkTonic.MasterAudio
 {
 }
+
+/// <summary>What a flash-sale entry gives and, for BuyType, what it is paid with (3: money).</summary>
+public enum FLASHSALE_SHOP_TYPE
+{
+    FLASHSALE_SHOP_TYPE_GOLD = 1,
+    FLASHSALE_SHOP_TYPE_CRYSTAL = 2,
+    FLASHSALE_SHOP_TYPE_OBJECT = 3
+}
