@@ -3,9 +3,11 @@
 // Resources.AssetRoot: its first line names the root component, then one line per entry,
 // "Name Type", in order; lines indented under an entry belong to it. An entry's object is put in the
 // parent's ReferenceMap list when the parent component has one, else in the parent's field of that
-// name, and a GameObject entry with no such field is a plain child; "name=value" pairs after the type
-// set the entry's properties, and "+Type" adds a further component to the entry's (or the root's)
-// object. Art is blank: a sprite, texture or atlas path gives an empty object named after the path.
+// name, and a GameObject entry with no such field is a plain child. Lines under a GameObject or
+// Transform entry are its children in the tree and belong to that entry's own parent. "name=value"
+// pairs after the type set the entry's properties (a Vector2 as "x,y"), and "+Type" adds a further component to the
+// entry's (or the root's) object. Art is blank: a sprite, texture or atlas path gives an empty object
+// named after the path.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -135,25 +137,30 @@ namespace UnityEngine
                     if (parts[k][0] == '+') Attach(go, FindType(parts[k].Substring(1)));
                     else SetValue(entry, parts[k], root);
                 }
-                parents.Push((indent, entry is GameObject || entry is Transform ? null : entry, go));
+                parents.Push((indent, entry is GameObject || entry is Transform ? parent.owner : entry, go));
             }
             root.SetRoot(false);
             return root;
         }
 
         /// <summary>
-        /// Sets a "name=value" property of an entry, as the prefab's serialized values would; a component
-        /// property takes the component of the object of that name built before it (e.g. "group=BattleGroup").
+        /// Sets a "name=value" property of an entry (or of a component beside it), as the prefab's serialized
+        /// values would; a component property takes the component of the object of that name built before it
+        /// (e.g. "group=BattleGroup").
         /// </summary>
         private static void SetValue(Object entry, string assignment, GameObject root)
         {
             string[] kv = assignment.Split('=');
             PropertyInfo prop = entry.GetType().GetProperty(kv[0]);
-            if (prop == null) throw new InvalidOperationException("view: " + entry.GetType().Name + " has no property " + kv[0]);
+            GameObject go = entry as GameObject ?? (entry as Component)?.gameObject;
+            if (prop == null) entry = go.GetComponents<Component>().FirstOrDefault(o => (prop = o.GetType().GetProperty(kv[0])) != null);
+            if (prop == null) throw new InvalidOperationException("view: no property " + kv[0]);
+            var culture = System.Globalization.CultureInfo.InvariantCulture;
+            string[] xy = kv[1].Split(',');
             if (typeof(Component).IsAssignableFrom(prop.PropertyType))
                 prop.SetValue(entry, root.SelfAndDescendants().First(g => g.name == kv[1]).GetComponent(prop.PropertyType));
             else
-                prop.SetValue(entry, Convert.ChangeType(kv[1], prop.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
+                prop.SetValue(entry, prop.PropertyType == typeof(Vector2) ? new Vector2(float.Parse(xy[0], culture), float.Parse(xy[1], culture)) : Convert.ChangeType(kv[1], prop.PropertyType, culture));
         }
 
         private static Component Attach(GameObject go, Type type)

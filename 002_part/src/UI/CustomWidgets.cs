@@ -32,9 +32,3 @@ public class CustomToggle : Toggle
         }
     }
 }
-
-/// <summary>The game's dropdown, turned by Rotation_Z degrees to fit its panel.</summary>
-public class TMP_CustomDropdown : TMP_Dropdown
-{
-    public float Rotation_Z;
-}
