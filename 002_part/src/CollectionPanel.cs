@@ -436,7 +436,7 @@ public class CollectionPanel : UIPanel, IUIGeneral
             // indexes the name array.
             if (m_Info.Flg != 0)
             {
-                string[] mapName = new string[] { "[采集]", "[伐木]", "[挖掘]" };
+                string[] mapName = new string[] { "[伐木]", "[狩猎]", "[挖掘]" };
                 Manager<NotifyManager>.Instance.Tip("请先停止【" + mapName[m_Info.Flg - 1] + "】");
                 return;
             }

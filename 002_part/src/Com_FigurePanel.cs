@@ -2,7 +2,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine;
 using System.Collections.Generic;
-using MoonCommonLib;
 
 public class Com_FigurePanel : IUIGeneral
 {
@@ -162,7 +161,8 @@ public class Com_FigurePanel : IUIGeneral
     public void OnClickFigureRefresh()
     {
         CreatePlayerHead();
-        // A refresh always goes back to crystal. m_IsUseGLODPay is not reset here.
+        // A refresh always goes back to crystal, and the switch flag with it.
+        m_IsUseGLODPay = false;
         RefreUseGOLDPay(PROTO_CURRENCY.PROTO_CURRENCY_CRYSTAL_ALL);
     }
     void InitPlayerPet()

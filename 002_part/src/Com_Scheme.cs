@@ -4,7 +4,6 @@ using Framework;
 using UnityEngine;
 using TMPro;
 using Newtonsoft.Json;
-using Elravex.Client;
 using LZ4;
 using DG.Tweening;
 using cfg.Item;

@@ -1,7 +1,6 @@
 using UnityEngine.UI;
 using Framework;
 using cfg;
-using Elravex.Client;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -432,7 +431,7 @@ public class Com_SkillPanel : IUIGeneral
                         });
                         
                          //总人物掌握的技能总格数
-                         usedCount ++;
+                         usedCount += magic.requireSlot;
                     }
 
                 }

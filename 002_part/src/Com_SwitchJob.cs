@@ -2,7 +2,6 @@ using UnityEngine.UI;
 using System;
 using Framework;
 using cfg;
-using Elravex.Client;
 using System.Collections.Generic;
 using UnityEngine.Events;
 using Newtonsoft.Json;

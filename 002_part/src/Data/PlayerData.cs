@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>What the client knows of one of its characters.</summary>
-public class PlayerData
+public partial class PlayerData
 {
     public string uid;
     public string name;

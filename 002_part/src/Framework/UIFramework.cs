@@ -13,6 +13,7 @@ namespace Moli
         Panel,
         Popup,
         PopUp,
+        TipMin,
         Error
     }
 

@@ -59,6 +59,12 @@ public class ItemManager : Manager<ItemManager>
         Show(new ItemInfoData { showType = ITEM_INFO_SHOW_TYPE.DEFAULT, info = item, anchoredPosition = anchoredPosition, anchorMin = anchorMin, anchorMax = anchorMax });
     }
 
+    /// <summary>Opens the item picker of that kind for the character.</summary>
+    public void OpenChoseItem(string title, int kind, string uid)
+    {
+        UIManager.GetUIPanel<ChoseItemPanel>().Open(title, kind, uid);
+    }
+
     /// <summary>The tooltip of a config item.</summary>
     public void ShowItemTemplate(int itemId, Vector2 anchoredPosition = default, Vector2 anchorMin = default, Vector2 anchorMax = default, Vector2 pivot = default, Action hideCallback = null)
     {

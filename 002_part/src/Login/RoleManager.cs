@@ -1,16 +1,18 @@
 using UnityEngine;
 
 /// <summary>Requests about the player's own character.</summary>
-public class RoleManager : Manager<RoleManager>
+public partial class RoleManager : Manager<RoleManager>
 {
     protected override void OnInit()
     {
         Manager<NetManager>.Instance.Register(LSSPROTO.LSSPROTO_PLAYER_DATA_FUNC, OnPlayerData);
+        Manager<NetManager>.Instance.Register(LSSPROTO.LSSPROTO_CHARACTER_INFO_FUNC, OnCharacterInfo);
     }
 
     protected override void OnDestroy()
     {
         Manager<NetManager>.Instance.Unregister(LSSPROTO.LSSPROTO_PLAYER_DATA_FUNC, OnPlayerData);
+        Manager<NetManager>.Instance.Unregister(LSSPROTO.LSSPROTO_CHARACTER_INFO_FUNC, OnCharacterInfo);
     }
 
     /// <summary>The characters' data; the first time the main player is known its settings are applied.</summary>

@@ -18,4 +18,10 @@ public partial class SimpleAnimator : MonoBehaviour
         Loop = loop;
         IsPlaying = true;
     }
+
+    public void Reset()
+    {
+        curAnimId = 0;
+        IsPlaying = false;
+    }
 }

@@ -10,6 +10,7 @@ public class Com_PlayerHead : IUIGeneral
     public ReferenceCollector collector;
     public CustomButton button;
     public Image m_Img_Head;
+    public Image m_Img_Icon => m_Img_Head;
     public Image m_Img_Box;
     public GameObject m_Obj_Select;
     public TextMeshProUGUI m_Txt_Name;

@@ -17,6 +17,24 @@ public class NotifyManager : Manager<NotifyManager>
     {
         UIManager.GetUIPanel<MessageBoxPanel>().Open(content, txt_confirm, callbackConfirm);
     }
+
+    /// <summary>The confirm box with a title and its own button texts (the view shows the confirm text).</summary>
+    public void ShowMessageBox(string content, string title, System.Action callbackConfirm, string txt_confirm, string txt_cancel = "")
+    {
+        UIManager.GetUIPanel<MessageBoxPanel>().Open(content, txt_confirm, callbackConfirm);
+    }
+
+    /// <summary>Asks for a name; confirming closes the box and calls onOk with the text.</summary>
+    public void ShowChangeName(string tips, string title, string placeholder, System.Action<string> onOk, ChangeNameData.ChangeNameType type)
+    {
+        UIManager.GetUIPanel<ChangeNamePanel>().Open(tips, title, placeholder, onOk);
+    }
+
+    /// <summary>Asks for a number from 1 to max (default itemDefaultCount, else 1); confirming calls onOk with it.</summary>
+    public void ShowSelectNum(string tips, string title, string label, int max, System.Action<int> onOk, string itemDefaultCount = null)
+    {
+        UIManager.GetUIPanel<SelectNumPanel>().Open(tips, title, label, max, onOk, itemDefaultCount);
+    }
 }
 
 /// <summary>The sound effects: the audio device is not part of the client, so it only keeps what was played.</summary>

@@ -1,0 +1,8 @@
+/// <summary>What a name box names.</summary>
+public class ChangeNameData
+{
+    public enum ChangeNameType
+    {
+        BPName
+    }
+}
