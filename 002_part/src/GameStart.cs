@@ -66,6 +66,7 @@ public class GameStart : MonoBehaviour
         _ = Manager<ItemManager>.Instance;
         _ = Manager<ShopManager>.Instance;
         _ = Manager<RechargeManager>.Instance;
+        _ = Manager<CollectionManager>.Instance;
         UIManager.GetUIPanel<ScreenClickEffectPanel>().Open();
         UIManager.GetUIPanel<RouteSelectPanel>().Open();
         Manager<LoginManager>.Instance.ShowRoute();

@@ -58,49 +58,6 @@ public class Com_StoreItem : IUIGeneral
     }
 }
 
-/// <summary>The total to pay in a currency; IsFlag tells whether the character holds that much.</summary>
-public class Com_Money : IUIGeneral
-{
-    public const string RESPATH = "assets/res/prefabs/ui/common/com_money.prefab";
-
-    public ReferenceCollector collector;
-    public Image m_Img_Icon;
-    public TextMeshProUGUI m_Txt_Num;
-    public int m_Num;
-    public bool IsFlag;
-
-    public string GetResPath()
-    {
-        return RESPATH;
-    }
-
-    public void InitGeneralObjects(GameObject collectorObj)
-    {
-        InitGeneralObjects(collectorObj.GetComponent<ReferenceCollector>());
-    }
-
-    public void InitGeneralObjects(ReferenceCollector collector)
-    {
-        this.collector = collector;
-        m_Img_Icon = collector.ReferenceMap[0] as Image;
-        m_Txt_Num = collector.ReferenceMap[1] as TextMeshProUGUI;
-    }
-
-    public void ClearGeneralObjects()
-    {
-        collector = null;
-    }
-
-    public void SetData(string uid, PROTO_CURRENCY currency, int num)
-    {
-        m_Num = num;
-        IsFlag = Manager<RoleManager>.Instance.GetCurrenyNum(uid, currency) >= num;
-        m_Img_Icon.LoadSpriteFromProject(Manager<RoleManager>.Instance.GetCurrenyRes(currency));
-        m_Txt_Num.text = num.ToString();
-        m_Txt_Num.color = IsFlag ? Color.white : Color.red;
-    }
-}
-
 /// <summary>The chosen goods with a quantity picker from 1 up to the cap; each change is called back.</summary>
 public class Com_ItemInfoInStore : IUIGeneral
 {
