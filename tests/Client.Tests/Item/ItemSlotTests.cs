@@ -20,8 +20,7 @@ public class ItemSlotTests : IDisposable
     {
         Manager<NetManager>.Instance.Connect();
         client.Received<Proto_CS_Login>(LSSPROTO.LSSPROTO_LOGIN_FUNC);
-        PlayerDataHolder.Players["u1"] = new PlayerData { uid = "u1", gold = 500, crystal = 90, lockCrystal = 10 };
-        PlayerDataHolder.MainPlayerUid = PlayerDataHolder.SelectPlayerUid = "u1";
+        client.Send(LSSPROTO.LSSPROTO_PLAYER_DATA_FUNC, new Proto_SC_PlayerData { MainUid = "u1", Players = { new Proto_PlayerData { Uid = "u1", Gold = 500, Crystal = 90, LockCrystal = 10 } } });
         client.Send(LSSPROTO.LSSPROTO_SERVER_TIME_FUNC, new Proto_SC_ServerTime { Time = now });
     }
 

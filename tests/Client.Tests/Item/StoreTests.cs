@@ -11,7 +11,7 @@ public class StoreTests : IDisposable
     public StoreTests()
     {
         ItemSlotTests.Enter(m_Client, 1700000000);
-        PlayerDataHolder.Players["u2"] = new PlayerData { uid = "u2", gold = 7 };
+        m_Client.Send(LSSPROTO.LSSPROTO_PLAYER_DATA_FUNC, new Proto_SC_PlayerData { Players = { new Proto_PlayerData { Uid = "u2", Gold = 7 } } });
     }
 
     public void Dispose() => ItemSlotTests.Leave(m_Client);
