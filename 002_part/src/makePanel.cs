@@ -731,8 +731,8 @@ public class makePanel : UIPanel, IUIGeneral
                 Manager<NotifyManager>.Instance.Tip("请放入道具");
                 return;
             }
-            // This check also refuses when the cost equals the gold exactly.
-            if (this.m_Com_IdentifyMoney.m_Num >= PlayerDataHolder.GetPlayerFromUid(this.m_Uid).gold)
+            // Identify goes ahead when the cost equals the player's gold exactly, as repair does.
+            if (this.m_Com_IdentifyMoney.m_Num > PlayerDataHolder.GetPlayerFromUid(this.m_Uid).gold)
             {
                 Manager<NotifyManager>.Instance.Tip("您的魔币不足");
                 return;
@@ -957,10 +957,11 @@ public class makePanel : UIPanel, IUIGeneral
 
     private void OnViewTypeEvent(MakeViewType rType, int rIndex)
     {
-        // Both bag-derived lists are rebuilt for the current character before any index lookup.
+        // The bag-derived lists are rebuilt for the current character before any index lookup.
         // The matches below are therefore searched in fresh data.
         ResetRepairData();
         ResetIdentifyData();
+        InitGemStoneData();
         switch (rType)
         {
             case MakeViewType.Make:
@@ -1300,6 +1301,7 @@ public class makePanel : UIPanel, IUIGeneral
             this.m_URollv_ItemArrScrollView.gameObject.SetActive(false);
             this.m_GRoll_ItemListScrollView.gameObject.SetActive(false);
             this.m_Txt_LeftEmpty.gameObject.SetActive(true);
+            this.m_Txt_LeftEmpty.text = "当前没有可制造的道具";
         }
     }
 

@@ -142,12 +142,17 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Sets a "name=value" property of an entry, as the prefab's serialized values would; a component
-        /// property takes the component of the object of that name built before it (e.g. "group=BattleGroup").
+        /// Sets a "name=value" property of an entry, as the prefab's serialized values would ("active" of a
+        /// component entry sets its object's); a component property takes the component of the object of that name built before it (e.g. "group=BattleGroup").
         /// </summary>
         private static void SetValue(Object entry, string assignment, GameObject root)
         {
             string[] kv = assignment.Split('=');
+            if (kv[0] == "active" && entry is Component c)
+            {
+                c.gameObject.SetActive(bool.Parse(kv[1]));
+                return;
+            }
             PropertyInfo prop = entry.GetType().GetProperty(kv[0]);
             if (prop == null) throw new InvalidOperationException("view: " + entry.GetType().Name + " has no property " + kv[0]);
             if (typeof(Component).IsAssignableFrom(prop.PropertyType))

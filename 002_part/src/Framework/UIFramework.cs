@@ -23,7 +23,9 @@ namespace Moli
         Never = 1,
         RepelOthers = 2,
         PenetrationOther = 4,
-        Single_NotC_Single = 8
+        Single_NotC_Single = 8,
+        PopNode = 16,
+        PopPanel = 32
     }
 }
 
