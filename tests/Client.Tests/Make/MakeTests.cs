@@ -127,4 +127,124 @@ public class MakeTests : SettingsFixture
         Host.PointerClick("Com_item2");
         Assert.Equal("升阶石", Panel<ItemInfoPanel>().m_Txt_Name.text);
     }
+
+    [Fact]
+    public void CountStaysAtOneWhenTheServerAllowsNone()
+    {
+        OpenRecipe(true, 0);
+        foreach (string button in new[] { "Btn_AddButton", "Btn_MaxButton", "Btn_MinusButton" })
+        {
+            Host.Click(button);
+            Assert.Equal(("1", "50"), (Text("Txt_ItemCountText"), Text("Com_Money/Txt_Num")));
+        }
+    }
+
+    private static string Cell(int row, string part = "Txt_Name") => Text($"GRoll_ItemListScrollView/CellPrefab{row}/{part}");
+
+    [Fact]
+    public void RepairListsDamagedAppraisedGearAndRepairsTheChosenOne()
+    {
+        Bag("u1", Item(2, 1001, 1, 5, 20, 50), Item(8, 1001, 1, 5, 20, 50), Item(9, 1002, 1, 5, 50, 50), Item(10, 1003, 1, 5, 20, 50, appraised: false),
+            Item(11, 1004, 1, 5, 0, -1), Item(12, 2001, 40, 5, 20, 50), Item(13, 1005, 2, 2, 10, 20));
+        Open(MakeViewType.Repair);
+        Assert.Equal(("修 理", "item1001", "item1005", "150"), (Text("Txt_Title"), Cell(0), Cell(1), Text("Com_RepairMoney/Txt_Num")));
+        Assert.Null(Host.Find("CellPrefab2"));
+        Host.Click("Btn_RepairSubmit");
+        Assert.Equal("您的魔币不足", LastTip);
+        Host.Click("CellPrefab1");
+        Assert.Equal(("20", "item1005"), (Text("Com_RepairMoney/Txt_Num"), Text("Com_RepairItem/Txt_Name")));
+        Host.Click("Btn_RepairSubmit");
+        var repair = Production();
+        Assert.Equal(("修理道具", "u1", 13), (repair.Type, repair.Uid, repair.Index));
+
+        Bag("u1", Item(13, 1005, 2, 2, 20, 20));
+        m_Client.Send(P.LSSPROTO_PRODUCTION_FUNC, new Proto_SC_Production { Type = "发送修理数据" });
+        Assert.False(Active("CellPrefab1"));
+        Assert.Equal("150", Text("Com_RepairMoney/Txt_Num"));
+        Bag("u1", Item(8, 1001, 1, 5, 50, 50));
+        m_Client.Send(P.LSSPROTO_PRODUCTION_FUNC, new Proto_SC_Production { Type = "发送修理数据" });
+        Assert.Equal("当前没有可修复的道具", Text("Txt_LeftEmpty"));
+        Host.Click("Btn_RepairSubmit");
+        Assert.Equal("请放入道具", LastTip);
+        Host.Click("Tog_Tab_1");
+        Recipe();
+        m_Client.Send(P.LSSPROTO_RECIPE_FUNC, new Proto_SC_Recipe { Type = "发送类型", Data1 = new Proto_RecipeType() });
+        Assert.Equal("当前没有可制造的道具", Text("Txt_LeftEmpty"));
+    }
+
+    [Fact]
+    public void IdentifyListsUnappraisedItemsWithTheirCost()
+    {
+        Bag("u1", Item(3, 1001, appraised: false), Item(8, 1001, appraised: false), Item(9, 2001, 40, 3, appraised: false), Item(10, 1002));
+        Open(MakeViewType.Identify);
+        Assert.Equal(("鉴 定", "item1001", "item2001", "100"), (Text("Txt_Title"), Cell(0), Cell(1), Text("Com_IdentifyMoney/Txt_Num")));
+        Host.Click("CellPrefab1");
+        Assert.Equal("300", Text("Com_IdentifyMoney/Txt_Num"));
+        Gold(300);
+        Host.Click("Btn_IdentifySubmit");
+        var identify = Production();
+        Assert.Equal(("鉴定道具", 9), (identify.Type, identify.Index));
+        Bag("u1", Item(9, 2001, 40, 3));
+        m_Client.Send(P.LSSPROTO_PRODUCTION_FUNC, new Proto_SC_Production { Type = "发送鉴定数据" });
+        Assert.False(Active("CellPrefab1"));
+        Assert.Equal("100", Text("Com_IdentifyMoney/Txt_Num"));
+    }
+
+    [Fact]
+    public void GemTabShowsRatesAndCostsAndReselectsTheRefinedGem()
+    {
+        Gold(1000);
+        Bag("u1", Item(8, 3802, 39, pile: 2), Item(9, 3801, 38, pile: 3), Item(10, 3901, 30), Item(11, 3902, 30, pile: 4), Item(12, 3903, 30), Item(13, 2001, 40));
+        Open(MakeViewType.GemStone);
+        Assert.Equal(("宝 石", "item3802×2", "item3801×3"), (Text("Txt_Title"), Cell(0), Cell(1)));
+        Assert.Null(Host.Find("CellPrefab2"));
+        Assert.Equal(("洗练成功率：60%", "升阶成功率：25%", "200", "600"), (Text("Txt_GemWashNotice"), Text("Txt_GemUpgradeNotice"), Text("Com_GemWaslMoney/Txt_Num"), Text("Com_GemUpgradelMoney/Txt_Num")));
+        Assert.Equal(("<color=#f7534b>1/2</color>", "<color=#04ed1a>4/2</color>", "<color=#f7534b>1/4</color>"), (Text("Com_GemWashItem/Txt_Num"), Text("Com_GemUpItem1/Txt_Num"), Text("Com_GemUpItem2/Txt_Num")));
+        Host.Click("Btn_Wash");
+        Assert.Equal("需要3颗宝石才能洗练", LastTip);
+
+        Host.Click("CellPrefab1");
+        Assert.Equal(("洗练成功率：75%", "300"), (Text("Txt_GemWashNotice"), Text("Com_GemUpgradelMoney/Txt_Num")));
+        Host.Click("Btn_Upgrade");
+        var upgrade = Gem();
+        Assert.Equal(("宝石升阶", 3801, "u1"), (upgrade.Type, upgrade.Id, upgrade.Uid));
+        Bag("u1", Item(8, 3801, 38, pile: 3), Item(9, 3802, 39));
+        m_Client.Send(P.LSSPROTO_GEMSTONE_FUNC, new Proto_SC_GemStone());
+        Assert.Equal(("item3801×3", "洗练成功率：75%"), (Cell(0), Text("Txt_GemWashNotice")));
+        Assert.True(Active("CellPrefab0/Obj_Select"));
+        Assert.False(Active("CellPrefab1/Obj_Select"));
+    }
+
+    [Fact]
+    public void OpeningWithABagSlotPreselectsItAndACharacterSwitchRebuildsTheTab()
+    {
+        Bag("u1", Item(8, 3801, 38, pile: 3), Item(9, 3802, 39, pile: 3));
+        Bag("u2", Item(8, 3801, 38, pile: 1));
+        Open(MakeViewType.GemStone, 9);
+        Assert.True(Active("CellPrefab1/Obj_Select"));
+        Assert.Equal("洗练成功率：60%", Text("Txt_GemWashNotice"));
+        Host.Click("Com_Mulit/Player_1");
+        Assert.Equal(("item3801×1", "洗练成功率：75%"), (Cell(0), Text("Txt_GemWashNotice")));
+        Assert.False(Active("CellPrefab1"));
+        Host.Click("Btn_Wash");
+        Assert.Equal("您的魔币不足", LastTip);
+    }
+
+    [Theory]
+    [InlineData(100)]
+    [InlineData(99)]
+    public void RepairIdentifyAndWashGoAheadWithExactlyTheirGold(long gold)
+    {
+        Gold(gold);
+        Bag("u1", Item(8, 1001, 1, 5, 30, 50), Item(9, 1002, appraised: false), Item(10, 3801, 38, pile: 3));
+        Open(MakeViewType.Repair);
+        Host.Click("Btn_RepairSubmit");
+        Host.Click("Tog_Tab_3");
+        Host.Click("Btn_IdentifySubmit");
+        Host.Click("Tog_Tab_4");
+        Host.Click("Btn_Wash");
+        if (gold == 100)
+            Assert.Equal((8, 9, 3801), (Production().Index, Production().Index, Gem().Id));
+        Assert.Equal(gold == 100 ? 0 : 3, Manager<NotifyManager>.Instance.Tips.Count(t => t == "您的魔币不足"));
+    }
 }
