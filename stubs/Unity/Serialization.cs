@@ -4,8 +4,9 @@
 // "Name Type", in order; lines indented under an entry belong to it. An entry's object is put in the
 // parent's ReferenceMap list when the parent component has one, else in the parent's field of that
 // name, and a GameObject entry with no such field is a plain child; "name=value" pairs after the type
-// set the entry's properties, and "+Type" adds a further component to the entry's (or the root's)
-// object. Art is blank: a sprite, texture or atlas path gives an empty object named after the path.
+// set the entry's properties ("active=False" hides the entry's object), and "+Type" adds a further
+// component to the entry's (or the root's) object. Art is blank: a sprite, texture or atlas path
+// gives an empty object named after the path.
 using System;
 using System.Collections;
 using System.Collections.Generic;
