@@ -59,10 +59,15 @@ public sealed class ClientHarness : IDisposable
         return NetManager.ReadMsg<T>(body);
     }
 
-    /// <summary>The stand-in sends the message; frames run until the client had time to handle it.</summary>
+    /// <summary>The stand-in sends the message; frames run until the client handled it, and 20 more.</summary>
     public void Send(LSSPROTO code, IMessage msg)
     {
+        bool handled = false;
+        Action<byte[]> seen = _ => handled = true;
+        Manager<NetManager>.Instance.Register(code, seen);
         Server.Send((int)code, msg.ToByteArray());
+        Engine.RunUntil(() => handled, 600);
+        Manager<NetManager>.Instance.Unregister(code, seen);
         Engine.RunUntil(() => false, 20);
     }
 
