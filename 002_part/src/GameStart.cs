@@ -67,6 +67,7 @@ public class GameStart : MonoBehaviour
         _ = Manager<ShopManager>.Instance;
         _ = Manager<RechargeManager>.Instance;
         _ = Manager<CollectionManager>.Instance;
+        _ = Manager<MakeManager>.Instance;
         UIManager.GetUIPanel<ScreenClickEffectPanel>().Open();
         UIManager.GetUIPanel<RouteSelectPanel>().Open();
         Manager<LoginManager>.Instance.ShowRoute();

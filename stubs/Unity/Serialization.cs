@@ -4,8 +4,10 @@
 // "Name Type", in order; lines indented under an entry belong to it. An entry's object is put in the
 // parent's ReferenceMap list when the parent component has one, else in the parent's field of that
 // name, and a GameObject entry with no such field is a plain child. Lines under a GameObject or
-// Transform entry are its children in the tree and belong to that entry's own parent. "name=value"
-// pairs after the type set the entry's properties (a Vector2 as "x,y"), and "+Type" adds a further component to the
+// Transform entry are its children in the tree and belong to that entry's own parent when it is a
+// collector, else they are plain children. "name=value"
+// pairs after the type set the entry's properties (a Vector2 as "x,y"; "active=False" hides the
+// entry's object), and "+Type" adds a further component to the
 // entry's (or the root's) object. Art is blank: a sprite, texture or atlas path gives an empty object
 // named after the path.
 using System;
@@ -137,7 +139,8 @@ namespace UnityEngine
                     if (parts[k][0] == '+') Attach(go, FindType(parts[k].Substring(1)));
                     else SetValue(entry, parts[k], root);
                 }
-                parents.Push((indent, entry is GameObject || entry is Transform ? parent.owner : entry, go));
+                bool collects = parent.owner != null && Fields(parent.owner.GetType()).Any(f => f.Name == "ReferenceMap");
+                parents.Push((indent, entry is GameObject || entry is Transform ? (collects ? parent.owner : null) : entry, go));
             }
             root.SetRoot(false);
             return root;
@@ -145,12 +148,17 @@ namespace UnityEngine
 
         /// <summary>
         /// Sets a "name=value" property of an entry (or of a component beside it), as the prefab's serialized
-        /// values would; a component property takes the component of the object of that name built before it
-        /// (e.g. "group=BattleGroup").
+        /// values would ("active" of a component entry sets its object's); a component property takes the
+        /// component of the object of that name built before it (e.g. "group=BattleGroup").
         /// </summary>
         private static void SetValue(Object entry, string assignment, GameObject root)
         {
             string[] kv = assignment.Split('=');
+            if (kv[0] == "active" && entry is Component c)
+            {
+                c.gameObject.SetActive(bool.Parse(kv[1]));
+                return;
+            }
             PropertyInfo prop = entry.GetType().GetProperty(kv[0]);
             GameObject go = entry as GameObject ?? (entry as Component)?.gameObject;
             if (prop == null) entry = go.GetComponents<Component>().FirstOrDefault(o => (prop = o.GetType().GetProperty(kv[0])) != null);
