@@ -77,8 +77,8 @@ public class MapData
             return true;
         }
 
-        // If the file on disk matches the current size, the file is rebuilt by CreateMap and not
-        // read; the layers in memory stay as they are.
+        // If the file on disk does not match the current size, the file is rebuilt by CreateMap and
+        // not read; the layers in memory stay as they are.
         if (mapid > 0 && !CheckMazeMapReload(fileName))
         {
             isLoaded = true;

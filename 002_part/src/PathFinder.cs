@@ -196,12 +196,10 @@ public class PathFinder
             return pos_List;
         }
 
-        // Runs before the null check, so m_Graph is never null at that point, even when no file
-        // loaded.
-        RestoreGraph();
-
         if (m_Graph == null)
             return pos_List;
+
+        RestoreGraph();
 
         //1、获取起点地图的跳转点
         List<MapPoint> warpPoints = GetWarpPointsByMapIndex_From(sp.mapIndex);

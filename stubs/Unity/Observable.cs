@@ -59,7 +59,7 @@ namespace UniRx
         {
             return new AnonymousObservable<T>(o =>
             {
-                Task.Run(() =>
+                Task.Factory.StartNew(() =>
                 {
                     T result;
                     try
@@ -73,7 +73,7 @@ namespace UniRx
                     }
                     o.OnNext(result);
                     o.OnCompleted();
-                });
+                }, TaskCreationOptions.LongRunning);
                 return null;
             });
         }
