@@ -73,6 +73,7 @@ public class GameStart : MonoBehaviour
             prefab.transform.SetParent(pool.transform);
             pool.prefabs[name] = prefab.transform;
         }
+        // Loaded here, on the main thread: the map loads read it from worker threads.
         cfg.ConfigManager.Instance.GetTbMapInfoConfig();
         MapManager.Preload();
         MapManager map = Instantiate(Resources.Load<GameObject>("assets/res/prefabs/map/mapmanager.prefab"), transform).GetComponent<MapManager>();
