@@ -64,6 +64,7 @@ public class GameStart : MonoBehaviour
         _ = Manager<TeamManager>.Instance;
         _ = Manager<MultiClientManager>.Instance;
         _ = Manager<ItemManager>.Instance;
+        _ = Manager<PetManager>.Instance;
         UIManager.GetUIPanel<ScreenClickEffectPanel>().Open();
         UIManager.GetUIPanel<RouteSelectPanel>().Open();
         Manager<LoginManager>.Instance.ShowRoute();

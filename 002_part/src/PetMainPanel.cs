@@ -776,7 +776,7 @@ public class PetMainPanel : UIPanel, IUIGeneral
         for (int i = 0; i < m_ComPetHeads.Length; i++)
         {
             m_ComPetHeads[i].SetData(petDatas[i], true, m_Img_Drag);
-            m_ComPetHeads[i].ShowRedPoint(petDatas[i].data.Pointvalue);
+            m_ComPetHeads[i].ShowRedPoint(petDatas[i]?.data != null ? petDatas[i].data.Pointvalue : 0);
             if (petDatas[i] != null && petDatas[i].useFlag == 1)
             {
                 haveCount++;

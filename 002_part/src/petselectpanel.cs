@@ -150,13 +150,6 @@ public class PetSelectPanel : UIPanel, IUIGeneral
             m_URollv_Pet.gameObject.SetActive(false);
             m_Obj_Hide.SetActive(true);
         }
-        
-        // Selecting the first slot lets its click callback set m_Index, so a default pet is chosen
-        // when any pet is in use.
-        if (count > 0)
-        {
-            m_Com_PetTogs[0].Toggle.IsOn = true;
-        }
 
         // With hideLocked, pets with LockStatus 0 are added to the visible list, which then must
         // not be null.
@@ -172,6 +165,17 @@ public class PetSelectPanel : UIPanel, IUIGeneral
         }
 
         HidePetTogs();
+
+        // Selecting the first shown slot with a pet lets its click callback set m_Index, so a
+        // default pet is chosen when any pet is shown.
+        foreach (var t in m_Com_PetTogs)
+        {
+            if (t.collector.gameObject.activeSelf && t.PetInfo != null && t.PetInfo.useFlag == 1)
+            {
+                t.Toggle.IsOn = true;
+                break;
+            }
+        }
     }
 
     protected override void OnDestroy()

@@ -13,7 +13,10 @@ namespace Moli
         Panel,
         Popup,
         PopUp,
-        Error
+        Error,
+        StackTop,
+        UI,
+        tip
     }
 
     [Flags]
@@ -23,7 +26,10 @@ namespace Moli
         Never = 1,
         RepelOthers = 2,
         PenetrationOther = 4,
-        Single_NotC_Single = 8
+        Single_NotC_Single = 8,
+        No = None,
+        PassDistance = 16,
+        ThisAndPassRejectReceive = 32
     }
 }
 

@@ -31,6 +31,12 @@ public class ItemManager : Manager<ItemManager>
         PlayerDataHolder.SetItemDatas(info.KUid, info.Items);
     }
 
+    /// <summary>Opens the item picker of the kind (1 an item for the pet, 3 the pet's equipment) for the uid's pet.</summary>
+    public void OpenChoseItem(string title, int kind, string uid, int petIndex = -1)
+    {
+        UIManager.GetUIPanel<ChoseItemPanel>().Open(title, kind, uid, petIndex);
+    }
+
     public void LoadSprite(Image image, uint imageNumber)
     {
         image.LoadSpriteFromProject($"assets/res/art/ui/atlastex/item/{imageNumber}.png");

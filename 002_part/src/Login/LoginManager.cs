@@ -18,6 +18,8 @@ public class LoginManager : Manager<LoginManager>
     public uint CurrentAnimationId;
     /// <summary>When set, the creation request is sent as soon as the connection is made.</summary>
     public bool CreateNewFlag;
+    /// <summary>Set on the advanced version, which has no pet equipment.</summary>
+    public bool IsAdvancedVerSion;
 
     private float m_LoadingUntil = -1f;
     private string m_LoadingTimeoutMsg;

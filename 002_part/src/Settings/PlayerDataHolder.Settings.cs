@@ -13,6 +13,7 @@ public static partial class PlayerDataHolder
                 || data.lockCrystal != p.LockCrystal || data.integralNum != p.IntegralNum || data.petResetItemNum != p.PetResetItemNum;
             data.name = p.Name;
             data.head = p.Head;
+            data.lockFlag = p.LockFlag;
             data.etcFlag = (PROTO_CHAR_FS)p.EtcFlag;
             data.repairBattle = p.RepairBattle;
             data.gold = p.Gold;

@@ -72,10 +72,16 @@ public class UICharacterEntity
     public UIDisplaySys UIDisplaySys { get; } = new UIDisplaySys();
     public int CharacterId { get; private set; }
 
-    public void SetData(int characterId, bool loop, int action)
+    public void SetData(int characterId, bool loop, int action = 0)
     {
         CharacterId = characterId;
         m_Displayer.Model.sprite = Resources.Load<Sprite>("assets/res/character/" + characterId + ".png");
+    }
+
+    /// <summary>Shows the pet's model, or nothing for an empty slot.</summary>
+    public void SetPetData(PetData pet)
+    {
+        SetData(pet?.data?.Imgnumber ?? 0, true);
     }
 
     public void Destroy()

@@ -13,9 +13,16 @@ public class NotifyManager : Manager<NotifyManager>
     }
 
     /// <summary>Opens the confirm box; confirming closes it and calls callbackConfirm.</summary>
-    public void ShowMessageBox(string content, string txt_confirm = "", System.Action callbackConfirm = null)
+    public void ShowMessageBox(string content, string title = "", System.Action callbackConfirm = null, string txt_confirm = "", string txt_cancel = "",
+        MessageBoxType type = MessageBoxType.Confirm, System.Action callbackCancel = null)
     {
         UIManager.GetUIPanel<MessageBoxPanel>().Open(content, txt_confirm, callbackConfirm);
+    }
+
+    /// <summary>Opens the input box starting with text; confirming passes the typed text to onConfirm.</summary>
+    public void ShowChangeName(string hint, string title, string text, System.Action<string> onConfirm, ChangeNameData.ChangeNameType type)
+    {
+        UIManager.GetUIPanel<ChangeNamePanel>().Open(hint, title, text, onConfirm, type);
     }
 }
 

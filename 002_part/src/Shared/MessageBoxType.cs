@@ -1,0 +1,5 @@
+/// <summary>The kind of a confirm box.</summary>
+public enum MessageBoxType
+{
+    Confirm
+}
