@@ -45,4 +45,10 @@ public abstract class PetFixture : SettingsFixture
     protected T Sent<T>(LSSPROTO code = LSSPROTO.LSSPROTO_PET_ACTION_FUNC) where T : Google.Protobuf.IMessage<T>, new() => m_Client.Received<T>(code);
 
     protected static bool Active(string path) => Host.Find(path).activeInHierarchy;
+
+    public override void Dispose()
+    {
+        PlayerDataHolder.ResetPetTipFlag = false;
+        base.Dispose();
+    }
 }
