@@ -78,10 +78,10 @@ public class UICharacterEntity
         m_Displayer.Model.sprite = Resources.Load<Sprite>("assets/res/character/" + characterId + ".png");
     }
 
-    /// <summary>Shows the pet's model, or nothing for an empty slot.</summary>
+    /// <summary>Shows the pet's model.</summary>
     public void SetPetData(PetData pet)
     {
-        SetData(pet?.data?.Imgnumber ?? 0, true);
+        SetData(pet.data.Imgnumber, true);
     }
 
     public void Destroy()
