@@ -68,6 +68,7 @@ public class GameStart : MonoBehaviour
         _ = Manager<RechargeManager>.Instance;
         _ = Manager<CollectionManager>.Instance;
         _ = Manager<MakeManager>.Instance;
+        _ = Manager<PetManager>.Instance;
         UIManager.GetUIPanel<ScreenClickEffectPanel>().Open();
         UIManager.GetUIPanel<RouteSelectPanel>().Open();
         Manager<LoginManager>.Instance.ShowRoute();

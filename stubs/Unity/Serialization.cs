@@ -149,7 +149,8 @@ namespace UnityEngine
         /// <summary>
         /// Sets a "name=value" property of an entry (or of a component beside it), as the prefab's serialized
         /// values would ("active" of a component entry sets its object's); a component property takes the
-        /// component of the object of that name built before it (e.g. "group=BattleGroup").
+        /// component of the object of that name built before it, or of a plain child of the root made for it
+        /// (e.g. "group=BattleGroup").
         /// </summary>
         private static void SetValue(Object entry, string assignment, GameObject root)
         {
@@ -166,7 +167,16 @@ namespace UnityEngine
             var culture = System.Globalization.CultureInfo.InvariantCulture;
             string[] xy = kv[1].Split(',');
             if (typeof(Component).IsAssignableFrom(prop.PropertyType))
-                prop.SetValue(entry, root.SelfAndDescendants().First(g => g.name == kv[1]).GetComponent(prop.PropertyType));
+            {
+                GameObject named = root.SelfAndDescendants().FirstOrDefault(g => g.name == kv[1] && g.GetComponent(prop.PropertyType) != null);
+                if (named == null)
+                {
+                    named = new GameObject(kv[1]);
+                    named.transform.SetParent(root.transform, false);
+                    Attach(named, prop.PropertyType);
+                }
+                prop.SetValue(entry, named.GetComponent(prop.PropertyType));
+            }
             else
                 prop.SetValue(entry, prop.PropertyType == typeof(Vector2) ? new Vector2(float.Parse(xy[0], culture), float.Parse(xy[1], culture)) : Convert.ChangeType(kv[1], prop.PropertyType, culture));
         }

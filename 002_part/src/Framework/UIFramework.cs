@@ -14,7 +14,10 @@ namespace Moli
         Popup,
         PopUp,
         TipMin,
-        Error
+        Error,
+        StackTop,
+        UI,
+        tip
     }
 
     [Flags]
@@ -26,7 +29,10 @@ namespace Moli
         PenetrationOther = 4,
         Single_NotC_Single = 8,
         PopNode = 16,
-        PopPanel = 32
+        PopPanel = 32,
+        No = None,
+        PassDistance = 64,
+        ThisAndPassRejectReceive = 128
     }
 }
 

@@ -31,6 +31,12 @@ public class ItemManager : Manager<ItemManager>
         PlayerDataHolder.SetItemDatas(info.KUid, info.Items);
     }
 
+    /// <summary>Opens the item picker of the kind (1 an item for the pet, 2 a gathering tool, 3 the pet's equipment) for the uid (and its pet).</summary>
+    public void OpenChoseItem(string title, int kind, string uid, int petIndex = -1)
+    {
+        UIManager.GetUIPanel<ChoseItemPanel>().Open(title, kind, uid, petIndex);
+    }
+
     public void LoadSprite(Image image, uint imageNumber)
     {
         image.LoadSpriteFromProject($"assets/res/art/ui/atlastex/item/{imageNumber}.png");
@@ -57,12 +63,6 @@ public class ItemManager : Manager<ItemManager>
     public void ShowItem(Proto_ItemData item, Vector2 anchoredPosition = default, Vector2 anchorMin = default, Vector2 anchorMax = default)
     {
         Show(new ItemInfoData { showType = ITEM_INFO_SHOW_TYPE.DEFAULT, info = item, anchoredPosition = anchoredPosition, anchorMin = anchorMin, anchorMax = anchorMax });
-    }
-
-    /// <summary>Opens the item picker of that kind for the character.</summary>
-    public void OpenChoseItem(string title, int kind, string uid)
-    {
-        UIManager.GetUIPanel<ChoseItemPanel>().Open(title, kind, uid);
     }
 
     /// <summary>The tooltip of a config item.</summary>

@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>A skill slot: the skill's icon and name, or the "learn" entry; a tap calls back.</summary>
+/// <summary>A skill slot: the skill's (or a pet tech's) icon and name, or the "learn" entry; a tap calls back.</summary>
 public class Com_Skill : IUIGeneral
 {
     public const string RESPATH = "assets/res/prefabs/ui/common/old/com_skill.prefab";
@@ -56,6 +56,13 @@ public class Com_Skill : IUIGeneral
         Show(magic, onClick);
         m_Img_Icon.LoadSpriteFromProject("assets/res/art/ui/atlastex/skill/" + magic.skillId + ".png");
         m_Txt_Name.text = magic.name;
+    }
+
+    /// <summary>Shows a pet's tech; a tap calls onClick with it.</summary>
+    public void SetData(Proto_TechData tech, Action<object> onClick)
+    {
+        Show(tech, onClick);
+        m_Txt_Name.text = tech.Name;
     }
 
     /// <summary>Shows the slot as the "learn" entry; a tap calls onClick.</summary>

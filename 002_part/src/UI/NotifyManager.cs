@@ -13,7 +13,8 @@ public class NotifyManager : Manager<NotifyManager>
     }
 
     /// <summary>Opens the confirm box; confirming closes it and calls callbackConfirm.</summary>
-    public void ShowMessageBox(string content, string txt_confirm = "", System.Action callbackConfirm = null)
+    public void ShowMessageBox(string content, string title = "", System.Action callbackConfirm = null, string txt_confirm = "", string txt_cancel = "",
+        MessageBoxType type = MessageBoxType.Confirm, System.Action callbackCancel = null)
     {
         UIManager.GetUIPanel<MessageBoxPanel>().Open(content, txt_confirm, callbackConfirm);
     }
@@ -24,16 +25,10 @@ public class NotifyManager : Manager<NotifyManager>
         UIManager.GetUIPanel<BuyItemPanel>().Open(title, currency, totalPrice, num, onConfirm, item);
     }
 
-    /// <summary>The confirm box with a title and its own button texts (the view shows the confirm text).</summary>
-    public void ShowMessageBox(string content, string title, System.Action callbackConfirm, string txt_confirm, string txt_cancel = "")
+    /// <summary>Opens the input box starting with text; confirming passes the typed text to onConfirm.</summary>
+    public void ShowChangeName(string hint, string title, string text, System.Action<string> onConfirm, ChangeNameData.ChangeNameType type)
     {
-        UIManager.GetUIPanel<MessageBoxPanel>().Open(content, txt_confirm, callbackConfirm);
-    }
-
-    /// <summary>Asks for a name; confirming closes the box and calls onOk with the text.</summary>
-    public void ShowChangeName(string tips, string title, string placeholder, System.Action<string> onOk, ChangeNameData.ChangeNameType type)
-    {
-        UIManager.GetUIPanel<ChangeNamePanel>().Open(tips, title, placeholder, onOk);
+        UIManager.GetUIPanel<ChangeNamePanel>().Open(hint, title, text, onConfirm, type);
     }
 
     /// <summary>Asks for a number from 1 to max (default itemDefaultCount, else 1); confirming calls onOk with it.</summary>

@@ -15,8 +15,8 @@ public class RolePartTests : CharacterFixture
         Assert.True(scheme.m_Obj_SelectScheme.activeSelf && scheme.m_Btn_ChangeName.gameObject.activeSelf);
         Assert.False(scheme.m_Txt_UnSchemeName.gameObject.activeSelf);
         Host.Click("Btn_ChangeName");
-        Assert.Equal(("方案名称", "请输入方案名称"), (Text("ChangeNamePanel/Txt_Title"), Text("Input_Name/placeholder")));
-        Host.Type("Input_Name", "攻击流");
+        Assert.Equal(("方案名称", "请输入方案名称"), (Text("ChangeNamePanel/Txt_Title"), Host.Find("ITxt_Name").GetComponent<TMPro.TMP_InputField>().text));
+        Host.Type("ITxt_Name", "攻击流");
         Host.Click("ChangeNamePanel/Btn_Confirm");
         var sent = Sent<Proto_CS_ChangeBPName>(LSSPROTO.LSSPROTO_CHANGE_BPNAME_FUNC);
         Assert.Equal(("u1", 2, "攻击流"), (sent.KUid, sent.Index, sent.Name));

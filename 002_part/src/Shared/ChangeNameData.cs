@@ -1,8 +1,0 @@
-/// <summary>What a name box names.</summary>
-public class ChangeNameData
-{
-    public enum ChangeNameType
-    {
-        BPName
-    }
-}
