@@ -545,7 +545,7 @@ public class ActivityPanel : UIPanel, IUIGeneral
     void RefreshDCKey()
     {
         m_Com_Cdkey.SetCDKeyView(m_Info, m_Uid);
-        m_Txt_Title.text = "CDKeyD兑换";
+        m_Txt_Title.text = "CDKey兑换";
     }
 
     void RefreshShare()

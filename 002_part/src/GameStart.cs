@@ -64,6 +64,9 @@ public class GameStart : MonoBehaviour
         _ = Manager<TeamManager>.Instance;
         _ = Manager<MultiClientManager>.Instance;
         _ = Manager<ItemManager>.Instance;
+        _ = Manager<FamilyManager>.Instance;
+        _ = Manager<ActivityManager>.Instance;
+        _ = Manager<RedDotManager>.Instance;
         UIManager.GetUIPanel<ScreenClickEffectPanel>().Open();
         UIManager.GetUIPanel<RouteSelectPanel>().Open();
         Manager<LoginManager>.Instance.ShowRoute();

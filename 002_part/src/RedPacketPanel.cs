@@ -185,15 +185,12 @@ public class RedPacketPanel : UIPanel, IUIGeneral
                     ShowResult();
                     m_Obj_NotOpen.SetActive(false);
                     m_Obj_Open.SetActive(true);
-                    m_Obj_Get.SetActive(true);
-                    m_Obj_NotGet.SetActive(false);
                 }
                 break;
             case FamilyEventType.RedPacket_Over:
                 // For this event the payload is an unboxed int id, not an info object.
                 if ((int)obj == m_RedPacketInfo.Id)
                 {
-                    m_RedPacketInfo = null;
                     m_Obj_NotOpen.SetActive(false);
                     m_Obj_Open.SetActive(true);
                     m_Obj_Get.SetActive(false);

@@ -1085,7 +1085,8 @@ public partial class familyPanel
 		kind.SetTempInfo(info, index, b);
 		var toggle = kind.collector.GetComponent<Toggle>();
 		toggle.isOn = false;
-		toggle.group = m_GRoll_FamilyListScrollView.GetComponent<ToggleGroup>();
+		toggle.group = m_GRoll_RightFamilyList.GetComponent<ToggleGroup>();
+		toggle.onValueChanged.RemoveAllListeners();
 		toggle.onValueChanged.AddListener((bool ison)=>
 		{
 			if (toggle.isOn)
@@ -1135,6 +1136,7 @@ public partial class familyPanel
 		kind.SetTempInfo(info, rIndex);
 		var toggle = kind.collector.GetComponent<Toggle>();
 		toggle.group = m_GRoll_FamilyMemberScrollView.GetComponent<ToggleGroup>();
+		toggle.onValueChanged.RemoveAllListeners();
 		// The operation popup opens only if the player's rank may act on the selected member.
 		toggle.onValueChanged.AddListener((ison) => { if (ison)
 		{

@@ -9,10 +9,15 @@ namespace UnityEngine
         private string m_Name;
         internal bool m_Destroyed;
 
+        /// <summary>A component's name is its object's name, as in Unity.</summary>
         public string name
         {
-            get { return m_Name ?? ""; }
-            set { m_Name = value; }
+            get { return this is Component c && !ReferenceEquals(c.m_GameObject, null) ? c.m_GameObject.name : m_Name ?? ""; }
+            set
+            {
+                if (this is Component c && !ReferenceEquals(c.m_GameObject, null)) c.m_GameObject.name = value;
+                else m_Name = value;
+            }
         }
 
         public int GetInstanceID()

@@ -4,8 +4,10 @@
 // "Name Type", in order; lines indented under an entry belong to it. An entry's object is put in the
 // parent's ReferenceMap list when the parent component has one, else in the parent's field of that
 // name, and a GameObject entry with no such field is a plain child; "name=value" pairs after the type
-// set the entry's properties, and "+Type" adds a further component to the entry's (or the root's)
-// object. Art is blank: a sprite, texture or atlas path gives an empty object named after the path.
+// set the entry's properties, "+Type" adds a further component to the entry's (or the root's)
+// object, "@Name" places the entry's object under the object of that name built before it (the entry
+// stays where its line puts it in the ReferenceMap), and "inactive" builds it inactive. Art is blank:
+// a sprite, texture or atlas path gives an empty object named after the path.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -133,6 +135,8 @@ namespace UnityEngine
                 for (int k = 2; k < parts.Length; k++)
                 {
                     if (parts[k][0] == '+') Attach(go, FindType(parts[k].Substring(1)));
+                    else if (parts[k][0] == '@') go.transform.SetParent(root.SelfAndDescendants().Last(g => g.name == parts[k].Substring(1)).transform, false);
+                    else if (parts[k] == "inactive") go.SetActive(false);
                     else SetValue(entry, parts[k], root);
                 }
                 parents.Push((indent, entry is GameObject || entry is Transform ? null : entry, go));

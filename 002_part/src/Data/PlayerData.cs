@@ -18,6 +18,10 @@ public class PlayerData
     public int petResetItemNum;
     /// <summary>0 while the character has no security code.</summary>
     public int lockFlag;
+    /// <summary>"" while the character is in no family.</summary>
+    public string familyName = "";
+    /// <summary>0 pending, 1 member, 2 core, 3 deputy, 4 president.</summary>
+    public int familyJob;
 }
 
 [Flags]

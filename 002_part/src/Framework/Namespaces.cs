@@ -6,3 +6,7 @@ namespace Hotfix
 namespace Assets.Scripts.GUIScripts.Common
 {
 }
+
+namespace Framework.Data
+{
+}

@@ -13,7 +13,10 @@ namespace Moli
         Panel,
         Popup,
         PopUp,
-        Error
+        Error,
+        Core,
+        Module,
+        Middle
     }
 
     [Flags]
@@ -23,13 +26,23 @@ namespace Moli
         Never = 1,
         RepelOthers = 2,
         PenetrationOther = 4,
-        Single_NotC_Single = 8
+        Single_NotC_Single = 8,
+        Single_NotC = 16,
+        WinPanel = 32,
+        RepelUIRoot = 64,
+        RepelUIWinPanel = 128,
+        RepelOtherOnOpen = 256,
+        PlayClosedByOther = 512,
+        ClosedByOther = 1024,
+        CloseOtherBlockMaskOpenOther = 2048,
+        CloseOtherBlockMaskOpenOtherCantClsoeUI_BackEscCantClose = 4096
     }
 }
 
 public enum EUIType
 {
-    None
+    None,
+    Panel
 }
 
 public enum EUIState
@@ -37,6 +50,8 @@ public enum EUIState
     None,
     InitFinished,
     Opened,
+    /// <summary>The shown state under the name the panels test.</summary>
+    RunShow = Opened,
     Displayed,
     Hidden,
     Closed

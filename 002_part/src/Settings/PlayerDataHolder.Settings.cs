@@ -22,6 +22,8 @@ public static partial class PlayerDataHolder
             data.lockCrystal = p.LockCrystal;
             data.integralNum = p.IntegralNum;
             data.petResetItemNum = p.PetResetItemNum;
+            data.familyName = p.FamilyName;
+            data.familyJob = p.FamilyJob;
             if (fsChanged) OnFsChanged?.Invoke(p.Uid);
             if (goldChanged) OnGoldChanged?.Invoke(p.Uid);
             OnPlayerDataChanged?.Invoke(p.Uid);

@@ -72,7 +72,7 @@ public class UICharacterEntity
     public UIDisplaySys UIDisplaySys { get; } = new UIDisplaySys();
     public int CharacterId { get; private set; }
 
-    public void SetData(int characterId, bool loop, int action)
+    public void SetData(int characterId, bool loop, int action = 0)
     {
         CharacterId = characterId;
         m_Displayer.Model.sprite = Resources.Load<Sprite>("assets/res/character/" + characterId + ".png");

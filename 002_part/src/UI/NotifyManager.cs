@@ -17,6 +17,18 @@ public class NotifyManager : Manager<NotifyManager>
     {
         UIManager.GetUIPanel<MessageBoxPanel>().Open(content, txt_confirm, callbackConfirm);
     }
+
+    /// <summary>The confirm box with its confirm text (the box shows no title or cancel text).</summary>
+    public void ShowMessageBox(string content, string title, System.Action callbackConfirm, string txt_confirm, string txt_cancel)
+    {
+        ShowMessageBox(content, txt_confirm, callbackConfirm);
+    }
+
+    /// <summary>Opens the verification prompt of the operation; confirming passes the typed code to onConfirm.</summary>
+    public void ShowVerificationMessage(MessageCode code, string uid, string content, string title, string okText, string cancelText, System.Action<string> onConfirm)
+    {
+        UIManager.GetUIPanel<messageCodePanel>().Open(code, uid, content, title, okText, cancelText, onConfirm);
+    }
 }
 
 /// <summary>The sound effects: the audio device is not part of the client, so it only keeps what was played.</summary>
