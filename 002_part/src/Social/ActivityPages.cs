@@ -174,7 +174,7 @@ public class Com_AccumulatedRecharge : Com_ActivityPage
     public void UpdateState(Proto_SC_Activity info) => SetPage(info, Uid);
 }
 
-/// <summary>The treasure hunt page: the pet keys got out of the most, the exchange shop and the last draw.</summary>
+/// <summary>The treasure hunt page: the pet keys got over the most there are, the exchange shop and the last draw.</summary>
 public class Com_TreasureHunt : Com_ActivityPage
 {
     public TextMeshProUGUI m_Txt_PetKey;
