@@ -69,6 +69,9 @@ public class GameStart : MonoBehaviour
         _ = Manager<CollectionManager>.Instance;
         _ = Manager<MakeManager>.Instance;
         _ = Manager<PetManager>.Instance;
+        _ = Manager<FamilyManager>.Instance;
+        _ = Manager<ActivityManager>.Instance;
+        _ = Manager<RedDotManager>.Instance;
         UIManager.GetUIPanel<ScreenClickEffectPanel>().Open();
         UIManager.GetUIPanel<RouteSelectPanel>().Open();
         Manager<LoginManager>.Instance.ShowRoute();

@@ -5,10 +5,11 @@
 // parent's ReferenceMap list when the parent component has one, else in the parent's field of that
 // name, and a GameObject entry with no such field is a plain child. Lines under a GameObject or
 // Transform entry are its children in the tree and belong to that entry's own parent when it is a
-// collector, else they are plain children. "name=value"
-// pairs after the type set the entry's properties (a Vector2 as "x,y"; "active=False" hides the
-// entry's object), and "+Type" adds a further component to the
-// entry's (or the root's) object. Art is blank: a sprite, texture or atlas path gives an empty object
+// collector, else they are plain children. "name=value" pairs after the type set the entry's
+// properties (a Vector2 as "x,y"; "active=False" hides the entry's object), "+Type" adds a further
+// component to the entry's (or the root's) object, "@Name" places the entry's object under the object
+// of that name built before it (the entry stays where its line puts it in the ReferenceMap), and
+// "inactive" builds it inactive, "plain" keeps it out of every list and field. Art is blank: a sprite, texture or atlas path gives an empty object
 // named after the path.
 using System;
 using System.Collections;
@@ -133,10 +134,13 @@ namespace UnityEngine
                 if (type == typeof(GameObject)) entry = go;
                 else if (typeof(Transform).IsAssignableFrom(type)) entry = go.transform;
                 else entry = Attach(go, type);
-                Assign(parent.owner, parts[0], entry);
+                if (!parts.Contains("plain")) Assign(parent.owner, parts[0], entry);
                 for (int k = 2; k < parts.Length; k++)
                 {
                     if (parts[k][0] == '+') Attach(go, FindType(parts[k].Substring(1)));
+                    else if (parts[k][0] == '@') go.transform.SetParent(root.SelfAndDescendants().Last(g => g.name == parts[k].Substring(1)).transform, false);
+                    else if (parts[k] == "inactive") go.SetActive(false);
+                    else if (parts[k] == "plain") continue;
                     else SetValue(entry, parts[k], root);
                 }
                 bool collects = parent.owner != null && Fields(parent.owner.GetType()).Any(f => f.Name == "ReferenceMap");

@@ -17,7 +17,10 @@ namespace Moli
         Error,
         StackTop,
         UI,
-        tip
+        tip,
+        Core,
+        Module,
+        Middle
     }
 
     [Flags]
@@ -28,17 +31,27 @@ namespace Moli
         RepelOthers = 2,
         PenetrationOther = 4,
         Single_NotC_Single = 8,
-        PopNode = 16,
-        PopPanel = 32,
+        Single_NotC = 16,
+        WinPanel = 32,
+        RepelUIRoot = 64,
+        RepelUIWinPanel = 128,
+        RepelOtherOnOpen = 256,
+        PlayClosedByOther = 512,
+        ClosedByOther = 1024,
+        CloseOtherBlockMaskOpenOther = 2048,
+        CloseOtherBlockMaskOpenOtherCantClsoeUI_BackEscCantClose = 4096,
+        PopNode = 8192,
+        PopPanel = 16384,
         No = None,
-        PassDistance = 64,
-        ThisAndPassRejectReceive = 128
+        PassDistance = 32768,
+        ThisAndPassRejectReceive = 65536
     }
 }
 
 public enum EUIType
 {
-    None
+    None,
+    Panel
 }
 
 public enum EUIState
@@ -46,6 +59,8 @@ public enum EUIState
     None,
     InitFinished,
     Opened,
+    /// <summary>The shown state under the name the panels test.</summary>
+    RunShow = Opened,
     Displayed,
     Hidden,
     Closed

@@ -3,47 +3,72 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>A page or group header: a toggle with a name that calls back with its ItemIndex when clicked.</summary>
+/// <summary>
+/// A tab: the toggle on its root, a button that turns it on and reports ItemIndex to the click
+/// callback, its labels and its red dot.
+/// </summary>
 public class Com_PageToggle : IUIGeneral
 {
     public const string RESPATH = "assets/res/prefabs/ui/common/old/com_pagetoggle.prefab";
 
     public ReferenceCollector collector;
     public Toggle Toggle;
+    public CustomButton button;
     public TextMeshProUGUI m_Txt_Name;
-    public int ItemIndex;
+    public TextMeshProUGUI m_Txt_UnName;
+    public GameObject m_Obj_dot;
 
-    /// <summary>Shows the toggle on (selected or expanded) or off, without calling back.</summary>
+    private Action<int> m_ClickCallBack;
+
+    public int ItemIndex { get; set; }
+
+    /// <summary>The selected look: the toggle shown on, without notifying.</summary>
     public bool IsClick
     {
         get { return Toggle.isOn; }
         set { Toggle.SetIsOnWithoutNotify(value); }
     }
 
-    public string GetResPath() => RESPATH;
+    public string GetResPath()
+    {
+        return RESPATH;
+    }
 
     public void InitGeneralObjects(GameObject collectorObj)
     {
-        var lcollector = collectorObj.GetComponent<ReferenceCollector>();
-        if (lcollector != null) InitGeneralObjects(lcollector);
+        InitGeneralObjects(collectorObj.GetComponent<ReferenceCollector>());
     }
 
     public void InitGeneralObjects(ReferenceCollector collector)
     {
         this.collector = collector;
+        UnityEngine.Object[] objs = collector.ReferenceMap;
         Toggle = collector.GetComponent<Toggle>();
-        m_Txt_Name = collector.ReferenceMap[0] as TextMeshProUGUI;
+        button = objs[0] as CustomButton;
+        m_Txt_Name = objs[1] as TextMeshProUGUI;
+        m_Txt_UnName = objs[2] as TextMeshProUGUI;
+        m_Obj_dot = objs[3] as GameObject;
+        button.onClick.AddListener(() =>
+        {
+            Toggle.isOn = true;
+            m_ClickCallBack?.Invoke(ItemIndex);
+        });
     }
 
     public void ClearGeneralObjects()
     {
+        button?.onClick.RemoveAllListeners();
         collector = null;
         Toggle = null;
+        button = null;
         m_Txt_Name = null;
+        m_Txt_UnName = null;
+        m_Obj_dot = null;
+        m_ClickCallBack = null;
     }
 
     public void SetClickCallBack(Action<int> callBack)
     {
-        Toggle.onValueChanged.AddListener(_ => callBack(ItemIndex));
+        m_ClickCallBack = callBack;
     }
 }

@@ -36,6 +36,12 @@ public class NotifyManager : Manager<NotifyManager>
     {
         UIManager.GetUIPanel<SelectNumPanel>().Open(tips, title, label, max, onOk, itemDefaultCount);
     }
+
+    /// <summary>Opens the verification prompt of the operation; confirming passes the typed code to onConfirm.</summary>
+    public void ShowVerificationMessage(MessageCode code, string uid, string content, string title, string okText, string cancelText, System.Action<string> onConfirm)
+    {
+        UIManager.GetUIPanel<messageCodePanel>().Open(code, uid, content, title, okText, cancelText, onConfirm);
+    }
 }
 
 /// <summary>The sound effects: the audio device is not part of the client, so it only keeps what was played.</summary>

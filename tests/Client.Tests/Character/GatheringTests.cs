@@ -22,7 +22,7 @@ public class GatheringTests : CharacterFixture
     public void GatheringOpensWithTheAreaDataAndSendsItsRequests()
     {
         SendArea(Area("u1", 0));
-        Assert.Equal(("采 集", "3/40", "10/100", "01:02", "Lv.4"), (Text("Txt_Title"), Text("Com_Level/Txt_Value"), Text("Com_Exp/Txt_Value"), Text("Com_Time/Txt_Value"), Text("Com_Menu2/Txt_Level")));
+        Assert.Equal(("采 集", "3/40", "10/100", "01:02", "Lv.4"), (Text("CollectionPanel/Txt_Title"), Text("Com_Level/Txt_Value"), Text("Com_Exp/Txt_Value"), Text("Com_Time/Txt_Value"), Text("Com_Menu2/Txt_Level")));
         Assert.True(Active("Btn_Start") && Active("Com_CoorItem1/Obj_Info") && Active("Com_Menu1/Obj_On"));
         Host.Click("Com_Menu2/Toggle");
         Assert.Equal("4/40", Text("Com_Level/Txt_Value"));
@@ -68,7 +68,7 @@ public class GatheringTests : CharacterFixture
         Host.Click("MessageBoxPanel/Btn_Confirm");
         var delete = SentArea();
         Assert.Equal(("删除物品", 1), (delete.Type, delete.Slot));
-        Host.Click("Btn_Close");
+        Host.Click("CollectionPanel/Btn_Close");
         Assert.Null(Panel<CollectionPanel>());
     }
 

@@ -53,7 +53,7 @@ public class MakeTests : SettingsFixture
         Assert.Equal(("制 造", "武器", "item1002", "防具"), (Text("Txt_Title"), Text("Com_PageToggle0/Txt_Name"), Text("Com_MakeLeftItemListBtn2/Txt_Name"), Text("Com_PageToggle3/Txt_Name")));
         Assert.True(Active("Com_MakeLeftItemListBtn1/Obj_Select"));
 
-        Host.Click("Com_PageToggle3");
+        Host.Click("Com_PageToggle3/Button");
         Assert.Equal(("防具", "item1003", "Lv.2"), (Text("Com_PageToggle1/Txt_Name"), Text("Com_MakeLeftItemListBtn2/Txt_Name"), Text("Com_MakeLeftItemListBtn2/Txt_Level")));
         Assert.False(Host.Find("Com_PageToggle0").GetComponent<UnityEngine.UI.Toggle>().isOn);
         Assert.Null(Host.Find("Com_MakeLeftItemListBtn3"));
