@@ -468,7 +468,7 @@ public class BattleProcesser : ProcesserBase
             if (!Manager<BattleManager>.Instance.CmdRunningFlag)
             {
                 if (m_ObservableDisposer != null) UnityEngine.Object.Destroy(m_ObservableDisposer);
-                m_ObservableDisposer = UnityEngine.Object.Instantiate(new GameObject("ObservableDisposer"));
+                m_ObservableDisposer = new GameObject("ObservableDisposer");
                 Observable.FromCoroutine(NextRound)
                     .Subscribe()
                     .AddTo(m_ObservableDisposer);
@@ -1893,10 +1893,8 @@ public class BattleProcesser : ProcesserBase
         BattleDataHolder.battlePlayerIndex = -1;
         BattleDataHolder.IsInBattle = false;
         SingletonExt<EventCenter>.Instance.ExitBattle.Dispatch();
-        // The battle mode is reset before ShowBattleReslut. Its PvP check therefore sees NONE, so
-        // the PvP point tip is not shown.
-        BattleDataHolder.battleModeFlag = BATTLE_TYPE.NONE;
         ShowBattleReslut();
+        BattleDataHolder.battleModeFlag = BATTLE_TYPE.NONE;
         BattleDataHolder.BattleIndex = -1;
         BattleDataHolder.forceQuitBattle = false;
         Manager<BattleRelpayManager>.Instance.rePlayBattle = false;
@@ -2254,7 +2252,7 @@ public class BattleProcesser : ProcesserBase
     {
         MagicData magic = PlayerDataHolder.GetMagicDatasFromUid(BattleDataHolder.CurrentAccount)[skillindex];
 
-        if (magic.forgetInBatlle)
+        if (magic != null && magic.forgetInBatlle)
         {
             defaultPlayerAttack();
             return false;

@@ -40,6 +40,8 @@ public class GameStart : MonoBehaviour
 
     public static ClientSettings Settings { get; private set; }
 
+    private BattleProcesser m_BattleProcesser;
+
     private void Start()
     {
         Settings = ClientSettings.Load(SettingsFile);
@@ -64,6 +66,11 @@ public class GameStart : MonoBehaviour
         _ = Manager<TeamManager>.Instance;
         _ = Manager<MultiClientManager>.Instance;
         _ = Manager<ItemManager>.Instance;
+        _ = Manager<BattleRelpayManager>.Instance;
+        _ = Manager<SkillManager>.Instance;
+        GameManagerHotfix game = gameObject.AddComponent<GameManagerHotfix>();
+        game.battleProcesser = m_BattleProcesser = new BattleProcesser(game);
+        m_BattleProcesser.OnInit();
         UIManager.GetUIPanel<ScreenClickEffectPanel>().Open();
         UIManager.GetUIPanel<RouteSelectPanel>().Open();
         Manager<LoginManager>.Instance.ShowRoute();
@@ -99,6 +106,7 @@ public class GameStart : MonoBehaviour
     private void OnDestroy()
     {
         UIManager.CloseAll();
+        m_BattleProcesser?.OnDestroy();
         NetworkManager.Client.Close();
         ManagerBase.DestroyAll();
     }

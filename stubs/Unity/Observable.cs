@@ -78,20 +78,61 @@ namespace UniRx
             });
         }
 
+        /// <summary>
+        /// As UniRx: disposing stops the coroutine before its next step, while what it yielded (a wait, a
+        /// nested IEnumerator) runs to its end; an exception of a step goes to OnError.
+        /// </summary>
         public static IObservable<Unit> FromCoroutine(Func<IEnumerator> coroutine)
         {
             return new AnonymousObservable<Unit>(o =>
             {
-                Coroutine co = MainThreadDispatcher.Instance.StartCoroutine(Run(coroutine(), o));
+                var cancel = new Unsubscriber(null);
+                MainThreadDispatcher.Instance.StartCoroutine(Run(coroutine(), o, cancel));
+                return cancel;
+            });
+        }
+
+        private static IEnumerator Run(IEnumerator body, IObserver<Unit> o, Unsubscriber cancel)
+        {
+            while (!cancel.IsDisposed)
+            {
+                bool more;
+                try
+                {
+                    more = body.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    o.OnError(e);
+                    yield break;
+                }
+                if (!more)
+                {
+                    o.OnNext(default(Unit));
+                    o.OnCompleted();
+                    yield break;
+                }
+                yield return body.Current;
+            }
+        }
+
+        /// <summary>Ticks 0, 1, 2... every period of game time, on the frame loop.</summary>
+        public static IObservable<long> Interval(TimeSpan period)
+        {
+            return new AnonymousObservable<long>(o =>
+            {
+                Coroutine co = MainThreadDispatcher.Instance.StartCoroutine(Tick(period, o));
                 return new Unsubscriber(() => MainThreadDispatcher.Instance.StopCoroutine(co));
             });
         }
 
-        private static IEnumerator Run(IEnumerator body, IObserver<Unit> o)
+        private static IEnumerator Tick(TimeSpan period, IObserver<long> o)
         {
-            yield return body;
-            o.OnNext(default(Unit));
-            o.OnCompleted();
+            for (long i = 0; ; i++)
+            {
+                yield return new WaitForSeconds((float)period.TotalSeconds);
+                o.OnNext(i);
+            }
         }
 
         public static IObservable<T> ObserveOnMainThread<T>(this IObservable<T> source)
@@ -142,6 +183,11 @@ namespace UniRx
             ObservableDestroyTrigger trigger = gameObject.GetComponent<ObservableDestroyTrigger>() ?? gameObject.AddComponent<ObservableDestroyTrigger>();
             trigger.m_Disposables.Add(disposable);
             return disposable;
+        }
+
+        public static T AddTo<T>(this T disposable, Component component) where T : IDisposable
+        {
+            return disposable.AddTo(component.gameObject);
         }
     }
 }

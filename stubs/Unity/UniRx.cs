@@ -52,8 +52,11 @@ namespace UniRx
             m_Dispose = dispose;
         }
 
+        public bool IsDisposed { get; private set; }
+
         public void Dispose()
         {
+            IsDisposed = true;
             m_Dispose?.Invoke();
             m_Dispose = null;
         }

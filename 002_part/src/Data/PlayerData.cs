@@ -18,6 +18,15 @@ public class PlayerData
     public int petResetItemNum;
     /// <summary>0 while the character has no security code.</summary>
     public int lockFlag;
+    public int level;
+    public int hp, maxHp, mp, maxMp;
+    /// <summary>The pet slot that fights beside the character; -1 for none.</summary>
+    public short battlePetID = -1;
+    public int Injury;
+    /// <summary>0 inside an arena, where an injury does not stop auto-battle.</summary>
+    public int encounterStatus;
+
+    public string Uid => uid;
 }
 
 [Flags]

@@ -86,6 +86,12 @@ public class RoleManager : Manager<RoleManager>
         Manager<NetManager>.Instance.SendMessage(LSSPROTO.LSSPROTO_PLAYER_UPDATE_FUNC, new Proto_CS_PlayerUpdate { Type = type });
     }
 
+    /// <summary>Asks the server about the character's auto-battle (e.g. "停止挂机", stop it).</summary>
+    public void SendAutoBattle(string text, string uid)
+    {
+        Manager<NetManager>.Instance.SendMessage(LSSPROTO.LSSPROTO_AUTO_BATTLE_FUNC, new Proto_CS_AutoBattle { Text = text, Uid = uid });
+    }
+
     /// <summary>Asks the server to run the event of a cell the player stepped on.</summary>
     public void SendMapEvent(MapEventType type, int eventId, int x, int y)
     {

@@ -68,6 +68,14 @@ public static class EntityContainer
         }
         return null;
     }
+
+    /// <summary>Drops the entities of the map but the player's own (on entering a battle).</summary>
+    public static void Clear()
+    {
+        foreach (EntityBase entity in s_Entities.ToArray())
+            if (entity != null && entity != Manager<PlayerManager>.Instance.playerEntity)
+                UnityEngine.Object.Destroy(entity.gameObject);
+    }
 }
 
 public class EntityBase : MonoBehaviour
@@ -246,6 +254,7 @@ public class CharacterEntity : EntityBase
 {
     public WalkSystem walkSys { get; private set; }
     public EDirection direction { get; private set; } = EDirection.Down;
+    public readonly CharacterEffectManager characterEffectManager = new CharacterEffectManager();
 
     protected override void Awake()
     {

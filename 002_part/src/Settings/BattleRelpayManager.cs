@@ -1,5 +1,5 @@
 /// <summary>The battle record; RepareBattle asks the server to repair the character's broken battle.</summary>
-public class BattleRelpayManager : Manager<BattleRelpayManager>
+public partial class BattleRelpayManager : Manager<BattleRelpayManager>
 {
     public void RepareBattle()
     {

@@ -12,6 +12,12 @@ public static class AudioManager
     public static bool mute;
     public static readonly List<Transform> Envs = new List<Transform>();
 
+    /// <summary>Stops the music (BGM -1 is none).</summary>
+    public static void StopBGM(bool fade, float fadeTime)
+    {
+        Singleton<AudioUtil>.Instance.PlayBGM(-1, false, fade, fadeTime);
+    }
+
     public static void DespawnEnv(Transform env)
     {
         Envs.Remove(env);

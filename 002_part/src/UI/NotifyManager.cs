@@ -5,11 +5,18 @@ using UnityEngine;
 public class NotifyManager : Manager<NotifyManager>
 {
     public readonly List<string> Tips = new List<string>();
+    public readonly List<Proto_SC_ToolTip> ToolTips = new List<Proto_SC_ToolTip>();
 
     public void Tip(string msg, bool important = true)
     {
         Tips.Add(msg);
         Debug.Log("tip: " + msg);
+    }
+
+    /// <summary>A tip of gains (experience, a level, an item), shown as its kind says.</summary>
+    public void Tip(Proto_SC_ToolTip tip)
+    {
+        ToolTips.Add(tip);
     }
 
     /// <summary>Opens the confirm box; confirming closes it and calls callbackConfirm.</summary>

@@ -1,0 +1,133 @@
+using System.Linq;
+using Google.Protobuf;
+using UnityEngine;
+using Xunit;
+using static ClientHarness;
+using E = BATTLE_TYPE_EVENT;
+
+/// <summary>The battle's jobs: entering, a round of input, playback, auto battle, timers, exit and replay.</summary>
+public class BattleTests : BattleFixture
+{
+    [Fact]
+    public void EnteringShowsTheFieldAndTheUnitsAndStartsTheInput()
+    {
+        Enter();
+        Assert.True(BattleDataHolder.IsInBattle);
+        Assert.Equal(BATTLE_TYPE.P_vs_E, BattleDataHolder.battleModeFlag);
+        Assert.Equal(new[] { 0, 5, 10 }, BattleRoleContainer.BattleRoleDic.Keys.OrderBy(i => i));
+        Assert.Equal((EntrySide.Right, EntrySide.Left), (Role(0).Side, Role(10).Side));
+        Assert.Contains("Battle", UIGroupLoader.ShownGroups);
+        Assert.DoesNotContain("Main", UIGroupLoader.ShownGroups);
+        Assert.Equal((13, 3), (Singleton<AudioUtil>.Instance.CurrentBGM, BattleDataHolder.BattleIndex));
+        Assert.Contains(201, Singleton<AudioUtil>.Instance.PlayedSE);
+        Assert.False(Manager<PlayerManager>.Instance.playerEntity.gameObject.activeSelf);
+        Assert.Null(Panel<ScreenTransitionPanel>());
+        Assert.Equal(new object[] { true }, Args(E.SHOW_PLAYER_UI));
+        Assert.Equal(30, Args(E.COUNTDOWN)[0]);
+        Assert.True(Role(0).WorldUI.Selected);
+    }
+
+    [Fact]
+    public void ARoundOfInputSendsThePlayersAndThePetsCommand()
+    {
+        Enter();
+        Do(E.PLAYER_ATTACK_OPERATION, new Proto_TechData());
+        ClickUnit(0);
+        ClickUnit(10);
+        Sent("H|A");
+        Assert.Equal(new object[] { true }, Args(E.SHOW_PET_UI));
+        Do(E.PLAYER_PET_TECH_OPERATION, Tech(9, 1));
+        ClickUnit(10);
+        Sent("W|1|A");
+        Assert.Equal(FightProcessFlag.AllEnd, Battle.FightProcessFlag);
+        Assert.Equal(new object[] { true }, Args(E.BATTLE_RUN));
+    }
+
+    [Fact]
+    public void ClickingAUnitWithoutASelectionGivesItTheDefaultActions()
+    {
+        Enter();
+        Do(E.PLAYER_ATTACK_OPERATION, new Proto_TechData());
+        Do(E.END_SELECT);
+        ClickUnit(10);
+        Sent("H|A");
+        ClickUnit(10);
+        Sent("W|0|A");
+        Assert.Equal(FightProcessFlag.AllEnd, Battle.FightProcessFlag);
+    }
+
+    [Fact]
+    public void TheActionPlaysFlashesFollowsTheSpeedAndTheNextRoundStartsAfterIt()
+    {
+        Enter();
+        Do(E.PLAYER_GUARD_OPERATION);
+        Do(E.PLAYER_PET_TECH_OPERATION, new Proto_TechData { Index = -1 });
+        Sent("G", "W|FF|FF");
+        // Skill 21 level 1 (a flashing bow tech): player 0 hits enemy 10 for 0x14.
+        m_Client.Server.Send((int)LSSPROTO.LSSPROTO_BATTLE_COMMAND_ACTION_FUNC, new Proto_SC_BattleAction { Str = "BJ|150001|0|0|0|A|1|14|FF" }.ToByteArray());
+        MapManager map = MonoSingleton<MapManager>.instance;
+        Assert.True(Engine.RunUntil(() => map.backShining));
+        Assert.True(Battle.CmdRunningFlag);
+        Assert.True(Engine.RunUntil(() => !map.backShining));
+        Do(E.TIME_SCALE, 4f);
+        Assert.True(Engine.RunUntil(() => Role(10).RoleData.Char.Hp == 80, 4));
+        Assert.True(Engine.RunUntil(() => !Battle.CmdRunningFlag));
+        Assert.Equal(new object[] { true, true, false }, Args(E.BATTLE_RUN));
+        Round(2, BP_FLAG.PET, Units());
+        Assert.Equal(new object[] { true, false, true }, Args(E.SHOW_PLAYER_UI));
+        Assert.Equal(100, Role(10).RoleData.Char.Hp);
+        Assert.Equal(4f, Role(0).GlobalTimeScale);
+    }
+
+    [Fact]
+    public void AutoBattleSendsTheConfiguredActionsAtOnceThenAfterTheCountdown()
+    {
+        AutoConfig(player: 2);
+        Enter();
+        Do(E.AUTO_OPERATION, true);
+        Sent("G", "W|1|A");
+        Action("");
+        Round(2, BP_FLAG.PET, Units());
+        Sent("G", "W|1|A");
+        Assert.Equal(new object[] { 3, 2, 1, 0 }, Args(E.AUTO_COUNTDOWN_UI));
+    }
+
+    [Fact]
+    public void TheCountdownTicksEachSecondAndAStalledRoundClosesTheConnection()
+    {
+        Enter(units: Units(Unit(15)));
+        int ticks = Args(E.COUNTDOWN).Length;
+        Engine.RunFrames(90);
+        int[] countdown = Args(E.COUNTDOWN).Cast<int>().ToArray();
+        Assert.Equal(Enumerable.Range(0, ticks + 3).Select(i => 30 - i), countdown);
+        Assert.Equal(countdown.Last(), Battle.RoundRemainTime);
+        Engine.RunFrames(180, 1f);
+        Assert.Contains("log: net: close, RoundTimeOut", Debug.Lines);
+    }
+
+    [Fact]
+    public void ExitRestoresTheMapSendsTheEnvironmentAndShowsTheRewards()
+    {
+        Enter();
+        m_Client.Send(LSSPROTO.LSSPROTO_BATTLE_REWARD_FUNC, new Proto_SC_BattleReward
+        {
+            Exps = { new Proto_BattleExp { Num = 50, ExAddExp = 5, Flg = 1 }, new Proto_BattleExp { Index = 0, Num = 9 } },
+            Items = { new Proto_BattleItem { Grano = 7, Name = "药" } },
+            Skills = { new Proto_BattleExp { Index = 3, Num = 0 }, new Proto_BattleExp { Index = 3, Num = 2 } }
+        });
+        m_Client.Send(LSSPROTO.LSSPROTO_BATTLE_COMMAND_EXIT_FUNC, new Proto_SC_BattleAction());
+        Assert.True(Engine.RunUntil(() => !BattleDataHolder.IsInBattle));
+        Assert.Equal(3, m_Client.Received<Proto_CS_Environment>(LSSPROTO.LSSPROTO_BATTLE_ENVIRONMENT_FUNC).BattleIndex);
+        Assert.Empty(BattleRoleContainer.BattleRoleDic);
+        Assert.True(Processer.IsBattleExit());
+        Assert.Equal((BATTLE_TYPE.NONE, -1), (BattleDataHolder.battleModeFlag, BattleDataHolder.BattleIndex));
+        Assert.Equal(new[] { "Main" }, UIGroupLoader.ShownGroups);
+        Assert.True(Manager<PlayerManager>.Instance.playerEntity.gameObject.activeSelf);
+        Assert.Equal(-1, Singleton<AudioUtil>.Instance.CurrentBGM);
+        var tips = Manager<NotifyManager>.Instance.ToolTips.Select(t => t.Type + ":" + (t.Exp?.Type + "," + t.Exp?.Total + "," + t.Exp?.Ex + t.Item?.Name)).ToArray();
+        Assert.Equal(new[] { "PROTO_MESSAGETIP_TYPE_EXP:PROTO_EXP_TYPE_PLAYER,50,5", "PROTO_MESSAGETIP_TYPE_LEVELUP:,,", "PROTO_MESSAGETIP_TYPE_EXP:PROTO_EXP_TYPE_PET,9,0",
+            "PROTO_MESSAGETIP_TYPE_ITEM:,,药", "PROTO_MESSAGETIP_TYPE_EXP:PROTO_EXP_TYPE_SKILL,2,0" }, tips);
+        Assert.Equal(5, Manager<ChatManager>.Instance.Messages.Count(m => m.talk.Channel == PROTO_CHANNEL_TYPE.PROTO_CHANNEL_TYPE_SYSTEM));
+        Assert.Equal(437, Singleton<AudioUtil>.Instance.PlayedSE.Last());
+    }
+}
