@@ -165,7 +165,7 @@ namespace UniRx
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError) => Make(source, onNext, onError);
     }
 
-    /// <summary>Disposes the subscriptions added to its GameObject when that object is destroyed.</summary>
+    /// <summary>Disposes the subscriptions added to its GameObject when that object is destroyed (at once if it is gone).</summary>
     public class ObservableDestroyTrigger : MonoBehaviour
     {
         internal readonly List<IDisposable> m_Disposables = new List<IDisposable>();
@@ -180,6 +180,11 @@ namespace UniRx
     {
         public static T AddTo<T>(this T disposable, GameObject gameObject) where T : IDisposable
         {
+            if (gameObject == null)
+            {
+                disposable.Dispose();
+                return disposable;
+            }
             ObservableDestroyTrigger trigger = gameObject.GetComponent<ObservableDestroyTrigger>() ?? gameObject.AddComponent<ObservableDestroyTrigger>();
             trigger.m_Disposables.Add(disposable);
             return disposable;

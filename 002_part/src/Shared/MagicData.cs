@@ -18,13 +18,13 @@ public static partial class PlayerDataHolder
     /// <summary>The main character's skills.</summary>
     public static Dictionary<int, MagicData> magicDatas => GetMagicDatasFromUid(MainPlayerUid);
 
-    /// <summary>The character's skills by slot 0-14; an empty slot holds null.</summary>
+    /// <summary>The character's skills by slot 0-14 (an empty slot holds skill 0 without techs).</summary>
     public static Dictionary<int, MagicData> GetMagicDatasFromUid(string uid)
     {
         if (!s_Magics.TryGetValue(uid ?? "", out Dictionary<int, MagicData> magics))
         {
             s_Magics[uid ?? ""] = magics = new Dictionary<int, MagicData>();
-            for (int i = 0; i < MagicSlotCount; i++) magics[i] = null;
+            for (int i = 0; i < MagicSlotCount; i++) magics[i] = new MagicData { index = i };
         }
         return magics;
     }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Google.Protobuf;
 using UnityEngine;
 using Xunit;
 using static ClientHarness;
@@ -41,9 +42,12 @@ public abstract class BattleFixture : SettingsFixture
         new Proto_TechData { SkillId = skill, Index = index, Fp = fp, Target = (int)target, Use = true };
 
     /// <summary>The server's auto actions for u1: the player's two, and pet slot 0's.</summary>
-    protected void AutoConfig(int player, int pet = 0, int petTech = 1) =>
+    protected void AutoConfig(int player, int skill = 0, int tech = 0)
+    {
+        var config = new Proto_BattleConfig { Type = player, Skillindex = skill, Techindex = tech };
         m_Client.Send(LSSPROTO.LSSPROTO_BATTLE_AUTO_CONFIG_FUNC, new Proto_SC_AutoConfig { Players = { new Proto_AutoConfig { Uid = "u1",
-            Config = { new Proto_BattleConfig { Type = player }, new Proto_BattleConfig { Type = player } }, PetConfig = { new Proto_BattleConfig { Type = pet, Techindex = petTech } } } } });
+            Config = { config, config }, PetConfig = { new Proto_BattleConfig { Techindex = 1 } } } } });
+    }
 
     protected void Create(BATTLE_TYPE type = BATTLE_TYPE.P_vs_E) =>
         m_Client.Send(LSSPROTO.LSSPROTO_CREATE_BATTLE_FUNC, new Proto_SC_CreateBattle { Result = (int)type, Index = 0, Field = 7, Battleindex = 3 });
@@ -65,6 +69,23 @@ public abstract class BattleFixture : SettingsFixture
     }
 
     protected void Action(string str) => m_Client.Send(LSSPROTO.LSSPROTO_BATTLE_COMMAND_ACTION_FUNC, new Proto_SC_BattleAction { Str = str });
+
+    /// <summary>The server sends the action without frames running.</summary>
+    protected void PushAction(string str) => m_Client.Server.Send((int)LSSPROTO.LSSPROTO_BATTLE_COMMAND_ACTION_FUNC, new Proto_SC_BattleAction { Str = str }.ToByteArray());
+
+    /// <summary>Guard and no pet action: the input of the round is done.</summary>
+    protected void EndInput()
+    {
+        Do(E.PLAYER_GUARD_OPERATION);
+        Do(E.PLAYER_PET_TECH_OPERATION, new Proto_TechData { Index = -1 });
+        Sent("G", "W|FF|FF");
+    }
+
+    protected void Exit()
+    {
+        m_Client.Send(LSSPROTO.LSSPROTO_BATTLE_COMMAND_EXIT_FUNC, new Proto_SC_BattleAction());
+        Assert.True(Engine.RunUntil(() => !BattleDataHolder.IsInBattle));
+    }
 
     protected static void Do(E type, object arg = null) => Battle.OnEvent.Dispatch(type, arg);
 

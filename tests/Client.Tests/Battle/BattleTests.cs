@@ -1,5 +1,4 @@
 using System.Linq;
-using Google.Protobuf;
 using UnityEngine;
 using Xunit;
 using static ClientHarness;
@@ -60,11 +59,9 @@ public class BattleTests : BattleFixture
     public void TheActionPlaysFlashesFollowsTheSpeedAndTheNextRoundStartsAfterIt()
     {
         Enter();
-        Do(E.PLAYER_GUARD_OPERATION);
-        Do(E.PLAYER_PET_TECH_OPERATION, new Proto_TechData { Index = -1 });
-        Sent("G", "W|FF|FF");
+        EndInput();
         // Skill 21 level 1 (a flashing bow tech): player 0 hits enemy 10 for 0x14.
-        m_Client.Server.Send((int)LSSPROTO.LSSPROTO_BATTLE_COMMAND_ACTION_FUNC, new Proto_SC_BattleAction { Str = "BJ|150001|0|0|0|A|1|14|FF" }.ToByteArray());
+        PushAction("BJ|150001|0|0|0|A|1|14|FF");
         MapManager map = MonoSingleton<MapManager>.instance;
         Assert.True(Engine.RunUntil(() => map.backShining));
         Assert.True(Battle.CmdRunningFlag);
@@ -115,8 +112,7 @@ public class BattleTests : BattleFixture
             Items = { new Proto_BattleItem { Grano = 7, Name = "药" } },
             Skills = { new Proto_BattleExp { Index = 3, Num = 0 }, new Proto_BattleExp { Index = 3, Num = 2 } }
         });
-        m_Client.Send(LSSPROTO.LSSPROTO_BATTLE_COMMAND_EXIT_FUNC, new Proto_SC_BattleAction());
-        Assert.True(Engine.RunUntil(() => !BattleDataHolder.IsInBattle));
+        Exit();
         Assert.Equal(3, m_Client.Received<Proto_CS_Environment>(LSSPROTO.LSSPROTO_BATTLE_ENVIRONMENT_FUNC).BattleIndex);
         Assert.Empty(BattleRoleContainer.BattleRoleDic);
         Assert.True(Processer.IsBattleExit());
@@ -129,5 +125,47 @@ public class BattleTests : BattleFixture
             "PROTO_MESSAGETIP_TYPE_ITEM:,,药", "PROTO_MESSAGETIP_TYPE_EXP:PROTO_EXP_TYPE_SKILL,2,0" }, tips);
         Assert.Equal(5, Manager<ChatManager>.Instance.Messages.Count(m => m.talk.Channel == PROTO_CHANNEL_TYPE.PROTO_CHANNEL_TYPE_SYSTEM));
         Assert.Equal(437, Singleton<AudioUtil>.Instance.PlayedSE.Last());
+    }
+
+    [Fact]
+    public void ARecordedBattleIsUploadedAndReplaysThroughTheSameCallbacks()
+    {
+        Enter();
+        EndInput();
+        Action("BJ|150001|0|0|0|A|1|14|FF");
+        m_Client.Send(LSSPROTO.LSSPROTO_BATTLE_END_FUNC, new Proto_SC_BattleAction());
+        m_Client.Send(LSSPROTO.LSSPROTO_BATTLE_UPLOAD, new Proto_SC_BattleAction());
+        var record = m_Client.Received<Proto_BattleRecord>(LSSPROTO.LSSPROTO_BATTLE_UPLOAD);
+        Assert.Equal((1, 1), (record.End, record.Rounds.Single().Round));
+        Assert.Equal(new[] { "u1 G", "u1 W|FF|FF" }, record.Commands.Select(c => c.Uid + " " + c.Command));
+        Assert.False(record.Rounds[0].Action.IsEmpty);
+        Exit();
+
+        m_Events.Clear();
+        m_Client.Send(LSSPROTO.LSSPROTO_BATTLE_REPLAY_FUNC, record);
+        Assert.Equal(BATTLE_TYPE.REPLAY_BATTLE, BattleDataHolder.battleModeFlag);
+        Assert.Equal(BATTLE_TYPE.P_vs_E, Manager<BattleRelpayManager>.Instance.realBattleType);
+        Assert.True(Engine.RunUntil(() => !BattleDataHolder.IsInBattle && Args(E.OUT_BATTEL).Length == 1));
+        Assert.Equal(new object[] { true, false }, Args(E.BATTLE_RUN));
+        Assert.NotEmpty(Args(E.REPLAY_UI));
+        Assert.Empty(Args(E.SHOW_PLAYER_UI));
+        Sent();
+        Assert.False(Manager<BattleRelpayManager>.Instance.rePlayBattle);
+    }
+
+    [Fact]
+    public void AWatchedBattleStoresOnlyTheMenuFlagsAndSendsNothing()
+    {
+        Enter(BATTLE_TYPE.WATCH, BP_FLAG.PET | BP_FLAG.WEAPON_DIRECT);
+        Assert.Equal(BP_FLAG.PET | BP_FLAG.WEAPON_DIRECT, BattleDataHolder.BPFlag);
+        Assert.Empty(BattleDataHolder.AcountList);
+        Assert.Empty(BattleRoleContainer.AccountIndexDic);
+        Assert.Equal(EntrySide.Right, BattleDataHolder.battlePlayerUnitSide);
+        Assert.NotEmpty(Args(E.WATCH_UI));
+        Assert.True(Manager<BattleRelpayManager>.Instance.roundBattlePlayerInfo.ContainsKey(1));
+        Action("BJ|150001|0|0|0|A|1|14|FF");
+        Assert.True(Engine.RunUntil(() => Args(E.BATTLE_RUN).Length == 2));
+        Assert.Equal(80, Role(10).RoleData.Char.Hp);
+        Sent();
     }
 }
