@@ -66,6 +66,9 @@ public class GameStart : MonoBehaviour
         _ = Manager<TeamManager>.Instance;
         _ = Manager<MultiClientManager>.Instance;
         _ = Manager<ItemManager>.Instance;
+        _ = Manager<ShopManager>.Instance;
+        _ = Manager<RechargeManager>.Instance;
+        _ = Manager<CollectionManager>.Instance;
         _ = Manager<BattleRelpayManager>.Instance;
         _ = Manager<SkillManager>.Instance;
         GameManagerHotfix game = gameObject.AddComponent<GameManagerHotfix>();

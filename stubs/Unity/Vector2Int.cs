@@ -11,6 +11,7 @@ namespace UnityEngine
         public static Vector2Int one => new Vector2Int(1, 1);
         public static Vector2Int right => new Vector2Int(1, 0);
         public int sqrMagnitude => x * x + y * y;
+        public static Vector2Int FloorToInt(Vector2 v) => new Vector2Int((int)Math.Floor(v.x), (int)Math.Floor(v.y));
         public static Vector2Int operator +(Vector2Int a, Vector2Int b) => new Vector2Int(a.x + b.x, a.y + b.y);
         public static Vector2Int operator -(Vector2Int a, Vector2Int b) => new Vector2Int(a.x - b.x, a.y - b.y);
         public static Vector2Int operator *(Vector2Int a, int d) => new Vector2Int(a.x * d, a.y * d);

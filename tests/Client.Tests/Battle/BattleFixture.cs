@@ -21,10 +21,11 @@ public abstract class BattleFixture : SettingsFixture
 
     protected BattleFixture()
     {
-        // u1 has skill 21 (tech 2 aimed at an enemy) in slot 3, and in pet slot 0 a pet with the fallback
+        // u1 has skill 21 (tech 2 aimed at an enemy) in slot 0, and in pet slot 0 a pet with the fallback
         // attack 73 (tech 0) and tech 1 (costs 5 MP).
-        PlayerDataHolder.GetMagicDatasFromUid("u1")[3] = new MagicData { index = 3, skillId = 21, techs = new[] { null, null, Tech(21, 2) } };
+        PlayerDataHolder.GetMagicDatasFromUid("u1")[0] = new MagicData { index = 0, skillId = 21, techs = new[] { null, null, Tech(21, 2) } };
         PlayerDataHolder.GetPetDatasFromUid("u1")[0] = new PetData { useFlag = 1, data = new Proto_PetInfo { Mp = 10, PetSkills = { Tech(73, 0), Tech(9, 1, 5) } } };
+        Assert.True(Engine.RunUntil(() => PlayerDataHolder.GetPlayerFromUid("u1") != null));
         PlayerDataHolder.GetPlayerFromUid("u1").battlePetID = 0;
         MonoSingleton<MapManager>.instance.currentMapData.InitMazeMapData(20, 20);
         Manager<PlayerManager>.Instance.CreatePlayerEntity(new Vector2Int(3, 4));

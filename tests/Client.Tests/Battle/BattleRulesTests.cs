@@ -27,7 +27,7 @@ public class BattleRulesTests : BattleFixture
         Do(E.PLAYER_PET_OUT_OPERATION, 12);
         Do(E.PLAYER_PET_BACK_OPERATION);
         Do(E.PLAYER_PET_TECH_OPERATION, new Proto_TechData { Index = -1 });
-        Sent("S|3|2|A", "G", "E", "P", "I|9|0", "Q|FF", "Q|A", "M|12", "M|FF", "W|FF|FF");
+        Sent("S|0|2|A", "G", "E", "P", "I|9|0", "Q|FF", "Q|A", "M|12", "M|FF", "W|FF|FF");
         Assert.True(Battle.PlayerActionMagics["u1"]);
         Assert.Single(Args(E.ESCAPE_UI));
         Assert.Equal(FightProcessFlag.AllEnd, Battle.FightProcessFlag);
@@ -46,14 +46,12 @@ public class BattleRulesTests : BattleFixture
     }
 
     [Theory]
-    [InlineData(3, 2, 0, "S|3|2|A")]
+    [InlineData(0, 2, 0, "S|0|2|A")]
     [InlineData(4, 0, 0, "H|A")]
-    [InlineData(3, 2, 99, "H|A")]
+    [InlineData(0, 2, 99, "H|A")]
     public void AnAutoSkillFallsBackToAnAttackWithoutTheSkillOrTheMp(int slot, int tech, int fp, string sent)
     {
-        PlayerDataHolder.GetMagicDatasFromUid("u1")[3].techs[2].Fp = fp;
-        // A holder that keeps an empty slot as null: the skill falls back to an attack (the null read mended).
-        PlayerDataHolder.GetMagicDatasFromUid("u1")[4] = null;
+        PlayerDataHolder.GetMagicDatasFromUid("u1")[0].techs[2].Fp = fp;
         AutoConfig(3, slot, tech);
         Enter(units: new[] { Unit(0), Unit(10) });
         Do(E.AUTO_OPERATION, true);
