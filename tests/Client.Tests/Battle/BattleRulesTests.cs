@@ -106,6 +106,18 @@ public class BattleRulesTests : BattleFixture
         m_Client.Received<Proto_CS_Environment>(LSSPROTO.LSSPROTO_BATTLE_ENVIRONMENT_FUNC);
     }
 
+    [Fact]
+    public void AReconnectRestartsTheRoundAndLeavesNoDisposerBehind()
+    {
+        Enter();
+        BattleDataHolder.ReConnectFlag = true;
+        Round(1, BP_FLAG.PET, Units());
+        Assert.True(Engine.RunUntil(() => Args(E.SWITCH_BATTLE).Length == 2));
+        Assert.False(BattleDataHolder.ReConnectFlag);
+        Exit();
+        Assert.Null(GameObject.Find("ObservableDisposer"));
+    }
+
     /// <summary>Reads a skill command and tells what it read: skill.level, attacker, defender, num, the hits
     /// (attacker>defender/flag/num), the summons, the units named, where it stopped, and whether it flashes.</summary>
     private sealed class Skill : SkillCommand

@@ -105,6 +105,8 @@ public class BattleTests : BattleFixture
     [Fact]
     public void ExitRestoresTheMapSendsTheEnvironmentAndShowsTheRewards()
     {
+        PlayerData u1 = PlayerDataHolder.GetPlayerFromUid("u1");
+        (u1.Injury, u1.encounterStatus, u1.etcFlag) = (1, 1, u1.etcFlag | PROTO_CHAR_FS.PROTO_CHAR_FS_BATTLE_INJURY);
         Enter();
         m_Client.Send(LSSPROTO.LSSPROTO_BATTLE_REWARD_FUNC, new Proto_SC_BattleReward
         {
@@ -114,6 +116,8 @@ public class BattleTests : BattleFixture
         });
         Exit();
         Assert.Equal(3, m_Client.Received<Proto_CS_Environment>(LSSPROTO.LSSPROTO_BATTLE_ENVIRONMENT_FUNC).BattleIndex);
+        var stop = m_Client.Received<Proto_CS_AutoBattle>(LSSPROTO.LSSPROTO_AUTO_BATTLE_FUNC);
+        Assert.Equal(("停止挂机", "u1"), (stop.Text, stop.Uid));
         Assert.Empty(BattleRoleContainer.BattleRoleDic);
         Assert.True(Processer.IsBattleExit());
         Assert.Equal((BATTLE_TYPE.NONE, -1), (BattleDataHolder.battleModeFlag, BattleDataHolder.BattleIndex));
