@@ -69,6 +69,7 @@ public class GameStart : MonoBehaviour
         _ = Manager<ShopManager>.Instance;
         _ = Manager<RechargeManager>.Instance;
         _ = Manager<CollectionManager>.Instance;
+        _ = Manager<MakeManager>.Instance;
         _ = Manager<BattleRelpayManager>.Instance;
         _ = Manager<SkillManager>.Instance;
         GameManagerHotfix game = gameObject.AddComponent<GameManagerHotfix>();
@@ -92,6 +93,7 @@ public class GameStart : MonoBehaviour
             prefab.transform.SetParent(pool.transform);
             pool.prefabs[name] = prefab.transform;
         }
+        // Loaded here, on the main thread: the map loads read it from worker threads.
         cfg.ConfigManager.Instance.GetTbMapInfoConfig();
         MapManager.Preload();
         MapManager map = Instantiate(Resources.Load<GameObject>("assets/res/prefabs/map/mapmanager.prefab"), transform).GetComponent<MapManager>();
