@@ -36,8 +36,8 @@ public abstract class BattleFixture : SettingsFixture
     protected static Proto_BattleChar[] Units(params Proto_BattleChar[] more) =>
         new[] { Unit(0), Unit(5), Unit(10, level: 5) }.Concat(more).ToArray();
 
-    protected static Proto_BattleChar Unit(int index, int hp = 100, int level = 20, int time = 30) =>
-        new Proto_BattleChar { Index = index, Hp = hp, MaxHp = 100, Mp = 50, MaxMp = 50, Level = level, CommondTime = time };
+    protected static Proto_BattleChar Unit(int index, int level = 20, int time = 30) =>
+        new Proto_BattleChar { Index = index, Hp = 100, MaxHp = 100, Mp = 50, MaxMp = 50, Level = level, CommondTime = time };
 
     protected static Proto_TechData Tech(int skill, int index, int fp = 0, T target = Enemy) =>
         new Proto_TechData { SkillId = skill, Index = index, Fp = fp, Target = (int)target, Use = true };
@@ -54,10 +54,10 @@ public abstract class BattleFixture : SettingsFixture
         m_Client.Send(LSSPROTO.LSSPROTO_CREATE_BATTLE_FUNC, new Proto_SC_CreateBattle { Result = (int)type, Index = 0, Field = 7, Battleindex = 3 });
 
     /// <summary>The server's round: u1's menu flags, the units and the status that lets all animate.</summary>
-    protected void Round(int round, BP_FLAG flags, Proto_BattleChar[] units, int field = 0)
+    protected void Round(int round, BP_FLAG flags, Proto_BattleChar[] units)
     {
         m_Client.Send(LSSPROTO.LSSPROTO_BATTLE_COMMAND_PLAYER_FUNC, new Proto_SC_BattlePlayer { Player = { new Proto_BattlePlayer { Round = round, Index = 0, BpFlg = (int)flags, Uid = "u1" } } });
-        m_Client.Send(LSSPROTO.LSSPROTO_BATTLE_COMMAND_CHAR_FUNC, new Proto_SC_BattleChar { Chars = { units }, BCFIELDFLAG = field });
+        m_Client.Send(LSSPROTO.LSSPROTO_BATTLE_COMMAND_CHAR_FUNC, new Proto_SC_BattleChar { Chars = { units } });
         m_Client.Send(LSSPROTO.LSSPROTO_BATTLE_COMMAND_STATUS_FUNC, new Proto_SC_BattleStatus { Status = new Proto_BattleStatus { Status = 0, Turn = round } });
     }
 
