@@ -36,6 +36,7 @@ public class MagicData
     public int nextExp;
     public int requireSlot;
     public Proto_TechData[] techs = new Proto_TechData[10];
+    public bool forgetInBatlle;
 }
 
 public partial class PlayerData

@@ -15,6 +15,9 @@ public static partial class PlayerDataHolder
     /// <summary>Set once the player asked not to confirm each reroll again.</summary>
     public static bool ResetPetTipFlag;
 
+    /// <summary>The main character's pets.</summary>
+    public static List<PetData> petDatas => GetPetDatasFromUid(MainPlayerUid);
+
     /// <summary>The five slots of the uid, empty ones included.</summary>
     public static List<PetData> GetPetDatasFromUid(string uid)
     {

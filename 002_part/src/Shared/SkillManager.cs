@@ -1,9 +1,19 @@
+using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 
-/// <summary>The skills: shows a skill's tip.</summary>
+/// <summary>The skills: each skill's techs by level (index = level - 1), from the tech table; shows a skill's tip.</summary>
 public class SkillManager : Manager<SkillManager>
 {
+    public Dictionary<int, List<cfg.Skill.TechConfig>> SkillToTechMaps { get; } = new Dictionary<int, List<cfg.Skill.TechConfig>>();
+
+    protected override void OnInit()
+    {
+        foreach (var skill in Manager<cfg.ConfigManager>.Instance.GetTbTechConfig().DataList.GroupBy(t => t.SkillId))
+            SkillToTechMaps[skill.Key] = skill.OrderBy(t => t.Level).ToList();
+    }
+
     public void ShowSkill(Proto_TechData tech, Vector2 pos)
     {
         UIManager.GetUIPanel<SkillTipPanel>().Open(tech, pos);

@@ -58,6 +58,15 @@ public class ActivityManager : Manager<ActivityManager>
         Manager<NetManager>.Instance.SendMessage(LSSPROTO.LSSPROTO_FIVE_BLESSING_FUNC, new Proto_CS_FiveBlessing { Type = type, Uid = uid ?? "", Id = id, Str = str ?? "" });
     }
 
+    /// <summary>Set while the world boss waits for the player; its panel comes back after a battle then.</summary>
+    public bool worldBossWaiting;
+
+    public void OpenWorldBOSSPanel()
+    {
+        if (worldBossWaiting)
+            UIManager.GetUIPanel<WorldBOSSPanel>().Open();
+    }
+
     public void SendSuperSellMsg(string type, string uid, int goodsId)
     {
         Manager<NetManager>.Instance.SendMessage(LSSPROTO.LSSPROTO_FLASHSALE_FUNC, new Proto_CS_FlashSale { Type = type, KUid = uid, GoodsId = goodsId });
@@ -66,5 +75,12 @@ public class ActivityManager : Manager<ActivityManager>
     public void SendSuperSellSingle(string type, string uid, int goodsId)
     {
         Manager<NetManager>.Instance.SendMessage(LSSPROTO.LSSPROTO_SPECIAL_OFFER_FUNC, new Proto_CS_FlashSale { Type = type, KUid = uid, GoodsId = goodsId });
+    }
+}
+
+public class WorldBOSSPanel : PlainPanel
+{
+    public WorldBOSSPanel() : base(EUILayer.Panel)
+    {
     }
 }
