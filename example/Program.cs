@@ -2,14 +2,18 @@
 // puts the start object on a GameObject, runs frames and delivers the input lines read from a file
 // or stdin:
 //   frames N                    run N frames of 1/30 s
-//   click PATH                  click a button or toggle ("Name" or "Parent/Name")
+//   click PATH [PATH...]        click buttons or toggles ("Name" or "Parent/Name"), all in one frame
+//   tab PATH INDEX              click the button of the INDEX-th tab under PATH (tabs share one name)
 //   toggle PATH on|off          set a toggle
 //   slide PATH VALUE            set a slider
 //   type PATH TEXT              type into an input field
+//   select PATH INDEX           choose a dropdown option
 //   send CODE MESSAGE JSON      the server stand-in sends a message (LSSPROTO code, Proto type, JSON body)
 //   open PANEL [JSON-ARRAY]     open a panel through the UI manager, its Open arguments as JSON
 //   print                       the open panels with their texts, and new tips
-//   received                    what the server stand-in has received
+//   show PATH...                the state of each open panel's objects of that path: active, text, input,
+//                               dropdown, slider, toggle, image, rotation
+//   received [CODE TYPE]...     what the server stand-in has received; messages of a listed code as JSON
 using System;
 using System.IO;
 using System.Linq;
@@ -44,14 +48,17 @@ public static class Program
                 switch (parts[0])
                 {
                     case "frames": Engine.RunFrames(int.Parse(rest)); break;
-                    case "click": Host.Click(rest); break;
+                    case "click": foreach (string path in rest.Split(' ')) Host.Click(path); break;
+                    case "tab": Host.Find(rest.Split(' ')[0]).transform.GetChild(int.Parse(rest.Split(' ')[1])).Find("button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke(); break;
                     case "toggle": Host.SetToggle(rest.Split(' ')[0], rest.EndsWith(" on")); break;
                     case "slide": Host.SetSlider(rest.Split(' ')[0], float.Parse(rest.Split(' ')[1])); break;
                     case "type": Host.Type(rest.Split(' ', 2)[0], rest.Split(' ', 2).ElementAtOrDefault(1) ?? ""); break;
+                    case "select": Host.Select(rest.Split(' ')[0], int.Parse(rest.Split(' ')[1])); break;
                     case "send": Send(server, rest); break;
                     case "open": Open(rest); break;
                     case "print": tipsShown = Print(tipsShown); break;
-                    case "received": received = PrintReceived(server, received); break;
+                    case "show": foreach (string path in rest.Split(' ')) Show(path); break;
+                    case "received": received = PrintReceived(server, received, rest); break;
                     default: Console.WriteLine("unknown command"); break;
                 }
                 Engine.RunFrames(1);
@@ -90,12 +97,14 @@ public static class Program
 
     private static Type ClientType(string name) => typeof(GameStart).Assembly.GetType(name) ?? throw new ArgumentException("no type " + name);
 
+    private static Google.Protobuf.Reflection.MessageDescriptor Descriptor(string type) =>
+        (Google.Protobuf.Reflection.MessageDescriptor)ClientType(type).GetProperty("Descriptor").GetValue(null);
+
     private static void Send(GameServer.GameServerStub server, string rest)
     {
         string[] p = rest.Split(' ', 3);
         int code = (int)Enum.Parse(typeof(LSSPROTO), p[0]);
-        var descriptor = (Google.Protobuf.Reflection.MessageDescriptor)ClientType(p[1]).GetProperty("Descriptor").GetValue(null);
-        IMessage msg = JsonParser.Default.Parse(p.Length > 2 ? p[2] : "{}", descriptor);
+        IMessage msg = JsonParser.Default.Parse(p.Length > 2 ? p[2] : "{}", Descriptor(p[1]));
         server.Send(code, msg.ToByteArray());
         Engine.RunUntil(() => false, 10);
     }
@@ -123,10 +132,37 @@ public static class Program
         return tipsShown;
     }
 
-    private static int PrintReceived(GameServer.GameServerStub server, int shown)
+    private static void Show(string path)
     {
+        var all = UIManager.OpenPanels.SelectMany(p => p.gameObject.GetComponentsInChildren<Transform>(true))
+            .Select(t => t.gameObject).Where(g => Host.PathOf(g).EndsWith("/" + path)).ToList();
+        if (all.Count == 0) throw new ArgumentException("no object " + path);
+        foreach (GameObject go in all)
+        {
+            string state = go.activeInHierarchy ? "active" : "inactive";
+            if (go.GetComponent<TMP_Text>() is TMP_Text text) state += " text=" + text.text;
+            if (go.GetComponent<TMP_InputField>() is TMP_InputField input) state += " input=" + input.text;
+            if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown dropdown) state += " option=" + dropdown.value + " " + dropdown.options[dropdown.value].text;
+            if (go.GetComponent<UnityEngine.UI.Slider>() is UnityEngine.UI.Slider slider) state += " value=" + slider.value;
+            if (go.GetComponent<UnityEngine.UI.Toggle>() is UnityEngine.UI.Toggle toggle) state += " on=" + toggle.isOn;
+            if (go.GetComponent<UnityEngine.UI.Image>()?.sprite is Sprite sprite) state += " sprite=" + sprite.name;
+            if (go.transform.localEulerAngles.z != 0) state += " rotation=" + go.transform.localEulerAngles.z;
+            Console.WriteLine("  " + path + ": " + state);
+        }
+    }
+
+    private static int PrintReceived(GameServer.GameServerStub server, int shown, string decode)
+    {
+        string[] p = decode.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        System.Threading.Thread.Sleep(200); // what the client sent in the last frames is still on its way
         var all = server.Received.ToArray();
-        for (; shown < all.Length; shown++) Console.WriteLine("server got " + (LSSPROTO)all[shown].Code + " (" + all[shown].Body.Length + " bytes)");
+        for (; shown < all.Length; shown++)
+        {
+            var (code, body) = ((LSSPROTO)all[shown].Code, all[shown].Body);
+            int i = Array.IndexOf(p, code.ToString());
+            string json = i >= 0 && i + 1 < p.Length ? " " + Descriptor(p[i + 1]).Parser.ParseFrom(body) : "";
+            Console.WriteLine("server got " + code + " (" + body.Length + " bytes)" + json);
+        }
         return shown;
     }
 }
