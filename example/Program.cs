@@ -1,18 +1,29 @@
 // The host's part for the client, as Unity would play it: starts the server stand-in on 127.0.0.1,
 // puts the start object on a GameObject, runs frames and delivers the input lines read from a file
 // or stdin:
-//   frames N                    run N frames of 1/30 s
+//   frames N [SECONDS]          run N frames of 1/30 s (or of the given length)
 //   click PATH                  click a button or toggle ("Name" or "Parent/Name")
 //   toggle PATH on|off          set a toggle
 //   slide PATH VALUE            set a slider
 //   type PATH TEXT              type into an input field
 //   send CODE MESSAGE JSON      the server stand-in sends a message (LSSPROTO code, Proto type, JSON body)
+//   pointer PATH                a pointer click on an object's click handler (no button)
+//   press X Y                   press the left mouse button at a screen point
 //   open PANEL [JSON-ARRAY]     open a panel through the UI manager, its Open arguments as JSON
-//   print                       the open panels with their texts, and new tips
-//   received                    what the server stand-in has received
+//   view COM [NAME]             make a sub-view (an IUIGeneral, e.g. Com_SkillPanel) as a root object NAME
+//   call TARGET METHOD [JSON-ARRAY]  call a method of a made view (by NAME), an open panel or a manager
+//                               (by type); a message argument is protobuf JSON, a callback argument
+//                               prints "callback TARGET.METHOD(args)" when called
+//   print [NAME]                the open panels and made views (or only the one named) with their texts, and the
+//                               new tips; a plain panel (content not among the scripts) shows its Open arguments
+//   received [CODE PROTOTYPE]   what the server stand-in has received; frames of a code named here
+//                               (now or before) are shown as that message's JSON
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 using Google.Protobuf;
 using Newtonsoft.Json.Linq;
@@ -21,6 +32,9 @@ using UnityEngine;
 
 public static class Program
 {
+    private static readonly Dictionary<string, (IUIGeneral com, GameObject go)> s_Views = new Dictionary<string, (IUIGeneral, GameObject)>();
+    private static readonly Dictionary<int, Type> s_Decode = new Dictionary<int, Type>();
+
     public static int Main(string[] args)
     {
         string root = FindRoot();
@@ -43,15 +57,19 @@ public static class Program
             {
                 switch (parts[0])
                 {
-                    case "frames": Engine.RunFrames(int.Parse(rest)); break;
+                    case "frames": Engine.RunFrames(int.Parse(rest.Split(' ')[0]), rest.Contains(' ') ? float.Parse(rest.Split(' ')[1]) : 1f / 30f); break;
                     case "click": Host.Click(rest); break;
                     case "toggle": Host.SetToggle(rest.Split(' ')[0], rest.EndsWith(" on")); break;
                     case "slide": Host.SetSlider(rest.Split(' ')[0], float.Parse(rest.Split(' ')[1])); break;
                     case "type": Host.Type(rest.Split(' ', 2)[0], rest.Split(' ', 2).ElementAtOrDefault(1) ?? ""); break;
                     case "send": Send(server, rest); break;
+                    case "pointer": Host.PointerClick(rest); break;
+                    case "press": Host.MouseDown(0, new Vector3(float.Parse(rest.Split(' ')[0]), float.Parse(rest.Split(' ')[1]))); break;
                     case "open": Open(rest); break;
-                    case "print": tipsShown = Print(tipsShown); break;
-                    case "received": received = PrintReceived(server, received); break;
+                    case "view": View(rest); break;
+                    case "call": Call(rest); break;
+                    case "print": tipsShown = Print(tipsShown, rest); break;
+                    case "received": received = PrintReceived(server, received, rest); break;
                     default: Console.WriteLine("unknown command"); break;
                 }
                 Engine.RunFrames(1);
@@ -104,29 +122,97 @@ public static class Program
     {
         string[] p = rest.Split(' ', 2);
         Type type = ClientType(p[0]);
-        object panel = typeof(UIManager).GetMethod("GetUIPanel").MakeGenericMethod(type).Invoke(null, null);
-        var args = p.Length > 1 ? JArray.Parse(p[1]) : new JArray();
-        MethodInfo open = type.GetMethods().First(m => m.Name == "Open" && m.GetParameters().Length == args.Count);
-        open.Invoke(panel, open.GetParameters().Select((q, i) => args[i].ToObject(q.ParameterType)).ToArray());
+        Invoke(typeof(UIManager).GetMethod("GetUIPanel").MakeGenericMethod(type).Invoke(null, null), "Open", p.Length > 1 ? p[1] : "[]", p[0]);
     }
 
-    private static int Print(int tipsShown)
+    private static void View(string rest)
     {
-        foreach (UIPanel panel in UIManager.OpenPanels)
+        string[] p = rest.Split(' ');
+        var com = (IUIGeneral)Activator.CreateInstance(ClientType(p[0]));
+        GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(com.GetResPath()));
+        go.name = p.Length > 1 ? p[1] : p[0];
+        com.InitGeneralObjects(go);
+        s_Views[go.name] = (com, go);
+    }
+
+    private static void Call(string rest)
+    {
+        string[] p = rest.Split(' ', 3);
+        object target = s_Views.TryGetValue(p[0], out var view) ? view.com : UIManager.OpenPanels.FirstOrDefault(q => q.GetType().Name == p[0]);
+        target ??= typeof(Manager<>).MakeGenericType(ClientType(p[0])).GetProperty("Instance").GetValue(null);
+        Invoke(target, p[1], p.Length > 2 ? p[2] : "[]", p[0]);
+    }
+
+    private static void Invoke(object target, string name, string json, string label)
+    {
+        var args = JArray.Parse(json);
+        MethodInfo method = target.GetType().GetMethods().First(m => m.Name == name && m.GetParameters().Length == args.Count);
+        method.Invoke(target, method.GetParameters().Select((q, i) => Argument(q.ParameterType, args[i], label + "." + name)).ToArray());
+    }
+
+    private static object Argument(Type type, JToken json, string label)
+    {
+        if (typeof(IMessage).IsAssignableFrom(type))
+            return JsonParser.Default.Parse(json.ToString(), (Google.Protobuf.Reflection.MessageDescriptor)type.GetProperty("Descriptor").GetValue(null));
+        if (typeof(Delegate).IsAssignableFrom(type)) return Reporter(type, label);
+        object value = json.ToObject(type);
+        foreach (FieldInfo f in type.GetFields().Where(f => value != null && typeof(Delegate).IsAssignableFrom(f.FieldType)))
+            f.SetValue(value, Reporter(f.FieldType, label + "." + f.Name));
+        return value;
+    }
+
+    /// <summary>A callback that prints its arguments.</summary>
+    private static Delegate Reporter(Type type, string label)
+    {
+        ParameterExpression[] ps = type.GetMethod("Invoke").GetParameters().Select(q => Expression.Parameter(q.ParameterType)).ToArray();
+        return Expression.Lambda(type, Expression.Call(typeof(Program).GetMethod(nameof(Report)), Expression.Constant(label),
+            Expression.NewArrayInit(typeof(object), ps.Select(q => Expression.Convert(q, typeof(object))))), ps).Compile();
+    }
+
+    public static void Report(string label, object[] args) =>
+        Console.WriteLine("callback " + label + "(" + string.Join(", ", args.Select(Show)) + ")");
+
+    private static readonly JsonFormatter s_Json = new JsonFormatter(JsonFormatter.Settings.Default.WithFormatDefaultValues(true));
+
+    private static string Show(object value) => value switch
+    {
+        null => "null",
+        string or ValueType => value.ToString(),
+        IMessage m => s_Json.Format(m),
+        IEnumerable e => "[" + string.Join(",", e.Cast<object>().Select(Show)) + "]",
+        _ => Newtonsoft.Json.JsonConvert.SerializeObject(value)
+    };
+
+    private static int Print(int tipsShown, string only)
+    {
+        var shown = UIManager.OpenPanels.Select(q => (q.GetType().Name, q.gameObject))
+            .Concat(s_Views.Select(v => (v.Key, v.Value.go)));
+        foreach ((string name, GameObject go) in shown.Where(v => only.Length == 0 || v.Item1 == only))
         {
-            Console.WriteLine("[" + panel.GetType().Name + "]" + (panel.gameObject.activeSelf ? "" : " (hidden)"));
-            foreach (TMP_Text text in panel.gameObject.GetComponentsInChildren<TMP_Text>())
-                if (text.text.Length > 0) Console.WriteLine("  " + Host.PathOf(text.gameObject).Substring(Host.PathOf(panel.gameObject).Length + 1) + ": " + text.text);
+            // A plain panel (whose content is not among the scripts) shows the arguments it was opened with.
+            UIPanel plain = UIManager.OpenPanels.FirstOrDefault(q => q.gameObject == go && q is PlainPanel);
+            string fields = plain == null ? "" : string.Concat(plain.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly).Select(f => " " + f.Name + "=" + Show(f.GetValue(plain))));
+            Console.WriteLine("[" + name + "]" + (go.activeSelf ? "" : " (hidden)") + fields);
+            foreach (TMP_Text text in go.GetComponentsInChildren<TMP_Text>())
+                if (text.text.Length > 0) Console.WriteLine("  " + Host.PathOf(text.gameObject).Substring(Host.PathOf(go).Length + 1) + ": " + text.text);
         }
         var tips = Manager<NotifyManager>.Instance.Tips;
         for (; tipsShown < tips.Count; tipsShown++) Console.WriteLine("tip: " + tips[tipsShown]);
         return tipsShown;
     }
 
-    private static int PrintReceived(GameServer.GameServerStub server, int shown)
+    private static int PrintReceived(GameServer.GameServerStub server, int shown, string rest)
     {
+        string[] p = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        for (int i = 0; i + 1 < p.Length; i += 2) s_Decode[(int)Enum.Parse(typeof(LSSPROTO), p[i])] = ClientType(p[i + 1]);
+        System.Threading.Thread.Sleep(200); // the frames the client just sent reach the stand-in's thread
         var all = server.Received.ToArray();
-        for (; shown < all.Length; shown++) Console.WriteLine("server got " + (LSSPROTO)all[shown].Code + " (" + all[shown].Body.Length + " bytes)");
+        for (; shown < all.Length; shown++)
+        {
+            var frame = all[shown];
+            Console.WriteLine("server got " + (LSSPROTO)frame.Code + (s_Decode.TryGetValue(frame.Code, out Type type)
+                ? " " + Show(((MessageParser)type.GetProperty("Parser").GetValue(null)).ParseFrom(frame.Body)) : " (" + frame.Body.Length + " bytes)"));
+        }
         return shown;
     }
 }
