@@ -11,11 +11,14 @@
 //   send CODE MESSAGE JSON      the server stand-in sends a message (LSSPROTO code, Proto type, JSON body)
 //   pointer PATH                a pointer click on an object's click handler (no button)
 //   press X Y                   press the left mouse button at a screen point
-//   open PANEL [JSON-ARRAY]     open a panel through the UI manager, its Open arguments as JSON
+//   open PANEL [JSON-ARRAY]     open a panel through the UI manager, its Open arguments as JSON (trailing
+//                               optional ones may be left out; an object argument names its type in "$type")
 //   view COM [NAME]             make a sub-view (an IUIGeneral, e.g. Com_SkillPanel) as a root object NAME
+//                               (in place of an earlier one of that name)
 //   call TARGET METHOD [JSON-ARRAY]  call a method of a made view (by NAME), an open panel or a manager
 //                               (by type); a message argument is protobuf JSON, a callback argument
 //                               prints "callback TARGET.METHOD(args)" when called
+//   close PANEL                 close an open panel through the UI manager
 //   print [NAME]                the open panels and made views (or only the one named) with their texts, and the
 //                               new tips; a plain panel (content not among the scripts) shows its Open arguments
 //   show PATH...                the state of each open panel's objects of that path: active, text, input,
@@ -75,6 +78,7 @@ public static class Program
                     case "open": Open(rest); break;
                     case "view": View(rest); break;
                     case "call": Call(rest); break;
+                    case "close": UIManager.OpenPanels.First(q => q.GetType().Name == rest).Close(); break;
                     case "print": tipsShown = Print(tipsShown, rest); break;
                     case "received": received = PrintReceived(server, received, rest); break;
                     default: Console.WriteLine("unknown command"); break;
@@ -138,6 +142,7 @@ public static class Program
         var com = (IUIGeneral)Activator.CreateInstance(ClientType(p[0]));
         GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(com.GetResPath()));
         go.name = p.Length > 1 ? p[1] : p[0];
+        if (s_Views.TryGetValue(go.name, out var old)) UnityEngine.Object.Destroy(old.go);
         com.InitGeneralObjects(go);
         s_Views[go.name] = (com, go);
     }
@@ -153,15 +158,48 @@ public static class Program
     private static void Invoke(object target, string name, string json, string label)
     {
         var args = JArray.Parse(json);
-        MethodInfo method = target.GetType().GetMethods().First(m => m.Name == name && m.GetParameters().Length == args.Count);
-        method.Invoke(target, method.GetParameters().Select((q, i) => Argument(q.ParameterType, args[i], label + "." + name)).ToArray());
+        // The overload whose leading parameters take the JSON values by kind; the rest keep their defaults
+        // (a left-out callback prints its call).
+        foreach (MethodInfo method in target.GetType().GetMethods().Where(m => m.Name == name).OrderBy(m => m.GetParameters().Length)
+            .Where(m => m.GetParameters().Length >= args.Count && m.GetParameters().Skip(args.Count).All(q => q.IsOptional)
+                && m.GetParameters().Take(args.Count).Select((q, i) => Takes(q.ParameterType, args[i])).All(t => t)))
+        {
+            object[] values;
+            try
+            {
+                values = method.GetParameters().Select((q, i) => i < args.Count ? Argument(q.ParameterType, args[i], label + "." + name)
+                    : typeof(Delegate).IsAssignableFrom(q.ParameterType) ? Reporter(q.ParameterType, label + "." + name) : q.DefaultValue).ToArray();
+            }
+            catch (Exception)
+            {
+                continue; // another overload reads these values
+            }
+            method.Invoke(target, values);
+            return;
+        }
+        throw new ArgumentException("no " + name + " takes " + json);
     }
+
+    private static bool Takes(Type type, JToken json) => json.Type switch
+    {
+        JTokenType.Boolean => type == typeof(bool),
+        JTokenType.Integer => type.IsPrimitive && type != typeof(bool) || type.IsEnum,
+        JTokenType.Float => type == typeof(float) || type == typeof(double),
+        JTokenType.String => type == typeof(string) || type.IsEnum,
+        JTokenType.Null => !type.IsValueType,
+        _ => !type.IsPrimitive && type != typeof(string)
+    };
 
     private static object Argument(Type type, JToken json, string label)
     {
         if (typeof(IMessage).IsAssignableFrom(type))
             return JsonParser.Default.Parse(json.ToString(), (Google.Protobuf.Reflection.MessageDescriptor)type.GetProperty("Descriptor").GetValue(null));
         if (typeof(Delegate).IsAssignableFrom(type)) return Reporter(type, label);
+        if (type == typeof(object) && json is JObject typed && typed["$type"] != null)
+        {
+            type = ClientType((string)typed["$type"]);
+            typed.Remove("$type");
+        }
         object value = json.ToObject(type);
         foreach (FieldInfo f in type.GetFields().Where(f => value != null && typeof(Delegate).IsAssignableFrom(f.FieldType)))
             f.SetValue(value, Reporter(f.FieldType, label + "." + f.Name));
