@@ -187,6 +187,7 @@ public class WalkSystem
             }
             m_Path = path;
             m_Node = 0;
+            m_StepLeft = 0;
             MonoSingleton<MapManager>.instance.SetPathNavigate(path);
         });
         if (m_Finding == null)

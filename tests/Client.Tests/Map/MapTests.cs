@@ -284,6 +284,20 @@ public class MapTests : IDisposable
     }
 
     [Fact]
+    public void AClickMidStepWalksTheNewRouteFromTheCellReached()
+    {
+        Assert.True(Load(101));
+        CharacterEntity player = Manager<PlayerManager>.Instance.CreatePlayerEntity(new Vector2Int(1, 1));
+        int lines = Debug.Lines.Count;
+        Click(new Vector2Int(10, 1));
+        Assert.True(Engine.RunUntil(() => player.location != new Vector2Int(1, 1)));
+        Frames(2);
+        Click(new Vector2Int(1, 2));
+        Assert.True(Engine.RunUntil(() => player.location == new Vector2Int(1, 2) && !player.walkSys.IsMoving));
+        Assert.DoesNotContain(Debug.Lines.Skip(lines), l => l.StartsWith("exception"));
+    }
+
+    [Fact]
     public void AnEnemyStillThereAfterTheBattleDropsTheWalk()
     {
         Assert.True(Load(101));
