@@ -1,8 +1,9 @@
 // The host's part for the client, as Unity would play it: starts the server stand-in on 127.0.0.1,
 // puts the start object on a GameObject, runs frames and delivers the input lines read from a file
 // or stdin:
-//   frames N [SECONDS]          run N frames of 1/30 s (or of the given length)
-//   click PATH [PATH...]        click buttons or toggles ("Name" or "Parent/Name"), all in one frame
+//   frames N [SECONDS]          run N frames of 1/30 s (or of the given length), letting worker threads run
+//   click PATH [PATH...]        click buttons or toggles ("Name" or "Parent/Name"), or other click
+//                               handlers, all in one frame
 //   tab PATH INDEX              click the button of the INDEX-th tab under PATH (tabs share one name)
 //   toggle PATH on|off          set a toggle
 //   slide PATH VALUE            set a slider
@@ -19,10 +20,12 @@
 //                               (by type); a message argument is protobuf JSON, a callback argument
 //                               prints "callback TARGET.METHOD(args)" when called
 //   close PANEL                 close an open panel through the UI manager
-//   print [NAME]                the open panels and made views (or only the one named) with their texts, and the
-//                               new tips; a plain panel (content not among the scripts) shows its Open arguments
+//   print [NAME]                the open panels and made views (or only the one named) with their texts, the
+//                               player on the map, and the new tips; a plain panel (content not among the scripts) shows its Open arguments
 //   show PATH...                the state of each open panel's objects of that path: active, text, input,
 //                               dropdown, slider, toggle, image, rotation
+//   clickmap X Y [right]        a mouse click on a map cell (the left button, or the right)
+//   log                         the client's new log lines
 //   received [CODE PROTOTYPE]...  what the server stand-in has received; frames of a code named here
 //                               (now or before) are shown as that message's JSON
 using System;
@@ -52,7 +55,7 @@ public static class Program
         start.SettingsFile = settings;
         Engine.RunFrames(1);
         TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
-        int tipsShown = 0, received = 0;
+        int tipsShown = 0, received = 0, logged = 0;
         for (string line; (line = input.ReadLine()) != null;)
         {
             line = line.Trim();
@@ -64,8 +67,8 @@ public static class Program
             {
                 switch (parts[0])
                 {
-                    case "frames": Engine.RunFrames(int.Parse(rest.Split(' ')[0]), rest.Contains(' ') ? float.Parse(rest.Split(' ')[1]) : 1f / 30f); break;
-                    case "click": foreach (string path in rest.Split(' ')) Host.Click(path); break;
+                    case "frames": if (rest.Contains(' ')) Engine.RunFrames(int.Parse(rest.Split(' ')[0]), float.Parse(rest.Split(' ')[1])); else Engine.RunUntil(() => false, int.Parse(rest)); break;
+                    case "click": foreach (string path in rest.Split(' ')) if (Host.Find(path)?.GetComponent<UnityEngine.UI.Selectable>() != null) Host.Click(path); else Host.PointerClick(path); break;
                     case "tab": Host.Find(rest.Split(' ')[0]).transform.GetChild(int.Parse(rest.Split(' ')[1])).Find("button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke(); break;
                     case "select": Host.Select(rest.Split(' ')[0], int.Parse(rest.Split(' ')[1])); break;
                     case "show": foreach (string path in rest.Split(' ')) ShowState(path); break;
@@ -81,6 +84,8 @@ public static class Program
                     case "close": UIManager.OpenPanels.First(q => q.GetType().Name == rest).Close(); break;
                     case "print": tipsShown = Print(tipsShown, rest); break;
                     case "received": received = PrintReceived(server, received, rest); break;
+                    case "clickmap": ClickMap(rest.Split(' ')); break;
+                    case "log": for (; logged < Debug.Lines.Count; logged++) Console.WriteLine(Debug.Lines[logged]); break;
                     default: Console.WriteLine("unknown command"); break;
                 }
                 Engine.RunFrames(1);
@@ -108,6 +113,7 @@ public static class Program
         var json = JObject.Parse(sample);
         json["Port"] = port;
         json["AssetFolder"] = Path.Combine(root, "002_part");
+        json["MapFolder"] = Path.Combine(root, "example", (string)json["MapFolder"]);
         json["ConfigFolder"] = Path.Combine(root, "002_part", "assets", "config");
         string data = Path.Combine(Path.GetTempPath(), "client-example-" + Environment.ProcessId);
         Directory.CreateDirectory(data);
@@ -247,6 +253,22 @@ public static class Program
         }
     }
 
+    /// <summary>A mouse click on a map cell: the cursor moves over it for a frame, then the button goes down and up.</summary>
+    private static void ClickMap(string[] p)
+    {
+        Camera cam = MonoSingleton<CameraManager>.instance.MainCamera;
+        Vector2 d = MapManager.LocationToWorldPos(int.Parse(p[0]), int.Parse(p[1])) - (Vector2)cam.transform.position;
+        var pos = new Vector3((d.x / (cam.orthographicSize * cam.aspect) + 1) / 2 * Screen.width, (d.y / cam.orthographicSize + 1) / 2 * Screen.height);
+        int button = p.Length > 2 && p[2] == "right" ? 1 : 0;
+        Host.MouseMove(pos);
+        Engine.RunFrames(1);
+        Host.MouseDown(button, pos);
+        Engine.RunFrames(1);
+        Host.MouseUp(button);
+    }
+
+    private static int s_ToolTipsShown;
+
     private static int Print(int tipsShown, string only)
     {
         var shown = UIManager.OpenPanels.Select(q => (q.GetType().Name, q.gameObject))
@@ -260,8 +282,12 @@ public static class Program
             foreach (TMP_Text text in go.GetComponentsInChildren<TMP_Text>())
                 if (text.text.Length > 0) Console.WriteLine("  " + Host.PathOf(text.gameObject).Substring(Host.PathOf(go).Length + 1) + ": " + text.text);
         }
+        CharacterEntity player = Manager<PlayerManager>.Instance.playerEntity;
+        if (player != null) Console.WriteLine("player at " + player.location + " facing " + player.direction + (player.walkSys.IsMoving ? ", walking" : ""));
         var tips = Manager<NotifyManager>.Instance.Tips;
         for (; tipsShown < tips.Count; tipsShown++) Console.WriteLine("tip: " + tips[tipsShown]);
+        var gains = Manager<NotifyManager>.Instance.ToolTips;
+        for (; s_ToolTipsShown < gains.Count; s_ToolTipsShown++) Console.WriteLine("tip: " + gains[s_ToolTipsShown]);
         return tipsShown;
     }
 

@@ -66,6 +66,7 @@ public class GameStart : MonoBehaviour
         _ = Manager<TeamManager>.Instance;
         _ = Manager<MultiClientManager>.Instance;
         _ = Manager<ItemManager>.Instance;
+        _ = Manager<PlayerManager>.Instance;
         _ = Manager<ShopManager>.Instance;
         _ = Manager<RechargeManager>.Instance;
         _ = Manager<CollectionManager>.Instance;

@@ -187,6 +187,7 @@ public class WalkSystem
             }
             m_Path = path;
             m_Node = 0;
+            m_StepLeft = 0;
             MonoSingleton<MapManager>.instance.SetPathNavigate(path);
         });
         if (m_Finding == null)
@@ -306,10 +307,33 @@ public class PlayerManager : Manager<PlayerManager>
         return playerEntity;
     }
 
+    protected override void OnInit()
+    {
+        Manager<NetManager>.Instance.Register(LSSPROTO.LSSPROTO_MAP_CHANGE_FUNC, OnMapChange);
+    }
+
     protected override void OnDestroy()
     {
+        Manager<NetManager>.Instance.Unregister(LSSPROTO.LSSPROTO_MAP_CHANGE_FUNC, OnMapChange);
         if (playerEntity != null)
             UnityEngine.Object.Destroy(playerEntity.gameObject);
+    }
+
+    /// <summary>The server moves the player: the floor is loaded, then the player stands at the cell.</summary>
+    private void OnMapChange(byte[] data)
+    {
+        var msg = NetManager.ReadMsg<Proto_SC_MapChange>(data);
+        MapManager.MapLoading = true;
+        MonoSingleton<MapManager>.instance.LoadMapByFloor(msg.MapId, msg.Floor, MapManager.GetMapFileNameByFloor(msg.MapId, 0, msg.Floor), msg.Ver, ok =>
+        {
+            MapManager.MapLoading = false;
+            if (!ok)
+                return;
+            if (playerEntity == null)
+                CreatePlayerEntity(new Vector2Int(msg.X, msg.Y));
+            else
+                playerEntity.SetLocation(new Vector2Int(msg.X, msg.Y));
+        });
     }
 }
 

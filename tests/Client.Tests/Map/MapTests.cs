@@ -253,8 +253,9 @@ public class MapTests : IDisposable
     [Fact]
     public void ClickWalksThereRightClickLooksAndAnEnemyStopsTheWalkUntilItIsBeaten()
     {
-        Assert.True(Load(101));
-        CharacterEntity player = Manager<PlayerManager>.Instance.CreatePlayerEntity(new Vector2Int(2, 5));
+        m_Client.Send(LSSPROTO.LSSPROTO_MAP_CHANGE_FUNC, new Proto_SC_MapChange { Floor = 101, X = 2, Y = 5 });
+        Assert.True(Engine.RunUntil(() => Manager<PlayerManager>.Instance.playerEntity != null));
+        CharacterEntity player = Manager<PlayerManager>.Instance.playerEntity;
         Click(new Vector2Int(5, 5));
         Assert.True(Map.clickFlagGameObject.activeSelf);
         Assert.Equal((Vector3)MapManager.LocationToWorldPos(5, 5), Map.clickFlagTransform.position);
@@ -281,6 +282,20 @@ public class MapTests : IDisposable
         Frames(25);
         Assert.Equal(stop, player.location);
         Assert.True(Engine.RunUntil(() => player.location == new Vector2Int(7, 2), 30));
+    }
+
+    [Fact]
+    public void AClickMidStepWalksTheNewRouteFromTheCellReached()
+    {
+        Assert.True(Load(101));
+        CharacterEntity player = Manager<PlayerManager>.Instance.CreatePlayerEntity(new Vector2Int(1, 1));
+        int lines = Debug.Lines.Count;
+        Click(new Vector2Int(10, 1));
+        Assert.True(Engine.RunUntil(() => player.location != new Vector2Int(1, 1)));
+        Frames(2);
+        Click(new Vector2Int(1, 2));
+        Assert.True(Engine.RunUntil(() => player.location == new Vector2Int(1, 2) && !player.walkSys.IsMoving));
+        Assert.DoesNotContain(Debug.Lines.Skip(lines), l => l.StartsWith("exception"));
     }
 
     [Fact]
