@@ -290,7 +290,7 @@ public class CharacterEntity : EntityBase
     }
 }
 
-/// <summary>The signed-in character on the map.</summary>
+/// <summary>The signed-in character on the map: the server's moves of it and the weather around it.</summary>
 public class PlayerManager : Manager<PlayerManager>
 {
     public CharacterEntity playerEntity { get; private set; }
@@ -310,13 +310,22 @@ public class PlayerManager : Manager<PlayerManager>
     protected override void OnInit()
     {
         Manager<NetManager>.Instance.Register(LSSPROTO.LSSPROTO_MAP_CHANGE_FUNC, OnMapChange);
+        Manager<NetManager>.Instance.Register(LSSPROTO.LSSPROTO_WEATHER_FUNC, OnWeather);
     }
 
     protected override void OnDestroy()
     {
         Manager<NetManager>.Instance.Unregister(LSSPROTO.LSSPROTO_MAP_CHANGE_FUNC, OnMapChange);
+        Manager<NetManager>.Instance.Unregister(LSSPROTO.LSSPROTO_WEATHER_FUNC, OnWeather);
         if (playerEntity != null)
             UnityEngine.Object.Destroy(playerEntity.gameObject);
+    }
+
+    /// <summary>The weather around the player, as the server sends it.</summary>
+    private void OnWeather(byte[] data)
+    {
+        var msg = NetManager.ReadMsg<Proto_SC_Weather>(data);
+        MapEffectManager.ChangeEffect(msg.Effect, msg.Level, msg.Option);
     }
 
     /// <summary>The server moves the player: the floor is loaded, then the player stands at the cell.</summary>

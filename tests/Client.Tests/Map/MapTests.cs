@@ -359,7 +359,7 @@ public class MapTests : IDisposable
         bool On(string name) => Host.Find(name).activeSelf;
         (bool, bool, bool) Weather(int effect)
         {
-            MapEffectManager.ChangeEffect(effect, 0, "");
+            m_Client.Send(LSSPROTO.LSSPROTO_WEATHER_FUNC, new Proto_SC_Weather { Effect = effect });
             return (On("RainEffect"), On("SnowyEffect"), On("CloudyEffect"));
         }
         Assert.Equal((false, false, false), (On("RainEffect"), On("SnowyEffect"), On("CloudyEffect")));
