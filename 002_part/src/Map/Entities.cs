@@ -290,7 +290,10 @@ public class CharacterEntity : EntityBase
     }
 }
 
-/// <summary>The signed-in character on the map: the server's moves of it and the weather around it.</summary>
+/// <summary>
+/// The signed-in character on the map: the server's moves of it, the characters shown around it and the
+/// weather.
+/// </summary>
 public class PlayerManager : Manager<PlayerManager>
 {
     public CharacterEntity playerEntity { get; private set; }
@@ -311,14 +314,28 @@ public class PlayerManager : Manager<PlayerManager>
     {
         Manager<NetManager>.Instance.Register(LSSPROTO.LSSPROTO_MAP_CHANGE_FUNC, OnMapChange);
         Manager<NetManager>.Instance.Register(LSSPROTO.LSSPROTO_WEATHER_FUNC, OnWeather);
+        Manager<NetManager>.Instance.Register(LSSPROTO.LSSPROTO_MAP_CHARACTER_FUNC, OnMapCharacter);
     }
 
     protected override void OnDestroy()
     {
         Manager<NetManager>.Instance.Unregister(LSSPROTO.LSSPROTO_MAP_CHANGE_FUNC, OnMapChange);
         Manager<NetManager>.Instance.Unregister(LSSPROTO.LSSPROTO_WEATHER_FUNC, OnWeather);
+        Manager<NetManager>.Instance.Unregister(LSSPROTO.LSSPROTO_MAP_CHARACTER_FUNC, OnMapCharacter);
         if (playerEntity != null)
             UnityEngine.Object.Destroy(playerEntity.gameObject);
+    }
+
+    /// <summary>A character the server shows on the map, or hides (an enemy beaten); kept by its index.</summary>
+    private void OnMapCharacter(byte[] data)
+    {
+        var msg = NetManager.ReadMsg<Proto_SC_MapCharacter>(data);
+        var character = new CharacterData { objindex = msg.ObjIndex, x = msg.X, y = msg.Y, charEntityType = (CharacterEntityType)msg.Type, hide = msg.Hide };
+        int index = EntityDataHolder.Datas.FindIndex(d => d.objindex == msg.ObjIndex);
+        if (index < 0)
+            EntityDataHolder.Datas.Add(character);
+        else
+            EntityDataHolder.Datas[index] = character;
     }
 
     /// <summary>The weather around the player, as the server sends it.</summary>

@@ -269,7 +269,7 @@ public class MapTests : IDisposable
         Assert.Equal(EDirection.Up, player.direction);
         Assert.False(player.walkSys.IsMoving);
 
-        EntityDataHolder.Datas.Add(new CharacterData { objindex = 9, x = 7, y = 2 });
+        m_Client.Send(LSSPROTO.LSSPROTO_MAP_CHARACTER_FUNC, new Proto_SC_MapCharacter { ObjIndex = 9, X = 7, Y = 2 });
         Click(new Vector2Int(7, 2));
         Assert.Equal(9, m_Client.Received<Proto_CS_NpcMessage>(LSSPROTO.LSSPROTO_NPC_MESSAGE_FUNC).ObjIndex);
         Assert.False(player.walkSys.IsMoving);
@@ -277,7 +277,7 @@ public class MapTests : IDisposable
         Assert.InRange((stop - new Vector2Int(7, 2)).sqrMagnitude, 1, 2);
         BattleDataHolder.IsInBattle = true;
         Frames(10);
-        EntityDataHolder.Datas[0] = EntityDataHolder.Datas[0] with { hide = true };
+        m_Client.Send(LSSPROTO.LSSPROTO_MAP_CHARACTER_FUNC, new Proto_SC_MapCharacter { ObjIndex = 9, X = 7, Y = 2, Hide = true });
         BattleDataHolder.IsInBattle = false;
         Frames(25);
         Assert.Equal(stop, player.location);
@@ -303,7 +303,7 @@ public class MapTests : IDisposable
     {
         Assert.True(Load(101));
         CharacterEntity player = Manager<PlayerManager>.Instance.CreatePlayerEntity(new Vector2Int(5, 2));
-        EntityDataHolder.Datas.Add(new CharacterData { objindex = 9, x = 7, y = 2 });
+        m_Client.Send(LSSPROTO.LSSPROTO_MAP_CHARACTER_FUNC, new Proto_SC_MapCharacter { ObjIndex = 9, X = 7, Y = 2 });
         Click(new Vector2Int(7, 2));
         Assert.NotNull(m_Client.Received<Proto_CS_NpcMessage>(LSSPROTO.LSSPROTO_NPC_MESSAGE_FUNC));
         Vector2Int stop = player.location;
