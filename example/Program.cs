@@ -23,7 +23,7 @@
 //   print [NAME]                the open panels and made views (or only the one named) with their texts, the
 //                               player on the map, and the new tips; a plain panel (content not among the scripts) shows its Open arguments
 //   show PATH...                the state of each open panel's objects of that path: active, text, input,
-//                               dropdown, slider, toggle, image, rotation
+//                               dropdown, slider, toggle, not interactable, image, rotation
 //   clickmap X Y [right]        a mouse click on a map cell (the left button, or the right)
 //   log                         the client's new log lines
 //   received [CODE PROTOTYPE]...  what the server stand-in has received; frames of a code named here
@@ -247,6 +247,7 @@ public static class Program
             if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown dropdown) state += " option=" + dropdown.value + " " + dropdown.options[dropdown.value].text;
             if (go.GetComponent<UnityEngine.UI.Slider>() is UnityEngine.UI.Slider slider) state += " value=" + slider.value;
             if (go.GetComponent<UnityEngine.UI.Toggle>() is UnityEngine.UI.Toggle toggle) state += " on=" + toggle.isOn;
+            if (go.GetComponent<UnityEngine.UI.Selectable>() is UnityEngine.UI.Selectable selectable && !selectable.IsInteractable()) state += " not interactable";
             if (go.GetComponent<UnityEngine.UI.Image>()?.sprite is Sprite sprite) state += " sprite=" + sprite.name;
             if (go.transform.localEulerAngles.z != 0) state += " rotation=" + go.transform.localEulerAngles.z;
             Console.WriteLine("  " + path + ": " + state);
