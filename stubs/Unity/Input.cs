@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's mouse input, EventSystem pointer test and RectTransformUtility: the host
-// presses, releases and moves the mouse (Host.MouseDown/MouseUp/MouseMove, or Input.Press); a press or
+// presses, releases and moves the mouse (Host.MouseDown/MouseUp/MouseMove); a press or
 // release is seen by the next frame only. Screen points are the UI's own coordinates.
 namespace UnityEngine
 {
@@ -20,13 +20,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; internal set; }
         public static bool GetMouseButtonDown(int button) => s_Down[button];
         public static bool GetMouseButtonUp(int button) => s_Up[button];
-
-        /// <summary>Presses button 0 at the point for the next frame.</summary>
-        public static void Press(Vector2 position)
-        {
-            mousePosition = position;
-            s_Down[0] = true;
-        }
     }
 
     public static class RectTransformUtility

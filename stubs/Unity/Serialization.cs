@@ -6,10 +6,10 @@
 // name, and a GameObject entry with no such field is a plain child. Lines under a GameObject or
 // Transform entry are its children in the tree and belong to that entry's own parent when it is a
 // collector, else they are plain children. "name=value" pairs after the type set the entry's
-// properties (a Vector2 as "x,y"; "active=False" hides the entry's object), "+Type" adds a further
-// component to the entry's (or the root's) object, "@Name" places the entry's object under the object
-// of that name built before it (the entry stays where its line puts it in the ReferenceMap), and
-// "inactive" builds it inactive, "plain" keeps it out of every list and field. Art is blank: a sprite, texture or atlas path gives an empty object
+// properties (a Vector2 as "x,y"), "+Type" adds a further component to the entry's (or the root's)
+// object, "@Name" places the entry's object under the object of that name built before it (the entry
+// stays where its line puts it in the ReferenceMap), "inactive" builds it inactive, and "plain" keeps
+// it out of every list and field. Art is blank: a sprite, texture or atlas path gives an empty object
 // named after the path.
 using System;
 using System.Collections;
@@ -152,18 +152,12 @@ namespace UnityEngine
 
         /// <summary>
         /// Sets a "name=value" property of an entry (or of a component beside it), as the prefab's serialized
-        /// values would ("active" of a component entry sets its object's); a component property takes the
-        /// component of the object of that name built before it, or of a plain child of the root made for it
-        /// (e.g. "group=BattleGroup").
+        /// values would; a component property takes the component of the object of that name built before
+        /// it, or of a plain child of the root made for it (e.g. "group=BattleGroup").
         /// </summary>
         private static void SetValue(Object entry, string assignment, GameObject root)
         {
             string[] kv = assignment.Split('=');
-            if (kv[0] == "active" && entry is Component c)
-            {
-                c.gameObject.SetActive(bool.Parse(kv[1]));
-                return;
-            }
             PropertyInfo prop = entry.GetType().GetProperty(kv[0]);
             GameObject go = entry as GameObject ?? (entry as Component)?.gameObject;
             if (prop == null) entry = go.GetComponents<Component>().FirstOrDefault(o => (prop = o.GetType().GetProperty(kv[0])) != null);

@@ -74,13 +74,13 @@ public class ItemTooltipTests : IDisposable
     public void ThePressOutsideClosesAfterEightFramesUnlessRefilled()
     {
         Open(Sword());
-        Input.Press(new Vector2(5000, 5000));
+        Host.MouseDown(0, new Vector3(5000, 5000));
         Frames(8);
         Manager<ItemManager>.Instance.ShowItem(Sword(10));
         Frames(2);
         Assert.NotNull(Panel<ItemInfoPanel>());
         Manager<ItemManager>.Instance.OnEvent.Dispatch(ITEM_TYPE_EVENT.SHOW_ITEMINFO, new ItemInfoData { info = Sword(), _hidecallback = () => m_Hidden++ });
-        Input.Press(new Vector2(5000, 5000));
+        Host.MouseDown(0, new Vector3(5000, 5000));
         Frames(8);
         Assert.NotNull(Panel<ItemInfoPanel>());
         Frames(1);
