@@ -129,8 +129,7 @@ public static class Program
     {
         string[] p = rest.Split(' ', 3);
         int code = (int)Enum.Parse(typeof(LSSPROTO), p[0]);
-        var descriptor = (Google.Protobuf.Reflection.MessageDescriptor)ClientType(p[1]).GetProperty("Descriptor").GetValue(null);
-        IMessage msg = JsonParser.Default.Parse(p.Length > 2 ? p[2] : "{}", descriptor);
+        var msg = (IMessage)Argument(ClientType(p[1]), JToken.Parse(p.Length > 2 ? p[2] : "{}"), p[1]);
         server.Send(code, msg.ToByteArray());
         Engine.RunUntil(() => false, 10);
     }
@@ -247,7 +246,7 @@ public static class Program
             if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown dropdown) state += " option=" + dropdown.value + " " + dropdown.options[dropdown.value].text;
             if (go.GetComponent<UnityEngine.UI.Slider>() is UnityEngine.UI.Slider slider) state += " value=" + slider.value;
             if (go.GetComponent<UnityEngine.UI.Toggle>() is UnityEngine.UI.Toggle toggle) state += " on=" + toggle.isOn;
-            if (go.GetComponent<UnityEngine.UI.Selectable>() is UnityEngine.UI.Selectable selectable && !selectable.IsInteractable()) state += " not interactable";
+            if (go.GetComponent<UnityEngine.UI.Selectable>() is UnityEngine.UI.Selectable selectable && !selectable.interactable) state += " not interactable";
             if (go.GetComponent<UnityEngine.UI.Image>()?.sprite is Sprite sprite) state += " sprite=" + sprite.name;
             if (go.transform.localEulerAngles.z != 0) state += " rotation=" + go.transform.localEulerAngles.z;
             Console.WriteLine("  " + path + ": " + state);
