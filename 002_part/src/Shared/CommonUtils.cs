@@ -23,4 +23,10 @@ public static class TransformExtension
     {
         return transform as RectTransform;
     }
+
+    /// <summary>Destroys every child of the transform.</summary>
+    public static void RemoveChildren(this Transform transform)
+    {
+        foreach (Transform child in transform) Object.Destroy(child.gameObject);
+    }
 }
