@@ -9,7 +9,8 @@
 //   slide PATH VALUE            set a slider
 //   type PATH TEXT              type into an input field
 //   select PATH INDEX           choose a dropdown option
-//   send CODE MESSAGE JSON      the server stand-in sends a message (LSSPROTO code, Proto type, JSON body)
+//   send CODE MESSAGE JSON      the server stand-in sends a message (LSSPROTO code, Proto type, JSON body);
+//                               frames run until the client handled it
 //   pointer PATH                a pointer click on an object's click handler (no button)
 //   press X Y                   press the left mouse button at a screen point
 //   open PANEL [JSON-ARRAY]     open a panel through the UI manager, its Open arguments as JSON (trailing
@@ -53,6 +54,7 @@ public static class Program
         string settings = WriteSettings(root, server.Port);
         var start = new GameObject("GameStart").AddComponent<GameStart>();
         start.SettingsFile = settings;
+        UnityEngine.Random.InitState(1); // the same draws on every run
         Engine.RunFrames(1);
         TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
         int tipsShown = 0, received = 0, logged = 0;
@@ -125,12 +127,22 @@ public static class Program
 
     private static Type ClientType(string name) => typeof(GameStart).Assembly.GetType(name) ?? throw new ArgumentException("no type " + name);
 
+    private static readonly ICollection s_Inbox = (ICollection)typeof(NetClient).GetField("m_Inbox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(NetworkManager.Client);
+
     private static void Send(GameServer.GameServerStub server, string rest)
     {
         string[] p = rest.Split(' ', 3);
         int code = (int)Enum.Parse(typeof(LSSPROTO), p[0]);
         var msg = (IMessage)Argument(ClientType(p[1]), JToken.Parse(p.Length > 2 ? p[2] : "{}"), p[1]);
+        // As the tests' harness: frames run until the client handled the message (at most 600), then 10 more.
+        bool handled = false;
+        Action<byte[]> seen = _ => handled = true;
+        Manager<NetManager>.Instance.Register((LSSPROTO)code, seen);
+        int queued = s_Inbox.Count;
         server.Send(code, msg.ToByteArray());
+        System.Threading.SpinWait.SpinUntil(() => s_Inbox.Count > queued, 5000); // the client's reader has it before a frame runs
+        if (!Engine.RunUntil(() => handled, 600)) Console.WriteLine("not handled within 600 frames: " + p[0]);
+        Manager<NetManager>.Instance.Unregister((LSSPROTO)code, seen);
         Engine.RunUntil(() => false, 10);
     }
 
