@@ -55,8 +55,10 @@ public class Com_Tech : IUIGeneral
         m_Obj_Lock.SetActive(!tech.Use);
     }
 
+    /// <summary>A tap on an empty tech does nothing.</summary>
     public void OnClickBtn()
     {
+        if (m_Tech == null) return;
         m_OnClick?.Invoke(m_Magic, m_Tech);
     }
 }

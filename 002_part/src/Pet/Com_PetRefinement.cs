@@ -45,12 +45,16 @@ public class Com_PetRefinement : PetComBase
         ShowResult(false);
     }
 
-    /// <summary>flg marks a new pet, page or kept result, which ends an open reroll; without it the values are only redrawn.</summary>
+    /// <summary>
+    /// flg marks a new pet, page or kept result, which ends an open reroll; without it the values are only redrawn.
+    /// A pet update re-selects the same pet from new data with flg, and keeps the reroll open.
+    /// </summary>
     public void SetData(string uid, Proto_PetInfo info, bool flg)
     {
+        bool update = m_Pet != null && info != m_Pet && info.Index == m_Pet.Index && uid == m_Uid;
         m_Uid = uid;
         m_Pet = info;
-        if (flg && m_Info != null)
+        if (flg && m_Info != null && !update)
         {
             Finish();
         }

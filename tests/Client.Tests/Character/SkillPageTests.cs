@@ -53,6 +53,16 @@ public class SkillPageTests : CharacterFixture
     }
 
     [Fact]
+    public void ASkillWithoutItsFirstTechStillShowsThePage()
+    {
+        Show(5, Magic(0, 5, 2, Tech(1, T.BATTLE, true)));
+        Assert.Equal(("魔术师", "2/5", ""), (Text("Txt_Job"), Text("Txt_SkillNum"), Text("Txt_SkillDescribe")));
+        Assert.False(Active("Com_Tech1"));
+        Host.Click("Com_Tech2");
+        Assert.Equal("memo1", Text("Txt_SkillDescribe"));
+    }
+
+    [Fact]
     public void CountIsTheSlotsTheSkillsTakeAndTheLearnEntryNeedsRoomOutsideBattle()
     {
         var page = Show(3, Magic(0, 5, 1, Tech(0, T.BATTLE, true)), Magic(1, 6, 2, Tech(0, T.BATTLE, true)));

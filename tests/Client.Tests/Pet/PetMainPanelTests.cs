@@ -138,6 +138,8 @@ public class PetMainPanelTests : PetFixture
         Assert.False(Interactable("Btn_Close") || Interactable("Btn_Background") || Interactable("Tog_Tab_1") || Interactable("Com_PetHeadBtn_4/Tog_Head"));
         Frames(15);
         Assert.Equal(("20 31 25 10 5", "1"), (Text("Com_PetRefinement/Txt_After"), Text("Com_PetRefinement/Txt_Luck")));
+        SendPets("u1", Wolf, Snake);
+        Assert.True(Active("Com_PetRefinement/Btn_Save") && !Interactable("Btn_Close"));
         Host.Click("Com_PetRefinement/Btn_Reset");
         Assert.Null(Panel<PetResetConfirmPanel>());
         Assert.Equal("洗档", Sent<Proto_CS_PetReset>(LSSPROTO.LSSPROTO_PET_RESET_FUNC).Type);
