@@ -29,12 +29,14 @@ public static partial class PlayerDataHolder
         return pets;
     }
 
-    /// <summary>Puts each pet into the slot of its Index, empties the other slots and raises OnPetDataChanged.</summary>
+    /// <summary>Puts each pet into the slot of its Index, empties the other slots, takes the slot of the pet in the
+    /// Battle status (-1 for none) as the character's battlePetID and raises OnPetDataChanged.</summary>
     public static void SetPetDatas(string uid, IEnumerable<Proto_PetInfo> pets)
     {
         List<PetData> slots = GetPetDatasFromUid(uid);
         foreach (PetData slot in slots) slot.data = null;
         foreach (Proto_PetInfo pet in pets) slots[pet.Index].data = pet;
+        GetPlayerFromUid(uid).battlePetID = (short)slots.FindIndex(p => p.data?.DepartureBattleStatus == (int)PetDepartureBattleStatus.Battle);
         OnPetDataChanged?.Invoke(uid);
     }
 

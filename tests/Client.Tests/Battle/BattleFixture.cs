@@ -21,16 +21,21 @@ public abstract class BattleFixture : SettingsFixture
 
     protected BattleFixture()
     {
-        // u1 has skill 21 (tech 2 aimed at an enemy) in slot 0, and in pet slot 0 a pet with the fallback
-        // attack 73 (tech 0) and tech 1 (costs 5 MP).
+        // u1 has skill 21 (tech 2 aimed at an enemy) in slot 0, and in pet slot 0 the server's fighting pet
+        // with the fallback attack 73 (tech 0) and tech 1 (costs 5 MP).
         PlayerDataHolder.GetMagicDatasFromUid("u1")[0] = new MagicData { index = 0, skillId = 21, techs = new[] { null, null, Tech(21, 2) } };
-        PlayerDataHolder.GetPetDatasFromUid("u1")[0] = new PetData { data = new Proto_PetInfo { Mp = 10, PetSkills = { Tech(73, 0), Tech(9, 1, 5) } } };
         Assert.True(Engine.RunUntil(() => PlayerDataHolder.GetPlayerFromUid("u1") != null));
-        PlayerDataHolder.GetPlayerFromUid("u1").battlePetID = 0;
+        SendPets(Pet(0, PetDepartureBattleStatus.Battle));
         MonoSingleton<MapManager>.instance.currentMapData.InitMazeMapData(20, 20);
         Manager<PlayerManager>.Instance.CreatePlayerEntity(new Vector2Int(3, 4));
         Battle.OnEvent.Add((type, arg) => m_Events.Add((type, arg)));
     }
+
+    protected static Proto_PetInfo Pet(int index, PetDepartureBattleStatus status) =>
+        new Proto_PetInfo { Index = index, DepartureBattleStatus = (int)status, Mp = 10, PetSkills = { Tech(73, 0), Tech(9, 1, 5) } };
+
+    protected void SendPets(params Proto_PetInfo[] pets) =>
+        m_Client.Send(LSSPROTO.LSSPROTO_PET_LIST_FUNC, new Proto_SC_PetList { KUid = "u1", Pets = { pets } });
 
     /// <summary>Player u1 at 0 with pet 5 against enemy 10 (and what is added).</summary>
     protected static Proto_BattleChar[] Units(params Proto_BattleChar[] more) =>

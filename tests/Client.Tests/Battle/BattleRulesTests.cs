@@ -33,6 +33,19 @@ public class BattleRulesTests : BattleFixture
         Assert.Equal(FightProcessFlag.AllEnd, Battle.FightProcessFlag);
     }
 
+    [Fact]
+    public void ThePetStepIsForThePetSentInTheBattleStatus()
+    {
+        // Slot 0's pet (without the fallback attack) rests and slot 2's fights.
+        SendPets(new Proto_PetInfo { Index = 0 }, Pet(2, PetDepartureBattleStatus.Battle));
+        Enter();
+        Do(E.PLAYER_GUARD_OPERATION);
+        ClickUnit(10);
+        Sent("G", "W|0|A");
+        SendPets(Pet(2, PetDepartureBattleStatus.Rest));
+        Assert.Equal(-1, PlayerDataHolder.GetPlayerFromUid("u1").battlePetID);
+    }
+
     [Theory]
     [InlineData(BATTLE_TYPE.P_vs_E, "G", "W|1|A")]
     [InlineData(BATTLE_TYPE.P_vs_P, "N", "W|FF|FF")]
