@@ -9,10 +9,14 @@ public static partial class PlayerDataHolder
     /// <summary>Raised with the uid whose bag changed.</summary>
     public static event Action<string> OnItemDataChanged;
 
-    /// <summary>The bag of the uid, slot by slot (empty when none arrived).</summary>
+    /// <summary>The bag of the uid, slot by slot; the worn slots (below ItemManager.maxItemSize) are always there.</summary>
     public static List<ItemData> GetItemDatasFromUid(string uid)
     {
-        if (!s_Items.TryGetValue(uid ?? "", out List<ItemData> items)) s_Items[uid ?? ""] = items = new List<ItemData>();
+        if (!s_Items.TryGetValue(uid ?? "", out List<ItemData> items))
+        {
+            s_Items[uid ?? ""] = items = new List<ItemData>();
+            for (int i = 0; i < ItemManager.maxItemSize; i++) items.Add(new ItemData());
+        }
         return items;
     }
 

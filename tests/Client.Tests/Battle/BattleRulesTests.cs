@@ -46,6 +46,16 @@ public class BattleRulesTests : BattleFixture
         Assert.Equal(-1, PlayerDataHolder.GetPlayerFromUid("u1").battlePetID);
     }
 
+    [Fact]
+    public void AClickWithoutASelectionUsesTheUnitsConfiguredSkillWithNothingInTheBag()
+    {
+        Proto_BattleChar me = Unit(0);
+        me.Battleconfig.Add(new Proto_BattleConfig { Type = 3, Skillindex = 0, Techindex = 2 });
+        Enter(units: new[] { me, Unit(5), Unit(10) });
+        ClickUnit(10);
+        Sent("S|0|2|A");
+    }
+
     [Theory]
     [InlineData(BATTLE_TYPE.P_vs_E, "G", "W|1|A")]
     [InlineData(BATTLE_TYPE.P_vs_P, "N", "W|FF|FF")]
