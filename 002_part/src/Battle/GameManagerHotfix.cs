@@ -1,23 +1,26 @@
 using Hotfix.Core;
 using UnityEngine;
 
-/// <summary>The game's scene object: it holds the processers of the map and the battle, and runs the screen's transitions.</summary>
+/// <summary>The game's scene object: it holds the processers of the map and the battle, runs the screen's transitions and opens the battle's panel.</summary>
 public class GameManagerHotfix : MonoSingleton<GameManagerHotfix>
 {
     public MapProcesser mapProcesser;
     public BattleProcesser battleProcesser;
     private MEventHandle m_ScreenEffect;
+    private MEventHandle m_BattlePanel;
 
     protected override void Awake()
     {
         base.Awake();
         mapProcesser = new MapProcesser(this);
         m_ScreenEffect = SingletonExt<EventCenter>.Instance.ScreenEffect.Add(ScreenTransitionPanel.OnScreenEffect);
+        m_BattlePanel = Manager<BattleManager>.Instance.OnEvent.Add(BattlePanel.OnBattleEvent);
     }
 
     protected override void OnDestroy()
     {
         m_ScreenEffect.Dispose();
+        m_BattlePanel.Dispose();
         base.OnDestroy();
     }
 }

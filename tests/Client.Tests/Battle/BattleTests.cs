@@ -43,6 +43,47 @@ public class BattleTests : BattleFixture
     }
 
     [Fact]
+    public void TheBattlePanelsButtonsSendThePlayersAndThePetsCommands()
+    {
+        AutoConfig(player: 2);
+        // The bag holds only this medicine (the holder keeps earlier tests' items).
+        PlayerDataHolder.GetItemDatasFromUid("u1").ForEach(i => i.data = null);
+        m_Client.Send(LSSPROTO.LSSPROTO_ITEM_LIST_FUNC, new Proto_SC_ItemList { KUid = "u1", Items = { new Proto_ItemData { Index = 9, Name = "药", Type = 30, Target = (int)Enemy, UseFlag = true } } });
+        Enter();
+        Assert.Equal(Args(E.ROUND).Last().ToString(), Text("Txt_Round"));
+        Host.Click("Btn_Skill");
+        Host.Click("GRoll_List/CellPrefab0");
+        ClickUnit(10);
+        Host.Click("GRoll_PetSkill/CellPrefab1");
+        ClickUnit(10);
+        Sent("S|0|2|A", "W|1|A");
+        // Without a pet the player acts twice a round.
+        string[][] rounds = { new[] { "Btn_Guard", "Btn_Escape" }, new[] { "Btn_Position", "Btn_Item", "GRoll_List/CellPrefab0" }, new[] { "Btn_PetOut", "GRoll_List/CellPrefab0", "Btn_PetBack" } };
+        for (int round = 0; round < rounds.Length; round++)
+        {
+            Action("");
+            Round(round + 2, BP_FLAG.PET_MENU_NON, Units());
+            Assert.True(Engine.RunUntil(() => Host.Find("Obj_Player").activeSelf));
+            foreach (string button in rounds[round]) Host.Click(button);
+            if (round == 1)
+            {
+                Assert.Equal("药", Text("Txt_Choice"));
+                ClickUnit(10);
+            }
+        }
+        Sent("G", "E", "P", "I|9|A", "M|0", "M|FF");
+        Action("");
+        Round(5, BP_FLAG.PET, Units());
+        Assert.True(Engine.RunUntil(() => Host.Find("Obj_Player").activeSelf));
+        Host.SetToggle("Tog_Auto", true);
+        Sent("G", "W|1|A");
+        Host.SetToggle("Tog_Auto", false);
+        Assert.False(Battle.IsAutoBattle);
+        Exit();
+        Assert.Null(Panel<BattlePanel>());
+    }
+
+    [Fact]
     public void ClickingAUnitWithoutASelectionGivesItTheDefaultActions()
     {
         Enter();
