@@ -125,6 +125,10 @@ public class BattleRoleSelector
         List<BattleRole> valid = m_Roles.Values.Where(r => IsValid(target, actorIndex, r)).ToList();
         if (valid.Count == 0)
             return -1;
+        // While a living enemy is valid, auto picks among the enemies only.
+        List<BattleRole> enemies = valid.Where(r => !r.IsDead && r.Side != BattleRole.SideOf(actorIndex)).ToList();
+        if (enemies.Count > 0)
+            valid = enemies;
         BattleRole pick = mode == AutoSelectMode.LowHP ? valid.OrderBy(r => r.RoleData.Char.Hp).First() : valid[UnityEngine.Random.Range(0, valid.Count)];
         return CaculateSelectedIndex(TypeOf(target), pick);
     }

@@ -68,6 +68,17 @@ public class BattleRulesTests : BattleFixture
         Assert.Equal(FightProcessFlag.AllEnd, Battle.FightProcessFlag);
     }
 
+    [Fact]
+    public void AnAutoAttackPicksTheEnemyAndNotTheOwnPet()
+    {
+        AutoConfig(0);
+        Enter();
+        // A draw that takes the pet when all valid units are picked from.
+        Random.InitState(1);
+        Do(E.AUTO_OPERATION, true);
+        Sent("H|A", "W|1|A");
+    }
+
     [Theory]
     [InlineData(0, 2, 0, "S|0|2|A")]
     [InlineData(4, 0, 0, "H|A")]
