@@ -2260,7 +2260,7 @@ public class BattleProcesser : ProcesserBase
 
         // The skill is used only if its tech costs no more than the MP cached for the current
         // account. Otherwise the method falls back to a plain attack and returns false.
-        if (magic != null && magic.techs[techIndex].Fp <= m_PlayerMp)
+        if (magic != null && magic.techs[techIndex]?.Fp <= m_PlayerMp)
         {
             AutoSelectMode selectMode = AutoSelectMode.Random;
             // Skill ids 61 through 66 pick the target with the lowest HP. All other skills pick

@@ -55,11 +55,11 @@ public static partial class PlayerDataHolder
 {
     private static readonly Dictionary<string, Dictionary<int, MagicData>> s_Magics = new Dictionary<string, Dictionary<int, MagicData>>();
 
-    /// <summary>The skills of the uid by slot, 0..14; an empty slot holds null.</summary>
+    /// <summary>The skills of the uid by slot, 0..14; an empty slot holds a MagicData with useFlag 0.</summary>
     public static Dictionary<int, MagicData> GetMagicDatasFromUid(string uid)
     {
         if (!s_Magics.TryGetValue(uid ?? "", out Dictionary<int, MagicData> magics))
-            s_Magics[uid ?? ""] = magics = Enumerable.Range(0, 15).ToDictionary(i => i, i => (MagicData)null);
+            s_Magics[uid ?? ""] = magics = Enumerable.Range(0, 15).ToDictionary(i => i, i => new MagicData());
         return magics;
     }
 

@@ -56,6 +56,16 @@ public class BattleRulesTests : BattleFixture
         Sent("S|0|2|A");
     }
 
+    [Fact]
+    public void AManualSkillIsFoundPastTheEmptySkillSlots()
+    {
+        PlayerDataHolder.GetMagicDatasFromUid("u1")[14] = new MagicData { index = 14, skillId = 7, techs = new[] { Tech(7, 0) } };
+        Enter();
+        Do(E.PLAYER_TECH_OPERATION, Tech(7, 0));
+        ClickUnit(10);
+        Sent("S|E|0|A");
+    }
+
     [Theory]
     [InlineData(BATTLE_TYPE.P_vs_E, "G", "W|1|A")]
     [InlineData(BATTLE_TYPE.P_vs_P, "N", "W|FF|FF")]
