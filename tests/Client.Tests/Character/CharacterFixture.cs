@@ -33,7 +33,7 @@ public abstract class CharacterFixture : SettingsFixture
     {
         m_Views.ForEach(v => Object.Destroy(v));
         foreach (string uid in new[] { "u1", "u2" })
-            for (int i = 0; i < 15; i++) PlayerDataHolder.GetMagicDatasFromUid(uid)[i] = null;
+            for (int i = 0; i < 15; i++) PlayerDataHolder.GetMagicDatasFromUid(uid)[i] = new MagicData();
         BattleDataHolder.IsInBattle = false;
         base.Dispose();
     }

@@ -70,7 +70,7 @@ public class SkillPageTests : CharacterFixture
         page.RefreshSkill();
         Assert.False(Active("Com_Skill16"));
 
-        for (int i = 0; i < 2; i++) PlayerDataHolder.GetMagicDatasFromUid("u1")[i] = null;
+        for (int i = 0; i < 2; i++) PlayerDataHolder.GetMagicDatasFromUid("u1")[i] = new MagicData();
         page.RefreshSkill();
         Assert.Equal(("Lv.0", "0/0"), (Text("Txt_Level"), Text("Txt_SkillEXPValue")));
         Assert.True(Active("Obj_NoSkillText"));
