@@ -63,7 +63,7 @@ public static partial class PlayerDataHolder
         return magics;
     }
 
-    /// <summary>Takes the character's level, job, model and skills and raises OnPlayerDataChanged.</summary>
+    /// <summary>Takes the character's level, job, model, injury, encounter status and skills and raises OnPlayerDataChanged.</summary>
     public static void SetCharacterInfo(Proto_SC_CharacterInfo info)
     {
         PlayerData data = GetPlayerFromUid(info.KUid);
@@ -75,6 +75,8 @@ public static partial class PlayerDataHolder
         data.animationDataID = info.AnimationDataID;
         data.weaponsAnimid = info.WeaponsAnimid;
         data.baseAnimid = info.BaseAnimid;
+        data.Injury = info.Injury;
+        data.encounterStatus = info.EncounterStatus;
         Dictionary<int, MagicData> magics = GetMagicDatasFromUid(info.KUid);
         foreach (Proto_MagicData m in info.Magics)
         {

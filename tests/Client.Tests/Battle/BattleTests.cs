@@ -105,8 +105,11 @@ public class BattleTests : BattleFixture
     [Fact]
     public void ExitRestoresTheMapSendsTheEnvironmentAndShowsTheRewards()
     {
-        PlayerData u1 = PlayerDataHolder.GetPlayerFromUid("u1");
-        (u1.Injury, u1.encounterStatus, u1.etcFlag) = (1, 1, u1.etcFlag | PROTO_CHAR_FS.PROTO_CHAR_FS_BATTLE_INJURY);
+        // u1 is injured outside an arena and has the injury stop on.
+        Proto_PlayerData u1 = U1;
+        u1.EtcFlag |= (int)PROTO_CHAR_FS.PROTO_CHAR_FS_BATTLE_INJURY;
+        SendPlayers(u1);
+        m_Client.Send(LSSPROTO.LSSPROTO_CHARACTER_INFO_FUNC, new Proto_SC_CharacterInfo { KUid = "u1", Injury = 1, EncounterStatus = 1 });
         Enter();
         m_Client.Send(LSSPROTO.LSSPROTO_BATTLE_REWARD_FUNC, new Proto_SC_BattleReward
         {
