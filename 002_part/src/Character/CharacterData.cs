@@ -55,15 +55,15 @@ public static partial class PlayerDataHolder
 {
     private static readonly Dictionary<string, Dictionary<int, MagicData>> s_Magics = new Dictionary<string, Dictionary<int, MagicData>>();
 
-    /// <summary>The skills of the uid by slot, 0..14; an empty slot holds null.</summary>
+    /// <summary>The skills of the uid by slot, 0..14; an empty slot holds a MagicData with useFlag 0.</summary>
     public static Dictionary<int, MagicData> GetMagicDatasFromUid(string uid)
     {
         if (!s_Magics.TryGetValue(uid ?? "", out Dictionary<int, MagicData> magics))
-            s_Magics[uid ?? ""] = magics = Enumerable.Range(0, 15).ToDictionary(i => i, i => (MagicData)null);
+            s_Magics[uid ?? ""] = magics = Enumerable.Range(0, 15).ToDictionary(i => i, i => new MagicData());
         return magics;
     }
 
-    /// <summary>Takes the character's level, job, model and skills and raises OnPlayerDataChanged.</summary>
+    /// <summary>Takes the character's level, job, model, injury, encounter status and skills and raises OnPlayerDataChanged.</summary>
     public static void SetCharacterInfo(Proto_SC_CharacterInfo info)
     {
         PlayerData data = GetPlayerFromUid(info.KUid);
@@ -75,6 +75,8 @@ public static partial class PlayerDataHolder
         data.animationDataID = info.AnimationDataID;
         data.weaponsAnimid = info.WeaponsAnimid;
         data.baseAnimid = info.BaseAnimid;
+        data.Injury = info.Injury;
+        data.encounterStatus = info.EncounterStatus;
         Dictionary<int, MagicData> magics = GetMagicDatasFromUid(info.KUid);
         foreach (Proto_MagicData m in info.Magics)
         {

@@ -56,6 +56,16 @@ public class BattleRulesTests : BattleFixture
         Sent("S|0|2|A");
     }
 
+    [Fact]
+    public void AManualSkillIsFoundPastTheEmptySkillSlots()
+    {
+        PlayerDataHolder.GetMagicDatasFromUid("u1")[14] = new MagicData { index = 14, skillId = 7, techs = new[] { Tech(7, 0) } };
+        Enter();
+        Do(E.PLAYER_TECH_OPERATION, Tech(7, 0));
+        ClickUnit(10);
+        Sent("S|E|0|A");
+    }
+
     [Theory]
     [InlineData(BATTLE_TYPE.P_vs_E, "G", "W|1|A")]
     [InlineData(BATTLE_TYPE.P_vs_P, "N", "W|FF|FF")]
@@ -66,6 +76,17 @@ public class BattleRulesTests : BattleFixture
         Sent(player, pet);
         Assert.Equal(type == BATTLE_TYPE.P_vs_E, Battle.IsAutoBattle);
         Assert.Equal(FightProcessFlag.AllEnd, Battle.FightProcessFlag);
+    }
+
+    [Fact]
+    public void AnAutoAttackPicksTheEnemyAndNotTheOwnPet()
+    {
+        AutoConfig(0);
+        Enter();
+        // A draw that takes the pet when all valid units are picked from.
+        Random.InitState(1);
+        Do(E.AUTO_OPERATION, true);
+        Sent("H|A", "W|1|A");
     }
 
     [Theory]
