@@ -10,6 +10,7 @@
 //   type PATH TEXT              type into an input field
 //   select PATH INDEX           choose a dropdown option
 //   send CODE MESSAGE JSON      the server stand-in sends a message (LSSPROTO code, Proto type, JSON body)
+//   drop                        the server stand-in drops the client's connection
 //   pointer PATH                a pointer click on an object's click handler (no button)
 //   press X Y                   press the left mouse button at a screen point
 //   open PANEL [JSON-ARRAY]     open a panel through the UI manager, its Open arguments as JSON (trailing
@@ -76,6 +77,7 @@ public static class Program
                     case "slide": Host.SetSlider(rest.Split(' ')[0], float.Parse(rest.Split(' ')[1])); break;
                     case "type": Host.Type(rest.Split(' ', 2)[0], rest.Split(' ', 2).ElementAtOrDefault(1) ?? ""); break;
                     case "send": Send(server, rest); break;
+                    case "drop": server.Disconnect(); break;
                     case "pointer": Host.PointerClick(rest); break;
                     case "press": Host.MouseDown(0, new Vector3(float.Parse(rest.Split(' ')[0]), float.Parse(rest.Split(' ')[1]))); break;
                     case "open": Open(rest); break;
@@ -115,7 +117,8 @@ public static class Program
         json["AssetFolder"] = Path.Combine(root, "002_part");
         json["MapFolder"] = Path.Combine(root, "example", (string)json["MapFolder"]);
         json["ConfigFolder"] = Path.Combine(root, "002_part", "assets", "config");
-        string data = Path.Combine(Path.GetTempPath(), "client-example-" + Environment.ProcessId);
+        // One data folder, kept between starts as Unity keeps the app's: the ini, PlayerPrefs and the multi-client record.
+        string data = Path.Combine(Path.GetTempPath(), "client-example");
         Directory.CreateDirectory(data);
         json["DataFolder"] = data;
         string file = Path.Combine(data, "settings.json");

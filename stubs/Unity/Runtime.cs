@@ -1,7 +1,10 @@
-// Stand-in for the Unity engine's runtime services: Debug, Application, PlayerPrefs (kept for the
-// run), Random, QualitySettings and Screen.
+// Stand-in for the Unity engine's runtime services: Debug, Application, PlayerPrefs (kept in a file in
+// the data folder), Random, QualitySettings and Screen.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -55,21 +58,62 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Kept in the file PlayerPrefs.txt in persistentDataPath, read again when that folder changes.</summary>
     public static class PlayerPrefs
     {
         private static readonly Dictionary<string, object> s_Values = new Dictionary<string, object>();
+        private static string s_File;
 
-        public static void SetString(string key, string value) => s_Values[key] = value;
-        public static void SetInt(string key, int value) => s_Values[key] = value;
-        public static void SetFloat(string key, float value) => s_Values[key] = value;
-        public static string GetString(string key, string defaultValue = "") => s_Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-        public static int GetInt(string key, int defaultValue = 0) => s_Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => s_Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-        public static bool HasKey(string key) => s_Values.ContainsKey(key);
-        public static void DeleteKey(string key) => s_Values.Remove(key);
-        public static void DeleteAll() => s_Values.Clear();
+        private static Dictionary<string, object> Values
+        {
+            get
+            {
+                string file = Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
+                if (file == s_File) return s_Values;
+                s_File = file;
+                s_Values.Clear();
+                foreach (string line in File.Exists(file) ? File.ReadAllLines(file) : new string[0])
+                {
+                    string[] p = line.Split('\t');
+                    string v = Uri.UnescapeDataString(p[2]);
+                    s_Values[Uri.UnescapeDataString(p[1])] = p[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture) : p[0] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+                }
+                return s_Values;
+            }
+        }
+
+        public static void SetString(string key, string value) => Set(key, value);
+        public static void SetInt(string key, int value) => Set(key, value);
+        public static void SetFloat(string key, float value) => Set(key, value);
+        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
+        public static bool HasKey(string key) => Values.ContainsKey(key);
+
+        public static void DeleteKey(string key)
+        {
+            Values.Remove(key);
+            Save();
+        }
+
+        public static void DeleteAll()
+        {
+            Values.Clear();
+            Save();
+        }
+
+        private static void Set(string key, object value)
+        {
+            Values[key] = value;
+            Save();
+        }
+
+        /// <summary>Written at each change, so a start that ends without quitting keeps them too.</summary>
         public static void Save()
         {
+            string[] lines = Values.Select(kv => (kv.Value is int ? "i" : kv.Value is float ? "f" : "s") + "\t" + Uri.EscapeDataString(kv.Key)
+                + "\t" + Uri.EscapeDataString(Convert.ToString(kv.Value, CultureInfo.InvariantCulture))).ToArray();
+            File.WriteAllLines(s_File, lines);
         }
     }
 

@@ -19,11 +19,13 @@ public sealed class ClientHarness : IDisposable
         .GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "RepoRoot").Value;
 
     public readonly GameServer.GameServerStub Server = new GameServer.GameServerStub();
-    public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "client-test-" + Path.GetRandomFileName());
+    public readonly string DataFolder;
     private readonly GameStart m_Start;
 
-    public ClientHarness(string servers = null, string accounts = null)
+    /// <summary>dataFolder: an earlier start's, for a start that finds what that one kept.</summary>
+    public ClientHarness(string servers = null, string accounts = null, string dataFolder = null)
     {
+        DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "client-test-" + Path.GetRandomFileName());
         Server.Start();
         Directory.CreateDirectory(DataFolder);
         var settings = new JObject
@@ -75,7 +77,6 @@ public sealed class ClientHarness : IDisposable
     {
         UnityEngine.Object.Destroy(m_Start.gameObject);
         Server.Dispose();
-        PlayerPrefs.DeleteAll();
         Singleton<DataCenterHotfix>.Reset();
         Singleton<AudioUtil>.Reset();
         PlayerDataHolder.accountId = PlayerDataHolder.accountPwd = null;

@@ -15,6 +15,8 @@ public class NetManager : Manager<NetManager>
     /// <summary>Set when the server kicks the client, cleared by the next connection.</summary>
     public bool IsKickFlag { get; private set; }
 
+    private bool m_Online;
+
     /// <summary>
     /// Connects to host:port (null/0: NetSettings) and logs in with PlayerDataHolder's account;
     /// reconnect drops a connection that is open.
@@ -74,7 +76,22 @@ public class NetManager : Manager<NetManager>
     internal void OnOpened()
     {
         IsKickFlag = false;
+        GameConfig.ignoreAutoReconnect = false;
+        m_Online = true;
         OnConnected.Dispatch();
+    }
+
+    /// <summary>
+    /// A connection that dropped by itself (no kick, no logout) is made again with the saved account when
+    /// auto-reconnect is on; a battle it dropped in goes on as a reconnect.
+    /// </summary>
+    protected override void OnDisConnect()
+    {
+        bool dropped = m_Online;
+        m_Online = false;
+        if (!dropped || IsKickFlag || GameConfig.ignoreAutoReconnect || !GameConfig.systemConfig.autoReconnect) return;
+        if (BattleDataHolder.IsInBattle) BattleDataHolder.ReConnectFlag = true;
+        Connect();
     }
 
     internal void Dispatch(int code, byte[] body)

@@ -49,8 +49,10 @@ public class CameraManager : MonoSingleton<CameraManager>
         SetCameraPos(Vector3.zero);
     }
 
+    /// <summary>One world unit takes ppu screen pixels: the camera's half height follows.</summary>
     public void SetMainCameraPPU(int ppu)
     {
         CurPPU = ppu;
+        MainCamera.orthographicSize = Screen.height / 2f / ppu;
     }
 }

@@ -6,7 +6,7 @@ using System.Reflection;
 /// <summary>The client's own settings: the system config kept in an ini file, and the run's switches.</summary>
 public static class GameConfig
 {
-    /// <summary>Set by a logout so that the disconnect it causes starts no automatic reconnect.</summary>
+    /// <summary>Set by a logout so that the disconnect it causes starts no automatic reconnect; cleared by the next connection.</summary>
     public static bool ignoreAutoReconnect;
     public static SystemConfig systemConfig = new SystemConfig();
 

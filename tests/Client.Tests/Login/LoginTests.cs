@@ -71,7 +71,7 @@ public class LoginTests : IDisposable
         m_Client.Dispose();
         PlayerPrefs.SetString("GroupIndex", "2");
         PlayerPrefs.SetString("ServerIndex", "0");
-        using var client = new ClientHarness("[{GroupName:'A',Servers:[{name:'s1'}]},{GroupName:'',Servers:[]},{GroupName:'C',Servers:[{name:'c1'}]}]");
+        using var client = new ClientHarness("[{GroupName:'A',Servers:[{name:'s1'}]},{GroupName:'',Servers:[]},{GroupName:'C',Servers:[{name:'c1'}]}]", dataFolder: m_Client.DataFolder);
         Assert.Equal("C-c1", Text("Txt_ServerName"));
         Assert.True(Host.Find("Tog_Menu2").GetComponent<CustomToggle>().isOn);
         Assert.Equal("c1", Text("Com_Server1/Txt_Name"));

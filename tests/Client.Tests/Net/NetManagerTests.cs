@@ -68,6 +68,7 @@ public class NetManagerTests : IDisposable
     [Fact]
     public void ServerDroppingTheConnectionDisconnectsTheManagersOnTheFrameLoop()
     {
+        GameConfig.systemConfig.autoReconnect = false;
         DisconnectProbe probe = Manager<DisconnectProbe>.Instance;
         m_Server.Disconnect();
         Assert.True(Engine.RunUntil(() => probe.DisConnects > 0));

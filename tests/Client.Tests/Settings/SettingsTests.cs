@@ -71,7 +71,7 @@ public class SettingsTests : SettingsFixture
         Host.Click("UTog_NameDetailed");
         Assert.Equal(new[] { "DisplayNameSwitch=2" }, changes.Items);
         Host.Click("UTog_CameraHigh");
-        Assert.Equal(125, MonoSingleton<CameraManager>.instance.CurPPU);
+        Assert.Equal((125, 720 / 2f / 125), (MonoSingleton<CameraManager>.instance.CurPPU, MonoSingleton<CameraManager>.instance.MainCamera.orthographicSize));
         Host.SetSlider("USld_Camera", 160);
         Assert.Equal((160, "160"), (MonoSingleton<CameraManager>.instance.CurPPU, Text("Txt_Camera")));
         Host.Click("Btn_VSync");
