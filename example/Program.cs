@@ -16,14 +16,14 @@
 //                               optional ones may be left out; an object argument names its type in "$type")
 //   view COM [NAME]             make a sub-view (an IUIGeneral, e.g. Com_SkillPanel) as a root object NAME
 //                               (in place of an earlier one of that name)
-//   call TARGET METHOD [JSON-ARRAY]  call a method of a made view (by NAME), an open panel or a manager
-//                               (by type); a message argument is protobuf JSON, a callback argument
-//                               prints "callback TARGET.METHOD(args)" when called
+//   call TARGET METHOD [JSON-ARRAY]  call a method of a made view (by NAME), an open panel, a manager or a
+//                               scene object such as MapManager (by type); a message argument is protobuf
+//                               JSON, a callback argument prints "callback TARGET.METHOD(args)" when called
 //   close PANEL                 close an open panel through the UI manager
 //   print [NAME]                the open panels and made views (or only the one named) with their texts, the
 //                               player on the map, and the new tips; a plain panel (content not among the scripts) shows its Open arguments
-//   show PATH...                the state of each open panel's objects of that path: active, text, input,
-//                               dropdown, slider, toggle, not interactable, image, rotation
+//   show PATH...                the state of each open panel's objects of that path (else of a scene object):
+//                               active, text, input, dropdown, slider, toggle, not interactable, image, rotation
 //   clickmap X Y [right]        a mouse click on a map cell (the left button, or the right)
 //   log                         the client's new log lines
 //   received [CODE PROTOTYPE]...  what the server stand-in has received; frames of a code named here
@@ -156,7 +156,9 @@ public static class Program
     {
         string[] p = rest.Split(' ', 3);
         object target = s_Views.TryGetValue(p[0], out var view) ? view.com : UIManager.OpenPanels.FirstOrDefault(q => q.GetType().Name == p[0]);
-        target ??= typeof(Manager<>).MakeGenericType(ClientType(p[0])).GetProperty("Instance").GetValue(null);
+        Type type = target == null ? ClientType(p[0]) : null;
+        target ??= typeof(MonoBehaviour).IsAssignableFrom(type) ? typeof(UnityEngine.Object).GetMethod("FindObjectOfType").MakeGenericMethod(type).Invoke(null, null)
+            : typeof(Manager<>).MakeGenericType(type).GetProperty("Instance").GetValue(null);
         Invoke(target, p[1], p.Length > 2 ? p[2] : "[]", p[0]);
     }
 
@@ -237,6 +239,7 @@ public static class Program
     {
         var all = UIManager.OpenPanels.SelectMany(p => p.gameObject.GetComponentsInChildren<Transform>(true))
             .Select(t => t.gameObject).Where(g => Host.PathOf(g).EndsWith("/" + path)).ToList();
+        if (all.Count == 0 && Host.Find(path) is GameObject scene) all.Add(scene);
         if (all.Count == 0) throw new ArgumentException("no object " + path);
         foreach (GameObject go in all)
         {

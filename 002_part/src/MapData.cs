@@ -226,8 +226,7 @@ public class MapData
     }
 
     /// <summary>
-    /// Loads on a worker thread and reports on the main thread; errors are swallowed, so onComplete
-    /// is not called if an exception is thrown.
+    /// Loads on a worker thread and reports on the main thread; an exception reports false.
     /// </summary>
     public void LoadFromFileAsync(int mapid, int floor, bool mazeMap, string fileName, Action<bool> onComplete, long ver)
     {
@@ -238,6 +237,8 @@ public class MapData
                 onComplete(result);
         }, ex =>
         {
+            if (onComplete != null)
+                onComplete(false);
         });
     }
 

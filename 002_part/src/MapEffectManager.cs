@@ -45,6 +45,7 @@ public class MapEffectManager : MonoBehaviour
     // Use this for initialization
     void Start()
     {
+        MonoSingleton<MapManager>.instance.OnMapLoaded += Instance_OnMapLoaded;
     }
 
     /// <summary>

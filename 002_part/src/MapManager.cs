@@ -79,6 +79,7 @@ public class MapManager : MonoSingleton<MapManager>
     // key:(ver) value:(Yesne)
     public Dictionary<long, bool> currentMapVers = new Dictionary<long, bool>();
     public static bool MapLoading = false;
+    public event Action<MapPoint> OnMapLoaded;    // after a load, with the floor as mapIndex
     public int currentMapBGMID { get; private set; } = -1;    // 当前地图背景音乐
     public int currentWarpID { get; private set; } = -1;    // 当前传送点ID
 
@@ -612,6 +613,7 @@ public class MapManager : MonoSingleton<MapManager>
             // Invalidates the draw center so the next draw renders the new map.
             curMapCenterLoc = invalidLocation;
 
+            OnMapLoaded?.Invoke(new MapPoint((ushort)floor, 0, 0));
             callback?.Invoke(true);
 
             if (BattleDataHolder.IsInBattle)

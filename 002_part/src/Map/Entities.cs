@@ -291,8 +291,8 @@ public class CharacterEntity : EntityBase
 }
 
 /// <summary>
-/// The signed-in character on the map: the server's moves of it, the characters shown around it and the
-/// weather.
+/// The signed-in character on the map: the server's moves of it, the characters shown around it, the
+/// weather and the cells of a maze floor.
 /// </summary>
 public class PlayerManager : Manager<PlayerManager>
 {
@@ -315,6 +315,8 @@ public class PlayerManager : Manager<PlayerManager>
         Manager<NetManager>.Instance.Register(LSSPROTO.LSSPROTO_MAP_CHANGE_FUNC, OnMapChange);
         Manager<NetManager>.Instance.Register(LSSPROTO.LSSPROTO_WEATHER_FUNC, OnWeather);
         Manager<NetManager>.Instance.Register(LSSPROTO.LSSPROTO_MAP_CHARACTER_FUNC, OnMapCharacter);
+        Manager<NetManager>.Instance.Register(LSSPROTO.LSSPROTO_MAP_CHECKSUM_FUNC, OnMapCheckSum);
+        Manager<NetManager>.Instance.Register(LSSPROTO.LSSPROTO_MAP_DATA_FUNC, OnMapData);
     }
 
     protected override void OnDestroy()
@@ -322,6 +324,8 @@ public class PlayerManager : Manager<PlayerManager>
         Manager<NetManager>.Instance.Unregister(LSSPROTO.LSSPROTO_MAP_CHANGE_FUNC, OnMapChange);
         Manager<NetManager>.Instance.Unregister(LSSPROTO.LSSPROTO_WEATHER_FUNC, OnWeather);
         Manager<NetManager>.Instance.Unregister(LSSPROTO.LSSPROTO_MAP_CHARACTER_FUNC, OnMapCharacter);
+        Manager<NetManager>.Instance.Unregister(LSSPROTO.LSSPROTO_MAP_CHECKSUM_FUNC, OnMapCheckSum);
+        Manager<NetManager>.Instance.Unregister(LSSPROTO.LSSPROTO_MAP_DATA_FUNC, OnMapData);
         if (playerEntity != null)
             UnityEngine.Object.Destroy(playerEntity.gameObject);
     }
@@ -345,12 +349,17 @@ public class PlayerManager : Manager<PlayerManager>
         MapEffectManager.ChangeEffect(msg.Effect, msg.Level, msg.Option);
     }
 
-    /// <summary>The server moves the player: the floor is loaded, then the player stands at the cell.</summary>
+    /// <summary>
+    /// The server moves the player: the floor is loaded (a maze floor takes its size from the message),
+    /// then the player stands at the cell.
+    /// </summary>
     private void OnMapChange(byte[] data)
     {
         var msg = NetManager.ReadMsg<Proto_SC_MapChange>(data);
         MapManager.MapLoading = true;
-        MonoSingleton<MapManager>.instance.LoadMapByFloor(msg.MapId, msg.Floor, MapManager.GetMapFileNameByFloor(msg.MapId, 0, msg.Floor), msg.Ver, ok =>
+        if (msg.MapId != 0)
+            MonoSingleton<MapManager>.instance.currentMapData.InitMazeMapData(msg.Width, msg.Height);
+        MonoSingleton<MapManager>.instance.LoadMapByFloor(msg.MapId, msg.Floor, MapManager.GetMapFileNameByFloor(msg.MapId, PlayerDataHolder.serverNumber, msg.Floor), msg.Ver, ok =>
         {
             MapManager.MapLoading = false;
             if (!ok)
@@ -360,6 +369,36 @@ public class PlayerManager : Manager<PlayerManager>
             else
                 playerEntity.SetLocation(new Vector2Int(msg.X, msg.Y));
         });
+    }
+
+    /// <summary>The server's checksums of an area: on a mismatch the client asks for the area's cells.</summary>
+    private void OnMapCheckSum(byte[] data)
+    {
+        var msg = NetManager.ReadMsg<Proto_SC_MapCheckSum>(data);
+        if (!MonoSingleton<MapManager>.instance.mapCheckSum(msg.MapId, msg.Floor, msg.X1, msg.Y1, msg.X2, msg.Y2, msg.TileSum, msg.PartsSum, msg.EventSum))
+            Manager<NetManager>.Instance.SendMessage(LSSPROTO.LSSPROTO_MAP_DATA_FUNC, new Proto_CS_MapData { MapId = msg.MapId, Floor = msg.Floor, X1 = msg.X1, Y1 = msg.Y1, X2 = msg.X2, Y2 = msg.Y2 });
+    }
+
+    /// <summary>An area's cells: written into the floor's layers and its file, walked and drawn again.</summary>
+    private void OnMapData(byte[] data)
+    {
+        var msg = NetManager.ReadMsg<Proto_SC_MapData>(data);
+        MapManager map = MonoSingleton<MapManager>.instance;
+        MapData mapData = map.currentMapData;
+        int index = 0;
+        for (int y = msg.Y1; y < msg.Y2; y++)
+        {
+            for (int x = msg.X1; x < msg.X2; x++, index++)
+            {
+                mapData.tileData[x, y] = (ushort)msg.Tiles[index];
+                mapData.objectData[x, y] = (ushort)msg.Objects[index];
+                mapData.eventData[x, y] = (ushort)msg.Events[index];
+            }
+        }
+        mapData.SaveMap(msg.MapId, msg.Floor, msg.X1, msg.Y1, msg.X2, msg.Y2);
+        mapData.LoadWalkableData(msg.X1, msg.Y1, msg.X2 - 1, msg.Y2 - 1);
+        map.AStar.InitializePathfinder(mapData.width, mapData.height, mapData.hitData);
+        map.ReDrawMap();
     }
 }
 

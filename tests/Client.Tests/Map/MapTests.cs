@@ -100,6 +100,14 @@ public class MapTests : IDisposable
         Frames(1);
     }
 
+    private static int Sum(params ushort[] cells) => ConvertUtils.CRC16_T10DIF.Compute(cells.Concat(new ushort[900 - cells.Length]).SelectMany(BitConverter.GetBytes).ToArray());
+
+    private void Maze(int mapId)
+    {
+        m_Client.Send(LSSPROTO.LSSPROTO_MAP_CHANGE_FUNC, new Proto_SC_MapChange { MapId = mapId, Floor = 1, X = 1, Y = 1, Ver = 1, Width = 6, Height = 4 });
+        Assert.True(Engine.RunUntil(() => !MapManager.MapLoading));
+    }
+
     private static Transform[] Valid(string layer, string name) => Map.transform.Find(layer).Cast<Transform>()
         .Where(t => t.name == name && t.gameObject.activeSelf && t.localPosition.x > -1000 && t.GetComponent<SpriteRenderer>().sprite != null).ToArray();
 
@@ -320,11 +328,64 @@ public class MapTests : IDisposable
     {
         Assert.Equal(0xD0DB, ConvertUtils.CRC16_T10DIF.Compute(Encoding.ASCII.GetBytes("123456789")));
         Assert.True(Load(101));
-        int Sum(params ushort[] cells) => ConvertUtils.CRC16_T10DIF.Compute(cells.Concat(new ushort[900 - cells.Length]).SelectMany(BitConverter.GetBytes).ToArray());
         int tiles = Sum(10001, 10001, 10001), objects = Sum(0, 0, 0), events = Sum(0, 0, 3);
         Assert.True(Map.mapCheckSum(0, 101, 7, 5, 10, 6, tiles, objects, events));
         Assert.False(Map.mapCheckSum(0, 101, 7, 5, 10, 6, tiles, objects, Sum(0, 0, 0x1000 | 0xC003)));
         Assert.False(Map.mapCheckSum(0, 101, 7, 5, 10, 6, Sum(10001, 10001), objects, events));
+    }
+
+    [Fact]
+    public void AMazeFloorTakesItsSizeFromTheMapChangeAndAFailedLoadEndsTheLoading()
+    {
+        Assert.True(Load(101));
+        Maze(5);
+        MapData data = Map.currentMapData;
+        Assert.Equal((6, 4, new Vector2Int(1, 1)), (data.width, data.height, Manager<PlayerManager>.Instance.playerEntity.location));
+        Assert.All(data.tileData.Cast<ushort>(), t => Assert.Equal(0, t));
+        Assert.Equal(6 * 4 * 6 + 20, new FileInfo(MapManager.GetMapFileNameByFloor(5, 0, 1)).Length);
+
+        File.WriteAllText(Path.Combine(GlobalDefine.MAP_PATH, "6"), "");
+        Maze(6);
+        Assert.Equal(5, Map.currentMapID);
+    }
+
+    [Fact]
+    public void AMismatchedChecksumAsksForTheAreaWhoseCellsAreSavedDrawnAndWalked()
+    {
+        Maze(5);
+        ushort[] tiles = Enumerable.Repeat((ushort)10001, 24).ToArray(), none = new ushort[24], events = new ushort[24];
+        tiles[9] = 10002;
+        events[5] = 1;
+        var sums = new Proto_SC_MapCheckSum { MapId = 5, Floor = 1, X2 = 6, Y2 = 4, TileSum = Sum(tiles), PartsSum = Sum(none), EventSum = Sum(events) };
+        m_Client.Send(LSSPROTO.LSSPROTO_MAP_CHECKSUM_FUNC, sums);
+        var ask = m_Client.Received<Proto_CS_MapData>(LSSPROTO.LSSPROTO_MAP_DATA_FUNC);
+        Assert.Equal((5, 1, 0, 0, 6, 4), (ask.MapId, ask.Floor, ask.X1, ask.Y1, ask.X2, ask.Y2));
+
+        var cells = new Proto_SC_MapData { MapId = 5, Floor = 1, X2 = 6, Y2 = 4 };
+        cells.Tiles.AddRange(tiles.Select(t => (uint)t));
+        cells.Objects.AddRange(none.Select(t => (uint)t));
+        cells.Events.AddRange(events.Select(t => (uint)t));
+        m_Client.Send(LSSPROTO.LSSPROTO_MAP_DATA_FUNC, cells);
+        var saved = new MapData();
+        Assert.True(saved.LoadFromFile(false, MapManager.GetMapFileNameByFloor(5, 0, 1)));
+        Assert.Equal((10002, 10001, 0xC001), (saved.tileData[3, 1], saved.tileData[4, 2], saved.eventData[5, 0]));
+        Assert.Equal(23, Valid("TileLayer", "Tile").Count(t => t.GetComponent<SpriteRenderer>().sprite.name == "tile/10001"));
+        Assert.False(Map.IsWalkable(3, 1));
+        Click(new Vector2Int(4, 2));
+        Assert.True(Engine.RunUntil(() => Manager<PlayerManager>.Instance.playerEntity.location == new Vector2Int(4, 2)));
+
+        m_Client.Send(LSSPROTO.LSSPROTO_MAP_CHECKSUM_FUNC, sums);
+        Assert.Null(m_Client.Server.WaitFor((int)LSSPROTO.LSSPROTO_MAP_DATA_FUNC, 100));
+    }
+
+    [Fact]
+    public void TheLoadedFloorSetsItsEffects()
+    {
+        WriteMap(30689, 3, 3, (x, y) => (10001, 0, 0));
+        Assert.True(Load(30689));
+        Assert.True(Host.Find("CloudyEffect").activeSelf);
+        Assert.True(Load(101));
+        Assert.False(Host.Find("CloudyEffect").activeSelf);
     }
 
     [Fact]
