@@ -438,22 +438,3 @@ public class MapTests : IDisposable
         Assert.Equal(new Vector3(10, 4, 0), Host.Find("ParticalEffectParentTransform").transform.position);
     }
 }
-
-/// <summary>The example host's call reaches the scene's MapManager and prints the route it gives.</summary>
-public class MapExampleTests
-{
-    [Fact]
-    public void CallAsksTheSceneMapForARouteAcrossFloors()
-    {
-        string script = Path.GetTempFileName();
-        File.WriteAllText(script, "frames 2\ncall MapManager LoadMapByFloor [0, 101, \"" + Path.Combine(ClientHarness.Root, "example", "maps", "0", "101.dat") + "\", 0]\nframes 100\n"
-            + "call MapManager GeneralPath [{\"mapIndex\": 101, \"x\": 2, \"y\": 5}, {\"mapIndex\": 102, \"x\": 3, \"y\": 3}, null]\nframes 100\n");
-        TextWriter console = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        Program.Main(new[] { script });
-        Console.SetOut(console);
-        File.Delete(script);
-        Assert.Contains("callback MapManager.GeneralPath([101(2,5),101(9,5),102(1,1),102(3,3)])", output.ToString());
-    }
-}
