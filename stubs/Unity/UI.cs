@@ -146,6 +146,9 @@ namespace UnityEngine.UI
 
         public void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
+        // As in Unity, an enabled toggle (a clone too) registers with its group.
+        private void OnEnable() => m_Group?.RegisterToggle(this);
+
         private void Set(bool value, bool notify)
         {
             if (m_IsOn == value) return;

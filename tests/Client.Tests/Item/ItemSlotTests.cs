@@ -72,6 +72,18 @@ public class ItemSlotTests : IDisposable
     }
 
     [Fact]
+    public void ACurrencyOrAnEmptiedSlotHidesTheBadge()
+    {
+        m_Item.SetData(Item(2001));
+        Assert.True(m_Item.m_Txt_Label.gameObject.activeInHierarchy);
+        m_Item.SetCurrenyData("com_icon_gold", 25000);
+        Assert.False(m_Item.m_Txt_Label.gameObject.activeInHierarchy);
+        m_Item.SetData(Item(2001));
+        m_Item.SetData(new Proto_ItemData { Id = 1001 });
+        Assert.False(m_Item.m_Txt_Label.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
     public void AMessageBoxSlotShowsNeedOverHaveAndCallsBack()
     {
         (Proto_MessageBox, int) clicked = default;

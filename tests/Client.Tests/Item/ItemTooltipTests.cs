@@ -39,7 +39,7 @@ public class ItemTooltipTests : IDisposable
         sword.ExpireSec = Now + 90061;
         Open(sword);
         Assert.Equal(("item1001", "剑", "5", "30/50"), (Text("Obj_Main/Txt_Name"), Text("Txt_Type"), Text("Txt_Level"), Text("Txt_Durable")));
-        Assert.Equal(("锋利的铁剑。", "12", "3"), (Text("Txt_Memo"), Text("Com_ItemAttributes/Txt_AttackPower"), Text("Com_ItemAttributes/Txt_Agility")));
+        Assert.Equal(("锋利的铁剑。", "12", "3"), (Text("Txt_Memo"), Text("Com_ItemAttributes/Obj_AttackPower/Txt_AttackPower"), Text("Com_ItemAttributes/Obj_Agility/Txt_Agility")));
         Assert.True(Shown("Com_ItemAttributes/Obj_AttackPower") && Shown("Tran_MemoStatus") && !Shown("Com_ItemAttributes/Obj_DefencePower") && !Shown("Txt_Status"));
         Assert.Equal("剩余时间：01天01小时01分01秒", Text("Txt_RemainTime"));
         Frames(31);
@@ -61,13 +61,26 @@ public class ItemTooltipTests : IDisposable
         Open(sword);
         Manager<ItemManager>.Instance.ShowItemTemplate(1001);
         Assert.Equal(("铁剑", "剑", "20/50"), (Text("Obj_Main/Txt_Name"), Text("Txt_Type"), Text("Txt_Durable")));
-        Assert.Equal(("+3~+7", "-2~+4", "+5"), (Text("Com_ItemAttributes/Txt_AttackPower"), Text("Com_ItemAttributes/Txt_Agility"), Text("Com_ItemAttributes/Txt_Hitrate")));
+        Assert.Equal(("+3~+7", "-2~+4", "+5"), (Text("Com_ItemAttributes/Obj_AttackPower/Txt_AttackPower"), Text("Com_ItemAttributes/Obj_Agility/Txt_Agility"), Text("Com_ItemAttributes/Obj_Hitrate/Txt_Hitrate")));
         Assert.False(Shown("Btn_Security") || Shown("Obj_EquipUse") || Shown("Obj_TimeCountDown"));
         Manager<ItemManager>.Instance.ShowItemTemplate(2001);
         Assert.Equal(("未知", "1/1", "登出消失 绑定道具 "), (Text("Txt_Type"), Text("Txt_Durable"), Text("Txt_Status")));
         Assert.False(Shown("Com_ItemAttributes"));
         Manager<ItemManager>.Instance.OnEvent.Dispatch(ITEM_TYPE_EVENT.EXIT_ITEMINFO, null);
         Assert.Null(Panel<ItemInfoPanel>());
+    }
+
+    [Fact]
+    public void AHiddenRowHidesItsText()
+    {
+        Open(Sword());
+        var shield = Sword();
+        (shield.Equip.AttackPower, shield.Equip.Agility, shield.Equip.DefencePower) = (0, 0, 8);
+        Manager<ItemManager>.Instance.ShowItem(shield);
+        string[] Rows() => Host.Find("Com_ItemAttributes").GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
+        Assert.Equal(new[] { "8" }, Rows());
+        Manager<ItemManager>.Instance.ShowItemTemplate(1001);
+        Assert.Equal(new[] { "+3~+7", "-2~+4", "+5" }, Rows());
     }
 
     [Fact]
@@ -159,7 +172,7 @@ public class ItemTooltipTests : IDisposable
         var percent = Sword(9);
         (percent.Modify, percent.Equip.AttackPower, percent.Equip.Agility, percent.ExpireSec) = (1, 115, 85, Now + 60);
         Manager<ItemManager>.Instance.ShowItem(percent);
-        Assert.Equal(("+15%", "-15%"), (Text("Com_ItemAttributes/Txt_AttackPower"), Text("Com_ItemAttributes/Txt_Agility")));
+        Assert.Equal(("+15%", "-15%"), (Text("Com_ItemAttributes/Obj_AttackPower/Txt_AttackPower"), Text("Com_ItemAttributes/Obj_Agility/Txt_Agility")));
         Assert.True(Shown("Com_ItemAttributes/Obj_AttackPower"));
         var dated = Sword();
         dated.ExpiredDate = Now + 86400;

@@ -47,8 +47,7 @@ public class StoreTests : IDisposable
         Host.Click("Tog_Class4");
         Assert.Equal(new[] { "item2004" }, Cells());
 
-        Host.Click("Btn_Buy");
-        Assert.Equal("请先选择要购买的商品", LastTip);
+        Assert.False(Host.Find("Btn_Buy").activeInHierarchy);
         Host.SetToggle("Tog_Class1", false);
         Host.Click("Tog_Class1");
         Host.Click("CellPrefab1");
@@ -84,7 +83,7 @@ public class StoreTests : IDisposable
         Assert.Null(Panel<BuyItemPanel>());
         Host.Click("Player_1");
         Assert.Equal("7", Text("Txt_Gold"));
-        Assert.False(Host.Find("Obj_right").activeSelf);
+        Assert.False(Host.Find("Btn_Buy").activeInHierarchy || Host.Find("Com_Money").activeInHierarchy || Host.Find("Com_ItemInfoInStore").activeInHierarchy);
         var list = m_Client.Received<Proto_CS_Shop>(LSSPROTO.LSSPROTO_SHOP_FUNC);
         Assert.Equal(("商品列表", 1, "u2"), (list.Type, list.TabIndex, list.KUid));
     }

@@ -31,6 +31,17 @@ public class LoginTests : IDisposable
         Assert.NotNull(Panel<SelectPlayerPanel>());
     }
 
+    [Fact]
+    public void TheServerGroupsAreOneChoice()
+    {
+        Host.Click("Btn_Select");
+        Host.Click("Tog_Menu2");
+        Host.Click("Tog_Menu1");
+        Assert.False(Host.Find("Tog_Menu2").GetComponent<CustomToggle>().isOn);
+        Host.Click("Com_Server1/Btn_Server");
+        Assert.Equal("A-s1", Text("Txt_ServerName"));
+    }
+
     private static void OpenSlots()
     {
         Host.Click("Tog_Menu2");

@@ -137,7 +137,7 @@ public class PetMainPanelTests : PetFixture
         m_Client.Send(LSSPROTO.LSSPROTO_PET_RESET_FUNC, new Proto_SC_PetReset { Type = "洗档", KUid = "u1", Info = result });
         Assert.False(Interactable("Btn_Close") || Interactable("Btn_Background") || Interactable("Tog_Tab_1") || Interactable("Com_PetHeadBtn_4/Tog_Head"));
         Frames(15);
-        Assert.Equal(("20 31 25 10 5", "1"), (Text("Com_PetRefinement/Txt_After"), Text("Com_PetRefinement/Txt_Luck")));
+        Assert.Equal(("20 31 25 10 5", "1"), (Text("Com_PetRefinement/Obj_After/Txt_After"), Text("Com_PetRefinement/Txt_Luck")));
         Host.Click("Com_PetRefinement/Btn_Reset");
         Assert.Null(Panel<PetResetConfirmPanel>());
         Assert.Equal("洗档", Sent<Proto_CS_PetReset>(LSSPROTO.LSSPROTO_PET_RESET_FUNC).Type);

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static ClientHarness;
@@ -130,6 +131,7 @@ public class ActivityTests : SocialFixture
 
         Host.Click("Btn_WishList");
         Host.SetToggle("GRoll_WishItemScrollView/CellPrefab2", true);
+        Assert.Equal(new[] { false, false, true }, Enumerable.Range(0, 3).Select(i => Host.Find("GRoll_WishItemScrollView/CellPrefab" + i).GetComponent<CustomToggle>().isOn));
         Host.Click("Btn_WishSubmit");
         Assert.Equal("更换心愿/u1", SentWheel(3));
         Assert.False(Active("Obj_WishList"));
