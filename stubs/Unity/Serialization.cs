@@ -8,8 +8,9 @@
 // collector, else they are plain children. "name=value" pairs after the type set the entry's
 // properties (a Vector2 as "x,y"), "+Type" adds a further component to the entry's (or the root's)
 // object, "@Name" places the entry's object under the object of that name built before it (the entry
-// stays where its line puts it in the ReferenceMap), "inactive" builds it inactive, and "plain" keeps
-// it out of every list and field. Art is blank: a sprite, texture or atlas path gives an empty object
+// stays where its line puts it in the ReferenceMap), "inactive" builds it inactive, "plain" keeps
+// it out of every list and field, and "hides=Name" gives a button the prefab's listener that hides the
+// object of that name built before it. Art is blank: a sprite, texture or atlas path gives an empty object
 // named after the path.
 using System;
 using System.Collections;
@@ -51,6 +52,14 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class DisallowMultipleComponent : Attribute
     {
+    }
+
+    /// <summary>A prefab's onClick listener that hides an object of the view (the "hides=Name" token).</summary>
+    internal class HideOnClick : MonoBehaviour
+    {
+        public GameObject m_Target;
+
+        private void Awake() => GetComponent<UI.Button>().onClick.AddListener(() => m_Target.SetActive(false));
     }
 
     internal static class Serialization
@@ -141,6 +150,7 @@ namespace UnityEngine
                     else if (parts[k][0] == '@') go.transform.SetParent(root.SelfAndDescendants().Last(g => g.name == parts[k].Substring(1)).transform, false);
                     else if (parts[k] == "inactive") go.SetActive(false);
                     else if (parts[k] == "plain") continue;
+                    else if (parts[k].StartsWith("hides=")) ((HideOnClick)Attach(go, typeof(HideOnClick))).m_Target = root.SelfAndDescendants().Last(g => g.name == parts[k].Substring(6));
                     else SetValue(entry, parts[k], root);
                 }
                 bool collects = parent.owner != null && Fields(parent.owner.GetType()).Any(f => f.Name == "ReferenceMap");

@@ -141,6 +141,7 @@ public abstract class UIPanel
     {
     }
 
+    internal UIPanel Copy() => (UIPanel)MemberwiseClone();
     internal void RunShow() => OnShow();
     internal void RunUpdate() => Update();
 
@@ -164,11 +165,26 @@ public static class UIManager
     /// <summary>Whether the pointer is over the UI, so a click belongs to it and not to the map.</summary>
     public static bool IsClickUI() => UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject();
 
-    /// <summary>A screenshot of the area at its size; the stand-in screen draws no art, so it is white.</summary>
+    /// <summary>A screenshot of the area at its size: white, with each shown RawImage or Image texture under it drawn over its rect.</summary>
     public static void CaptureScreenTexture(Action<Texture2D> callback, RectTransform area)
     {
         var shot = new Texture2D((int)area.sizeDelta.x, (int)area.sizeDelta.y);
-        shot.SetPixels32(Enumerable.Repeat(new Color32(255, 255, 255, 255), shot.width * shot.height).ToArray());
+        Color32[] pixels = Enumerable.Repeat(new Color32(255, 255, 255, 255), shot.width * shot.height).ToArray();
+        foreach (UnityEngine.UI.Graphic graphic in area.GetComponentsInChildren<UnityEngine.UI.Graphic>())
+        {
+            Texture2D texture = (graphic as UnityEngine.UI.RawImage)?.texture as Texture2D ?? (graphic as UnityEngine.UI.Image)?.sprite?.texture;
+            RectTransform rect = graphic.rectTransform;
+            int w = (int)rect.sizeDelta.x, h = (int)rect.sizeDelta.y;
+            if (texture == null || texture.width == 0 || w <= 0 || h <= 0) continue;
+            Vector2 corner = new Vector2(area.sizeDelta.x * area.pivot.x - w * rect.pivot.x, area.sizeDelta.y * area.pivot.y - h * rect.pivot.y);
+            for (Transform t = rect; t != area; t = t.parent) corner += ((RectTransform)t).anchoredPosition;
+            int left = (int)corner.x, bottom = (int)corner.y;
+            Color32[] from = texture.GetPixels32();
+            for (int y = Math.Max(0, -bottom); y < h && bottom + y < shot.height; y++)
+                for (int x = Math.Max(0, -left); x < w && left + x < shot.width; x++)
+                    pixels[(bottom + y) * shot.width + left + x] = from[y * texture.height / h * texture.width + x * texture.width / w];
+        }
+        shot.SetPixels32(pixels);
         callback(shot);
     }
 
@@ -197,8 +213,12 @@ public static class UIManager
     {
         if (s_Open.Contains(panel))
         {
-            panel.SetHide(false);
-            return;
+            // Opened again, e.g. with new data: the shown view closes on a copy (its OnDestroy may drop
+            // that data) and the panel is built afresh, so that OnShow shows the new data.
+            UIPanel shown = panel.Copy();
+            s_Open[s_Open.IndexOf(panel)] = shown;
+            Close(shown);
+            s_Panels[panel.GetType()] = panel;
         }
         var view = (IUIGeneral)panel;
         GameObject prefab = Resources.Load<GameObject>(view.GetResPath());

@@ -2,7 +2,7 @@ using System;
 using TMPro;
 using UnityEngine;
 
-/// <summary>The confirm box: a text, a confirm button that closes and calls back, and a cancel button.</summary>
+/// <summary>The confirm box: a title, a text, a confirm button that closes and calls back, and a cancel button.</summary>
 public class MessageBoxPanel : UIPanel, IUIGeneral
 {
     public const string RESPATH = "assets/res/prefabs/ui/panels/messageboxpanel.prefab";
@@ -11,7 +11,9 @@ public class MessageBoxPanel : UIPanel, IUIGeneral
     private CustomButton m_Btn_Confirm;
     private TextMeshProUGUI m_Txt_Confirm;
     private CustomButton m_Btn_Cancel;
+    private TextMeshProUGUI m_Txt_Title;
     private string m_Content;
+    private string m_Title;
     private string m_ConfirmText;
     private Action m_CallbackConfirm;
 
@@ -31,6 +33,7 @@ public class MessageBoxPanel : UIPanel, IUIGeneral
         m_Btn_Confirm = objs[1] as CustomButton;
         m_Txt_Confirm = objs[2] as TextMeshProUGUI;
         m_Btn_Cancel = objs[3] as CustomButton;
+        m_Txt_Title = objs[4] as TextMeshProUGUI;
     }
 
     public void ClearGeneralObjects()
@@ -39,11 +42,13 @@ public class MessageBoxPanel : UIPanel, IUIGeneral
         m_Btn_Confirm = null;
         m_Txt_Confirm = null;
         m_Btn_Cancel = null;
+        m_Txt_Title = null;
     }
 
-    public void Open(string content, string txt_confirm, Action callbackConfirm)
+    public void Open(string content, string title, string txt_confirm, Action callbackConfirm)
     {
         m_Content = content;
+        m_Title = title;
         m_ConfirmText = string.IsNullOrEmpty(txt_confirm) ? "确 定" : txt_confirm;
         m_CallbackConfirm = callbackConfirm;
         Open();
@@ -52,6 +57,7 @@ public class MessageBoxPanel : UIPanel, IUIGeneral
     protected override void OnShow()
     {
         m_Txt_Content.text = m_Content;
+        m_Txt_Title.text = m_Title;
         m_Txt_Confirm.text = m_ConfirmText;
         m_Btn_Cancel.onClick.AddListener(Close);
         m_Btn_Confirm.onClick.AddListener(() =>

@@ -23,7 +23,7 @@ public class NotifyManager : Manager<NotifyManager>
     public void ShowMessageBox(string content, string title = "", System.Action callbackConfirm = null, string txt_confirm = "", string txt_cancel = "",
         MessageBoxType type = MessageBoxType.Confirm, System.Action callbackCancel = null)
     {
-        UIManager.GetUIPanel<MessageBoxPanel>().Open(content, txt_confirm, callbackConfirm);
+        UIManager.GetUIPanel<MessageBoxPanel>().Open(content, title, txt_confirm, callbackConfirm);
     }
 
     /// <summary>Asks to confirm a purchase; onConfirm runs when it is confirmed.</summary>

@@ -52,7 +52,9 @@ public class TopUpTests : IDisposable
         Assert.Equal("保存成功", LastTip);
         Assert.Null(Panel<RechargeTipPanel>());
         string saved = Directory.GetFiles(Path.Combine(m_Client.DataFolder, "Moli"), "TestSave*.png").Single();
-        Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(saved).Take(4));
+        var png = BigGustave.Png.Open(File.ReadAllBytes(saved));
+        byte[] shot = Enumerable.Range(0, png.Width * png.Height).Select(i => png.GetPixel(i % png.Width, i / png.Width).R).ToArray();
+        Assert.Equal("https://pay.example/o/77", new ZXing.BarcodeReaderGeneric().Decode(shot, png.Width, png.Height, ZXing.RGBLuminanceSource.BitmapFormat.Gray8).Text);
     }
 
     [Fact]

@@ -50,6 +50,8 @@ public class FamilyTests : SocialFixture
         Assert.False(Active("Obj_FamilyInfoWin"));
         Host.Click("GRoll_FamilyListScrollView/CellPrefab0");
         Assert.Equal("会13", Text("Txt_FamilyInfoName"));
+        Host.Click("Btn_Bg");
+        Assert.False(Active("Obj_FamilyInfoWin"));
         Host.Click("Btn_JoinFamily");
         Assert.Equal("一键加入", SentFamily().Item1);
     }
@@ -208,6 +210,9 @@ public class FamilyTests : SocialFixture
         Assert.Equal("挑战次数不足", LastTip);
         Host.Click("Btn_ConfirmClose");
         Assert.False(Active("Obj_Confire"));
+        Reply(TRIAL, new Proto_SC_FamilyTrial { Boss = 2, Left = 0, Limit = 3 });
+        Host.Click("Btn_ConfirmBg");
+        Assert.False(Active("Obj_Confire"));
         Reply(TRIAL, new Proto_SC_FamilyTrial { Boss = 1, Left = 2, Limit = 3 });
         Host.Click("Btn_BossSubmit");
         Assert.Equal("开始挑战", Sent<Proto_CS_FamilyTrial>(TRIAL).Type);
@@ -216,7 +221,7 @@ public class FamilyTests : SocialFixture
         Family(List(1, 1, Fam("11")));
         Tab("Tran_LeftTogGroup", 3);
         Host.Click("ActivityTemplate2/Btn_Submit");
-        Assert.Equal("确定进入大乱斗？", Text("Txt_Content"));
+        Assert.Equal(("确定进入大乱斗？", "进入大乱斗"), (Text("Txt_Content"), Text("MessageBoxPanel/Txt_Title")));
         Confirm();
         Assert.Equal("", Sent<Proto_CS_FamilyBrawl>(LSSPROTO.LSSPROTO_FAMILY_BRAWL_FUNC).Type);
         Assert.Null(Panel<familyPanel>());

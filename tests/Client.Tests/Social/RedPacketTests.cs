@@ -45,4 +45,15 @@ public class RedPacketTests : SocialFixture
         Host.Click("Btn_Bg");
         Assert.Null(Panel<RedPacketPanel>());
     }
+
+    [Fact]
+    public void ASecondEnvelopeReplacesTheShownOne()
+    {
+        Envelope(PROTO_REDPACKET_TYPE.New, 24);
+        Reply(RP, new Proto_SC_RedPacket { Type = PROTO_REDPACKET_TYPE.New, Info = new Proto_RedPacket_Info { Id = 25, Fname = "乙" } });
+        Assert.Equal("乙发了手气红包，快来抢啊！", Text("Txt_Notice"));
+        Frames(4);
+        Host.Click("Btn_Open");
+        Assert.Equal(25, Sent<Proto_CS_RedPacket>(RP).Id);
+    }
 }
