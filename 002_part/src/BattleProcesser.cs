@@ -641,7 +641,7 @@ public class BattleProcesser : ProcesserBase
                     // tech is already in use.
                     for (int j = 0; j < techs.Length; j++)
                     {
-                        if (techs[j].Use == false)
+                        if (techs[j]?.Use == false)
                         {
                             tip.Levelup.Level = j;
                             break;

@@ -150,13 +150,15 @@ public class BattleTests : BattleFixture
         Proto_PlayerData u1 = U1;
         u1.EtcFlag |= (int)PROTO_CHAR_FS.PROTO_CHAR_FS_BATTLE_INJURY;
         SendPlayers(u1);
-        m_Client.Send(LSSPROTO.LSSPROTO_CHARACTER_INFO_FUNC, new Proto_SC_CharacterInfo { KUid = "u1", Injury = 1, EncounterStatus = 1 });
+        // Skill 0 has all its techs in use: its level-up tip still comes.
+        var magic = new Proto_MagicData { Index = 0, UseFlag = 1, SkillId = 21, Level = 2, Techs = { new Proto_TechData { Index = 0, Use = true }, new Proto_TechData { Index = 1, Use = true } } };
+        m_Client.Send(LSSPROTO.LSSPROTO_CHARACTER_INFO_FUNC, new Proto_SC_CharacterInfo { KUid = "u1", Injury = 1, EncounterStatus = 1, Magics = { magic } });
         Enter();
         m_Client.Send(LSSPROTO.LSSPROTO_BATTLE_REWARD_FUNC, new Proto_SC_BattleReward
         {
             Exps = { new Proto_BattleExp { Num = 50, ExAddExp = 5, Flg = 1 }, new Proto_BattleExp { Index = 0, Num = 9 } },
             Items = { new Proto_BattleItem { Grano = 7, Name = "药" } },
-            Skills = { new Proto_BattleExp { Index = 3, Num = 0 }, new Proto_BattleExp { Index = 3, Num = 2 } }
+            Skills = { new Proto_BattleExp { Index = 3, Num = 0 }, new Proto_BattleExp { Index = 3, Num = 2 }, new Proto_BattleExp { Index = 0, Num = 9, Flg = 1 } }
         });
         Exit();
         Assert.Equal(3, m_Client.Received<Proto_CS_Environment>(LSSPROTO.LSSPROTO_BATTLE_ENVIRONMENT_FUNC).BattleIndex);
@@ -168,10 +170,11 @@ public class BattleTests : BattleFixture
         Assert.Equal(new[] { "Main" }, UIGroupLoader.ShownGroups);
         Assert.True(Manager<PlayerManager>.Instance.playerEntity.gameObject.activeSelf);
         Assert.Equal(-1, Singleton<AudioUtil>.Instance.CurrentBGM);
-        var tips = Manager<NotifyManager>.Instance.ToolTips.Select(t => t.Type + ":" + (t.Exp?.Type + "," + t.Exp?.Total + "," + t.Exp?.Ex + t.Item?.Name)).ToArray();
-        Assert.Equal(new[] { "PROTO_MESSAGETIP_TYPE_EXP:PROTO_EXP_TYPE_PLAYER,50,5", "PROTO_MESSAGETIP_TYPE_LEVELUP:,,", "PROTO_MESSAGETIP_TYPE_EXP:PROTO_EXP_TYPE_PET,9,0",
-            "PROTO_MESSAGETIP_TYPE_ITEM:,,药", "PROTO_MESSAGETIP_TYPE_EXP:PROTO_EXP_TYPE_SKILL,2,0" }, tips);
-        Assert.Equal(5, Manager<ChatManager>.Instance.Messages.Count(m => m.talk.Channel == PROTO_CHANNEL_TYPE.PROTO_CHANNEL_TYPE_SYSTEM));
+        var tips = Manager<NotifyManager>.Instance.ToolTips.Select(t => t.Type + ":" + (t.Exp?.Type + "," + t.Exp?.Total + "," + t.Exp?.Ex + t.Item?.Name + t.Levelup?.Type + t.Levelup?.Level)).ToArray();
+        Assert.Equal(new[] { "PROTO_MESSAGETIP_TYPE_EXP:PROTO_EXP_TYPE_PLAYER,50,5", "PROTO_MESSAGETIP_TYPE_LEVELUP:,,PROTO_EXP_TYPE_PLAYER0", "PROTO_MESSAGETIP_TYPE_EXP:PROTO_EXP_TYPE_PET,9,0",
+            "PROTO_MESSAGETIP_TYPE_ITEM:,,药", "PROTO_MESSAGETIP_TYPE_EXP:PROTO_EXP_TYPE_SKILL,2,0", "PROTO_MESSAGETIP_TYPE_EXP:PROTO_EXP_TYPE_SKILL,9,0",
+            "PROTO_MESSAGETIP_TYPE_LEVELUP:,,PROTO_EXP_TYPE_SKILL0" }, tips);
+        Assert.Equal(7, Manager<ChatManager>.Instance.Messages.Count(m => m.talk.Channel == PROTO_CHANNEL_TYPE.PROTO_CHANNEL_TYPE_SYSTEM));
         Assert.Equal(437, Singleton<AudioUtil>.Instance.PlayedSE.Last());
     }
 
