@@ -10,6 +10,7 @@ public class CharacterCreationTests : IDisposable
 
     public CharacterCreationTests()
     {
+        Host.Click("Btn_Select");
         Host.Click("Tog_Menu1");
         Host.Click("Com_Server1/Btn_Server");
         Host.Click("Btn_EnteyGame");

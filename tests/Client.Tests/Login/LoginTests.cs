@@ -19,13 +19,14 @@ public class LoginTests : IDisposable
         Assert.Equal("请选择服务器", LastTip);
         Assert.Null(Panel<SelectPlayerPanel>());
 
-        Host.Click("Tog_Menu1");
         Host.Click("Btn_Select");
         Assert.True(Host.Find("Obj_Window").activeSelf);
+        Host.Click("Tog_Menu1");
         Host.Click("Com_Server2/Btn_Server");
         Assert.Equal("A-s2", Text("Txt_ServerName"));
         Assert.True(Host.Find("Obj_StatusRed").activeSelf);
         Assert.False(Host.Find("Obj_Window").activeSelf);
+        Assert.False(Host.Find("Com_Server2/Btn_Server").activeInHierarchy);
         Assert.Same(PlayerDataHolder.currentServerGroupInfo.Servers[1], PlayerDataHolder.currentServerInfo);
         Host.Click("Btn_EnteyGame");
         Assert.NotNull(Panel<SelectPlayerPanel>());
@@ -44,6 +45,7 @@ public class LoginTests : IDisposable
 
     private static void OpenSlots()
     {
+        Host.Click("Btn_Select");
         Host.Click("Tog_Menu2");
         Host.Click("Com_Server1/Btn_Server");
         Host.Click("Btn_EnteyGame");

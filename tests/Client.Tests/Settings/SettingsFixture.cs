@@ -15,6 +15,7 @@ public abstract class SettingsFixture : IDisposable
 
     protected SettingsFixture()
     {
+        Host.Click("Btn_Select");
         Host.Click("Tog_Menu2");
         Host.Click("Com_Server1/Btn_Server");
         Host.Click("Btn_EnteyGame");
