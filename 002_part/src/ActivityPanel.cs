@@ -460,9 +460,8 @@ public class ActivityPanel : UIPanel, IUIGeneral
                 break;
         }
 
-        // Every non-list reply ends with m_BackObj shown. This relies on an earlier reply having
-        // set it.
-        if (info.Type != "活动列表")
+        // Every non-list reply ends with m_BackObj shown, once a page reply has set it.
+        if (info.Type != "活动列表" && m_BackObj != null)
         {
             m_BackObj.SetActive(true);
         }
@@ -615,7 +614,11 @@ public class ActivityPanel : UIPanel, IUIGeneral
     private void OnRedPointCallback(string uid, object obj)
     {
         Proto_SC_RedPoint _info = obj as Proto_SC_RedPoint;
-        RefreshRedPoint(_info);
+        // Only the shown account's dots go on the tabs.
+        if (uid == m_Uid)
+        {
+            RefreshRedPoint(_info);
+        }
     }
 
     /// <summary>

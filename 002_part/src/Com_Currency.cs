@@ -143,8 +143,16 @@ public class Com_Currency : IUIGeneral
 
     private void OnClear()
     {
-        // Only the event is removed; button listeners stay on the prefab objects.
+        // The event and the button listeners added in OnInit go, so a widget initialised again on
+        // the same objects wires each button once.
         PlayerDataHolder.OnGoldChanged -= OnGoldChanged;
+        m_Btn_VigorAdd.onClick.RemoveAllListeners();
+        m_Btn_CrystalAdd.onClick.RemoveAllListeners();
+        m_Btn_Gold.onClick.RemoveAllListeners();
+        m_Btn_Vigor.onClick.RemoveAllListeners();
+        m_Btn_ShenMi.onClick.RemoveAllListeners();
+        m_Btn_CrystalLock.onClick.RemoveAllListeners();
+        m_Btn_Crystal.onClick.RemoveAllListeners();
     }
 
     public string GetResPath()

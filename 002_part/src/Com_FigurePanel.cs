@@ -182,8 +182,11 @@ public class Com_FigurePanel : IUIGeneral
     void ChangeArms()
     {
         // Shows the current slot first and then advances. The cursor runs 1 to 5 and then back to
-        // 0. The list must already have been filled by ShowRoleDraw, or this indexer has nothing
-        // to read.
+        // 0. Nothing plays until ShowRoleDraw has filled the list.
+        if (currentPlayerPet.Count == 0)
+        {
+            return;
+        }
         mObjPortraitAnimSys.SetCharacter(currentPlayerPet[currentPetAnimation]);
         currentPetAnimation += 1;
         if (currentPetAnimation > 5)

@@ -535,6 +535,10 @@ public class Com_Item : IUIGeneral
 
     private void OnClear()
     {
+        if (m_Button != null)
+        {
+            m_Button.onClick.RemoveListener(onClickCallback);
+        }
         Button = null;
         collector = null;
     }

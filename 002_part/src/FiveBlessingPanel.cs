@@ -400,7 +400,7 @@ public class FiveBlessingPanel : UIPanel, IUIGeneral
 		{
 			m_Tween.Pause();
 		}
-		m_Tween = m_Obj_Rotation.transform.DOLocalRotate(new Vector3(0, 0, rotation), 2.0f, RotateMode.Fast).SetEase(Ease.InOutQuad).OnComplete(() =>
+		m_Tween = m_Obj_Rotation.transform.DOLocalRotate(new Vector3(0, 0, rotation), 2.0f, RotateMode.FastBeyond360).SetEase(Ease.InOutQuad).OnComplete(() =>
 		{
 			// The final angle is set to the unwound value so later spins start from an angle
 			// between -360 and 360, not thousands of degrees.

@@ -357,9 +357,9 @@ public class ItemInfoPanel : UIPanel,IUIGeneral
     {
         m_Obj_ItemMore.SetActive(!m_Obj_ItemMore.activeSelf);
         // The arrow state is read after the toggle, so the arrow always matches the menu's new
-        // visibility.
-        m_ItemMoreDown.SetActive(!m_Obj_ItemMore.activeSelf);
-        m_ItemMoreUp.SetActive(m_Obj_ItemMore.activeSelf);
+        // visibility: down while open, up while closed, as a press outside leaves it.
+        m_ItemMoreDown.SetActive(m_Obj_ItemMore.activeSelf);
+        m_ItemMoreUp.SetActive(!m_Obj_ItemMore.activeSelf);
     }
 
     private void OnClickItemCompound() //合成
@@ -391,8 +391,8 @@ public class ItemInfoPanel : UIPanel,IUIGeneral
     private void OnClickEquipMore()
     {
         m_Obj_EquipMore.SetActive(!m_Obj_EquipMore.activeSelf);
-        m_EquipMoreDown.SetActive(!m_Obj_EquipMore.activeSelf);
-        m_EquipMoreUp.SetActive(m_Obj_EquipMore.activeSelf);
+        m_EquipMoreDown.SetActive(m_Obj_EquipMore.activeSelf);
+        m_EquipMoreUp.SetActive(!m_Obj_EquipMore.activeSelf);
     }
 
     private void OnClickRepair()
@@ -449,10 +449,9 @@ public class ItemInfoPanel : UIPanel,IUIGeneral
 
         if (info != null)
         {
-            // The action button groups are set up only when UseFlag is set. Otherwise they keep
-            // the visibility from the previous item shown in this panel.
-            if (info.UseFlag)
-                switch (type)
+            // The action button groups are set up for the panel type only when UseFlag is set. An
+            // item without it gets none, as with type NONE.
+                switch (info.UseFlag ? type : ITEM_INFO_PANEL_TYPE.NONE)
                 {
                     case ITEM_INFO_PANEL_TYPE.NONE:
                         m_Obj_ItemUse.SetActive(false);

@@ -93,7 +93,7 @@ public class MapEffectManager : MonoBehaviour
     {
         // Eases halfway toward the camera each frame; y follows at 80%, which gives a parallax
         // offset.
-        m_EffectTransform.position = Vector3.Slerp(
+        m_EffectTransform.position = Vector3.Lerp(
             m_EffectTransform.position,
             new Vector2(m_MainCameraTrans.position.x, m_MainCameraTrans.position.y * 0.8f),
             0.5f);

@@ -492,10 +492,10 @@ public class MapManager : MonoSingleton<MapManager>
             return null;
         }
 
-        // Errors are swallowed, so a failed search never invokes the callback.
+        // A failed search calls back with no route.
         return Observable.Start(() => mPathFinder.GeneratePath(beginPoint, endPoint))
         .ObserveOnMainThread()
-        .Subscribe(path => onFindCallBack.Invoke(path), (ex) => { });
+        .Subscribe(path => onFindCallBack.Invoke(path), (ex) => onFindCallBack.Invoke(new List<MapPoint>()));
     }
 
     public void DrawMapAtLocation(Vector2Int location, bool canTriggerEvent = true)
@@ -946,6 +946,16 @@ public class MapManager : MonoSingleton<MapManager>
         CleanEnvAudio();
         gameObject.SetActive(false);
 
+        // The previous battle's backdrop and background are released before new ones are made.
+        if (m_BattleMapBackRenderer.sprite != null)
+        {
+            Destroy(m_BattleMapBackRenderer.sprite);
+        }
+        if (m_BattleMapRenderer.sprite != null)
+        {
+            ResourceManager.Instance.DisposeAsset(m_BattleMapRenderer.sprite);
+        }
+
         // The screen capture is used as the backdrop behind the battle map.
         Sprite screenSprite = Sprite.Create(
             ScreenTransitionPanel.captureTextureWhite,
@@ -1145,6 +1155,8 @@ public class MapManager : MonoSingleton<MapManager>
 
             clickFlagTransform.DOKill();
             clickFlagTransform = null;
+            Destroy(clickFlagGameObject);
+            clickFlagGameObject = null;
         }
 
         if (clickFlagTemplate != null)

@@ -42,7 +42,7 @@ public class MapTile : MapObject
     }
 
     /// <summary>
-    /// Called on each SetLocation, so a reused tile picks up or keeps its markers for the new cell.
+    /// Called on each SetLocation, so a reused tile picks up, keeps or drops its markers for the new cell.
     /// </summary>
     protected override void locationChange()
     {
@@ -64,9 +64,16 @@ public class MapTile : MapObject
 
             warp.localPosition = warpPosition;
         }
+        else if (warp != null)
+        {
+            // A cell without a warp gives its marker back to the pool.
+            warp.localPosition = invalidPosition;
+            MonoSingleton<MapManager>.instance.RecyleWarp(warp);
+            warp = null;
+        }
 
         // Route arrows are keyed by locId, so a tile moved onto a route cell shows its arrow
-        // again.
+        // again, and one moved off the route drops it.
         if (mapMgr.dicNavigateNode.TryGetValue(locId, out Quaternion rotation))
         {
             Vector3 navigatePosition = position3D;
@@ -79,6 +86,10 @@ public class MapTile : MapObject
             }
             navigateNode.localPosition = navigatePosition;
             navigateNode.rotation = rotation;
+        }
+        else
+        {
+            ClearNavigate();
         }
     }
 

@@ -59,18 +59,26 @@ public class MultiClientManager : Manager<MultiClientManager>
 
         m_LoginTime = TimeManager.GetServerTime();
 
-        OpenDB();
-        // Window is the primary key, so a row for this handle is updated; inserting it again would
-        // break the key.
-        if (!CheckSelfExist())
+        // The connection is closed even when a query throws, e.g. on a file another client holds
+        // locked.
+        try
         {
-            InsertData();
+            OpenDB();
+            // Window is the primary key, so a row for this handle is updated; inserting it again
+            // would break the key.
+            if (!CheckSelfExist())
+            {
+                InsertData();
+            }
+            else
+            {
+                UpdateData();
+            }
         }
-        else
+        finally
         {
-            UpdateData();
+            CloseDB();
         }
-        CloseDB();
     }
 
     protected override void OnDisConnect()
@@ -102,18 +110,26 @@ public class MultiClientManager : Manager<MultiClientManager>
         // survives it.
         if (m_TimeUpdateData >= 30)
         {
-            OpenDB();
-            if (!CheckSelfExist())
+            // A failed refresh, e.g. on a locked file, closes its connection and waits for the
+            // next 30 s like a done one.
+            try
             {
-                InsertData();
+                OpenDB();
+                if (!CheckSelfExist())
+                {
+                    InsertData();
+                }
+                else
+                {
+                    UpdateData();
+                }
+                CleanDeadData();
             }
-            else
+            finally
             {
-                UpdateData();
+                m_TimeUpdateData = 0;
+                CloseDB();
             }
-            CleanDeadData();
-            m_TimeUpdateData = 0;
-            CloseDB();
         }
 
         if (m_SendTime >= 180)
@@ -121,9 +137,15 @@ public class MultiClientManager : Manager<MultiClientManager>
             // The timer is reset before sending, so a failing send waits a full 180 s before it is
             // tried again.
             m_SendTime = 0;
-            OpenDB();
-            SendToServer();
-            CloseDB();
+            try
+            {
+                OpenDB();
+                SendToServer();
+            }
+            finally
+            {
+                CloseDB();
+            }
         }
     }
 

@@ -6,8 +6,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using UniRx;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 public struct MapWarpInfo
 {
@@ -184,7 +186,9 @@ public class PathFinder
 
     /// <summary>
     /// Returns an empty list if either point is invalid, no graph is loaded or no route exists.
+    /// One search runs at a time, since each rebuilds the shared graph.
     /// </summary>
+    [MethodImpl(MethodImplOptions.Synchronized)]
     public List<MapPoint> GeneratePath(MapPoint sp, MapPoint ep)
     {
         var stopwatch = new Stopwatch();
@@ -300,7 +304,8 @@ public class PathFinder
     /// <param name="onGenerated"></param>
     public void GeneratePathAsync(MapPoint x, MapPoint y, Action<List<MapPoint>> onGenerated)
     {
-        // Only the newest request delivers; disposing the earlier one drops its callback.
+        // Only the newest request delivers; disposing the earlier one drops its callback. A search
+        // that fails delivers no route.
         m_LastGenerateAction?.Dispose();
         m_LastGenerateAction = Observable.Start(() =>
         {
@@ -308,7 +313,7 @@ public class PathFinder
         }).ObserveOnMainThread().Subscribe((path) =>
         {
             onGenerated?.Invoke(path);
-        }, (ex) => { });
+        }, (ex) => { onGenerated?.Invoke(new List<MapPoint>()); });
     }
 
     /// <summary>
@@ -342,9 +347,10 @@ public class PathFinder
             }
         }
 
+        // Only record points that the graph holds can end a route.
         foreach (var mapPoint in recordPoints)
         {
-            if (mapPoint.mapIndex == mapIndex)
+            if (mapPoint.mapIndex == mapIndex && m_NodeIndexDic.ContainsKey(mapPoint))
             {
                 retMapPoints.Add(mapPoint);
             }

@@ -67,6 +67,7 @@ public class RouteSelectPanel : UIPanel, IUIGeneral
 
     private int m_GroupIndex; //菜单组索引
     private int m_ServerIndex; //服务器列表索引
+    private int m_ShowGroupIndex; // the group whose servers are listed; it becomes m_GroupIndex when one is chosen
     private GameObject[] m_Hots;
     private GameObject m_SelectHot;
 
@@ -405,8 +406,8 @@ public class RouteSelectPanel : UIPanel, IUIGeneral
 
         // The toggle's SignInt holds the real index in the server list, which can differ from the
         // toggle's position when unnamed groups are skipped.
-        m_GroupIndex = m_Tog_Menus[index].SignInt;
-        var info = DataCenterHotfix.serverList.ListServer[m_GroupIndex];
+        m_ShowGroupIndex = m_Tog_Menus[index].SignInt;
+        var info = DataCenterHotfix.serverList.ListServer[m_ShowGroupIndex];
         PlayerDataHolder.currentServerGroupInfo = info;
         for (int i = 0; i < info.Servers.Count; i++)
         {
@@ -422,6 +423,7 @@ public class RouteSelectPanel : UIPanel, IUIGeneral
     /// </summary>
     private void OnClickServer(int index)
     {
+        m_GroupIndex = m_ShowGroupIndex;
         var info = DataCenterHotfix.serverList.ListServer[m_GroupIndex];
         m_ServerIndex = index;
         var sinfo = info.Servers[index];
@@ -465,7 +467,7 @@ public class RouteSelectPanel : UIPanel, IUIGeneral
         }
         else
         {
-            m_GroupIndex = Manager<LoginManager>.Instance.GroupIndex;
+            m_ShowGroupIndex = m_GroupIndex = Manager<LoginManager>.Instance.GroupIndex;
             m_ServerIndex = Manager<LoginManager>.Instance.ServerIndex;
             OnClickServer(m_ServerIndex);
         }

@@ -257,8 +257,10 @@ public CustomToggle m_Tog_Tab_5;
                         commodityList = new List<Proto_ShopItemData>();
                         commodityList = items.FindAll(p => p.Type == 2);
                     }
-                    // Load takes only a count; rows are filled lazily through OnCellCallback,
-                    // which indexes commodityList.
+                    // A new list deselects any chosen item, as a tab switch does. Load takes only
+                    // a count; rows are filled lazily through OnCellCallback, which indexes
+                    // commodityList.
+                    foreach (var item in storeItemDict.Values) item.toggle.isOn = false;
                     m_GRoll_itemList.Load(commodityList.Count);
                 }
             });
@@ -409,6 +411,7 @@ public CustomToggle m_Tog_Tab_5;
             }
             else
             {
+                selectedIndex = -1;
                 m_Obj_rightEmpty.SetActive(true);
                 m_Obj_right.SetActive(false);
             }

@@ -151,10 +151,11 @@ public class PetSelectPanel : UIPanel, IUIGeneral
             m_Obj_Hide.SetActive(true);
         }
 
-        // With hideLocked, pets with LockStatus 0 are added to the visible list, which then must
-        // not be null.
+        // With hideLocked, pets with LockStatus 0 are added to a copy of the visible list (an
+        // empty one when none was given), so the caller's list stays as it was.
         if (m_hideLocked)
         {
+            m_hidePetTogs = m_hidePetTogs == null ? new List<int>() : new List<int>(m_hidePetTogs);
             foreach (var t in m_Com_PetTogs)
             {
                 if (t.PetInfo != null && t.PetInfo.data != null && t.PetInfo.data.LockStatus == 0)

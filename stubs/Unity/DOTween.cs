@@ -209,8 +209,12 @@ namespace DG.Tweening
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
             => DOTween.Make(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, Lerp3);
 
+        /// <summary>Fast turns the shortest way (never past 180 degrees an axis); the other modes turn the whole way to the end angles.</summary>
         public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
-            => DOTween.Make(target, () => target.localEulerAngles, v => target.localEulerAngles = v, endValue, duration, Lerp3);
+            => DOTween.Make(target, () => target.localEulerAngles, v => target.localEulerAngles = v, endValue, duration, mode == RotateMode.Fast ? LerpShortest : Lerp3);
+
+        private static Vector3 LerpShortest(Vector3 a, Vector3 b, float t)
+            => Lerp3(a, a + new Vector3(Mathf.DeltaAngle(a.x, b.x), Mathf.DeltaAngle(a.y, b.y), Mathf.DeltaAngle(a.z, b.z)), t);
 
         public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
     }

@@ -145,6 +145,8 @@ namespace UnityEngine
         public static float Cos(float v) => (float)Math.Cos(v);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+        /// <summary>The shortest turn from one angle to another, in degrees from -180 to 180.</summary>
+        public static float DeltaAngle(float current, float target) => ((target - current) % 360f + 540f) % 360f - 180f;
         public static float Sign(float v) => v >= 0 ? 1f : -1f;
         public static bool Approximately(float a, float b) => Math.Abs(a - b) < 1e-6f;
     }

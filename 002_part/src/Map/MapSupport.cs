@@ -1,4 +1,3 @@
-global using Debug = UnityEngine.Debug;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -169,9 +169,11 @@ public class ItemTooltipTests : IDisposable
         var plain = Sword();
         plain.Equip.AttackPower = 0;
         Open(plain);
+        Assert.True(Shown("Btn_EquipUse"));
         var percent = Sword(9);
-        (percent.Modify, percent.Equip.AttackPower, percent.Equip.Agility, percent.ExpireSec) = (1, 115, 85, Now + 60);
+        (percent.Modify, percent.Equip.AttackPower, percent.Equip.Agility, percent.ExpireSec, percent.UseFlag) = (1, 115, 85, Now + 60, false);
         Manager<ItemManager>.Instance.ShowItem(percent);
+        Assert.False(Shown("Btn_EquipUse"));
         Assert.Equal(("+15%", "-15%"), (Text("Com_ItemAttributes/Obj_AttackPower/Txt_AttackPower"), Text("Com_ItemAttributes/Obj_Agility/Txt_Agility")));
         Assert.True(Shown("Com_ItemAttributes/Obj_AttackPower"));
         var dated = Sword();

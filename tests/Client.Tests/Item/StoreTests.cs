@@ -65,6 +65,9 @@ public class StoreTests : IDisposable
         m_Client.Send(LSSPROTO.LSSPROTO_SHOP_FUNC, new Proto_SC_Shop { Type = "购买商品", KUid = "u1", TabIndex = 1, Items = { Goods(5, 5) } });
         Assert.Equal(5, Cells().Length);
         Assert.Equal("70", Host.Find("CellPrefab1").transform.Find("Txt_Price").GetComponent<TMPro.TMP_Text>().text);
+        Host.Click("CellPrefab2");
+        Host.Click("Tog_Class4");
+        Assert.False(Host.Find("Btn_Buy").activeInHierarchy);
 
         Host.Click("Tog_Tab_2");
         var list = m_Client.Received<Proto_CS_Shop>(LSSPROTO.LSSPROTO_SHOP_FUNC);

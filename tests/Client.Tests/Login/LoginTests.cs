@@ -28,8 +28,14 @@ public class LoginTests : IDisposable
         Assert.False(Host.Find("Obj_Window").activeSelf);
         Assert.False(Host.Find("Com_Server2/Btn_Server").activeInHierarchy);
         Assert.Same(PlayerDataHolder.currentServerGroupInfo.Servers[1], PlayerDataHolder.currentServerInfo);
+        // Looking at another group without choosing keeps the chosen server.
+        Host.Click("Btn_Select");
+        Host.Click("Tog_Menu2");
+        Host.Click("Obj_Window/Btn_Close");
         Host.Click("Btn_EnteyGame");
         Assert.NotNull(Panel<SelectPlayerPanel>());
+        Host.Click("Com_Role1/Btn_Role");
+        Assert.Equal(("0", "1"), (PlayerPrefs.GetString("GroupIndex"), PlayerPrefs.GetString("ServerIndex")));
     }
 
     [Fact]

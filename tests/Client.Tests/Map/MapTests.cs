@@ -232,6 +232,21 @@ public class MapTests : IDisposable
     }
 
     [Fact]
+    public void ATileMovedOffAWarpAndTheRouteGivesBothMarkersBack()
+    {
+        Assert.True(Load(101));
+        Map.SetPathNavigate(new List<Vector2Int> { new Vector2Int(9, 5), new Vector2Int(9, 6) });
+        var tile = new MapTile(new GameObject("Tile", typeof(SpriteRenderer)).transform, Vector2Int.zero);
+        tile.SetValid(true);
+        string[] Markers() => new[] { "ObjectLayer", "TileLayer" }.SelectMany(l => Map.transform.Find(l).Cast<Transform>())
+            .Where(t => t.localPosition.x > -1000 && t.name != "Tile").Select(t => t.name).OrderBy(n => n).ToArray();
+        tile.SetLocation(5 * 100000 + 9, 9, 5);
+        Assert.Equal(new[] { "pathNodeTemplate", "Warp" }, Markers());
+        tile.SetLocation(2 * 100000 + 2, 2, 2);
+        Assert.Empty(Markers());
+    }
+
+    [Fact]
     public void RoutesOnOneMapAndAcrossMapsComeBackOnTheFrameLoop()
     {
         Assert.True(Load(101));

@@ -84,11 +84,12 @@ public class PetPanelsTests : PetFixture
     [Theory]
     [InlineData("u1", new[] { 3 }, false, "Com_PetListTog4", 3)]
     [InlineData("u1", new int[0], true, "Com_PetListTog2", 1)]
+    [InlineData("u1", null, true, "Com_PetListTog2", 1)]
     [InlineData("u2", new int[0], false, null, -1)]
     public void ThePickerShowsOnlyListedOrUnlockedPetsAndPreselectsAShownOne(string uid, int[] shown, bool unlocked, string visible, int submitted)
     {
         int chosen = -1;
-        UIManager.GetUIPanel<PetSelectPanel>().Open(uid, i => chosen = i, new List<int>(shown), unlocked);
+        UIManager.GetUIPanel<PetSelectPanel>().Open(uid, i => chosen = i, shown == null ? null : new List<int>(shown), unlocked);
         for (int i = 1; i <= 5; i++) Assert.Equal("Com_PetListTog" + i == visible, Active("Com_PetListTog" + i));
         Host.Click("Btn_Submit");
         Assert.Equal(submitted, chosen);

@@ -56,6 +56,19 @@ public class MultiClientTests : SettingsFixture
     }
 
     [Fact]
+    public void ALockedFileFailsOneRefreshAndTheNextComes30sLater()
+    {
+        Engine.RunFrames(31, 1f);
+        int updated = Rows().Single().UpdateTime, logged = Debug.Lines.Count;
+        m_Db.Execute("begin exclusive");
+        Engine.RunFrames(35, 1f);
+        Assert.Single(Debug.Lines.Skip(logged), l => l.StartsWith("exception") && l.Contains("locked"));
+        m_Db.Execute("rollback");
+        Engine.RunFrames(30, 1f);
+        Assert.InRange(Rows().Single().UpdateTime - updated, 60, 62);
+    }
+
+    [Fact]
     public void RowsOlderThan60sAreDroppedAndTheReportListsEachLiveRow()
     {
         int now = TimeManager.GetServerTime();

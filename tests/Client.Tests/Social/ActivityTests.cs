@@ -123,8 +123,16 @@ public class ActivityTests : SocialFixture
         Assert.Equal("抽奖1次/u1", SentWheel());
         Reply(FIVE, Wheel("新春福运转盘抽中奖励", 1000 + 90061, 3));
         Assert.False(Active("Obj_DrawList"));
-        Frames(45);
-        float z = (Host.Find("Obj_Rotation").transform.localEulerAngles.z + 360f) % 360f;
+        Transform wheel = Host.Find("Obj_Rotation").transform;
+        float turned = 0, z = wheel.localEulerAngles.z;
+        for (int i = 0; i < 45; i++)
+        {
+            Frames(1);
+            turned += Mathf.Abs(Mathf.DeltaAngle(z, wheel.localEulerAngles.z));
+            z = wheel.localEulerAngles.z;
+        }
+        Assert.True(turned > 1800, "the wheel turned " + turned);
+        z = (z + 360f) % 360f;
         Assert.InRange(z, 360f - 118.2f, 360f - 66.1f);
         Assert.Equal("4", Text("content/Com_DrawListItem/Txt_Num"));
         Host.Click("Btn_DrawListClose");
