@@ -66,7 +66,7 @@ public class FlashSaleTests : IDisposable
         Host.PointerClick("Com_Item");
         Assert.NotNull(Panel<ItemInfoPanel>());
         var full = new Proto_SC_ItemList { KUid = "u1" };
-        full.Items.Add(Enumerable.Range(0, 10).Select(i => { var item = ItemSlotTests.Item(2001); item.Index = i; return item; }));
+        full.Items.Add(Enumerable.Range(0, Math.Max(10, PlayerDataHolder.GetItemDatasFromUid("u1").Count)).Select(i => { var item = ItemSlotTests.Item(2001); item.Index = i; return item; }));
         m_Client.Send(LSSPROTO.LSSPROTO_ITEM_LIST_FUNC, full);
         Host.Click("Btn_Buy");
         Assert.Equal("没有空的背包栏位了", LastTip);
