@@ -1092,11 +1092,11 @@ public class BattleProcesser : ProcesserBase
         // selection run.
         yield return new WaitUntil(() => !EncountFlag);
         
-        if (((BP_FLAG)BattleDataHolder.BPFlag).HasFlag(BP_FLAG.PLAYER_SURPRISAL))
+        if (BattleDataHolder.BPFlag.HasFlag(BP_FLAG.PLAYER_SURPRISAL))
         {
             UIManager.GetUIPanel<MapNamePanel>().Open("偷袭");
         }
-        else if (((BP_FLAG)BattleDataHolder.BPFlag).HasFlag(BP_FLAG.ENEMY_SURPRISAL))
+        else if (BattleDataHolder.BPFlag.HasFlag(BP_FLAG.ENEMY_SURPRISAL))
         {
             UIManager.GetUIPanel<MapNamePanel>().Open("被偷袭");
         }
@@ -2627,7 +2627,7 @@ public class BattleProcesser : ProcesserBase
                                         // 如果绝技条件不符 使用攻击指令进行替换
                                         data = petInfo.data.PetSkills[i];
                                         techIndex = 0;
-                                        Manager<BattleManager>.Instance.OnEvent.Dispatch(BATTLE_TYPE_EVENT.AUTO_CHANGE_ATTACK, (object)data);
+                                        Manager<BattleManager>.Instance.OnEvent.Dispatch(BATTLE_TYPE_EVENT.AUTO_CHANGE_ATTACK, data);
                                         break;
                                     }
                                 }
