@@ -2052,7 +2052,7 @@ public class BattleProcesser : ProcesserBase
     private bool cancelAutoFight = false;
     private void AutoFight()
     {
-        if (BattleDataHolder.battleModeFlag == 0
+        if (BattleDataHolder.battleModeFlag == BATTLE_TYPE.NONE
             || BattleDataHolder.battleModeFlag == BATTLE_TYPE.WATCH
             || BattleDataHolder.battleModeFlag == BATTLE_TYPE.REPLAY_BATTLE
             || BattleDataHolder.battleModeFlag == BATTLE_TYPE.PVP_WATCH)
