@@ -2542,7 +2542,7 @@ public class BattleProcesser : ProcesserBase
     bool CheckFront(int roleIndex, int targetIndex)
     {
         BattleRole role;
-        int frontIndex = 0;
+        int livingFrontCount = 0;
         // This counts only when both indices fall in the first five of their block of ten. It then
         // looks at the +5 slot of each. The result is true only when both of those slots hold a
         // living role, so any other index layout always returns false.
@@ -2554,7 +2554,7 @@ public class BattleProcesser : ProcesserBase
             {
                 if (!role.IsDead)
                 {
-                    frontIndex++;
+                    livingFrontCount++;
                 }
             }
             //相手
@@ -2563,12 +2563,12 @@ public class BattleProcesser : ProcesserBase
             {
                 if (!role.IsDead)
                 {
-                    frontIndex++;
+                    livingFrontCount++;
                 }
             }
         }
 
-        return frontIndex == 2;
+        return livingFrontCount == 2;
     }
 
     private void AutoFight_PetAction()
