@@ -1326,10 +1326,10 @@ public class BattleProcesser : ProcesserBase
                 {
                     if (!nextAutoFightRole)
                     {
-                        BattleRole role1;
-                        if (BattleRoleContainer.BattleRoleDic.TryGetValue(BattleDataHolder.battlePlayerIndex, out role1))
+                        BattleRole playerRole;
+                        if (BattleRoleContainer.BattleRoleDic.TryGetValue(BattleDataHolder.battlePlayerIndex, out playerRole))
                         {
-                            m_RoundTime = role1.RoleData.Char.CommondTime;
+                            m_RoundTime = playerRole.RoleData.Char.CommondTime;
                         }
 
                         // 接收到服务器的指令发送要求 说明本回合开始了
