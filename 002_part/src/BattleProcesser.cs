@@ -1220,14 +1220,14 @@ public class BattleProcesser : ProcesserBase
             // This is the same per-index bit as in OnCommandStatusCallback. A value of 1 means the
             // server lets this role animate during command input. A value of 0 freezes the role
             // (time scale 0) in normal battles, while spectate and replay modes keep it moving.
-            int flag = (m_BattleAnimationFlag >> role.Index) & 0x0001;
+            int animateBit = (m_BattleAnimationFlag >> role.Index) & 0x0001;
             if (((BC_FLAG)role.RoleData.Char.Bcflag).HasFlag(BC_FLAG.APPEAR))
             {
                 Observable.FromCoroutine(() => role.Return())
                     .Subscribe(_ =>
                     {
                         role.IsInPosition = true;
-                        if (flag == 0)
+                        if (animateBit == 0)
                         {
                             if (BattleDataHolder.battleModeFlag == BATTLE_TYPE.WATCH || BattleDataHolder.battleModeFlag == BATTLE_TYPE.PVP_WATCH ||
                             BattleDataHolder.battleModeFlag == BATTLE_TYPE.REPLAY_BATTLE)
@@ -1254,7 +1254,7 @@ public class BattleProcesser : ProcesserBase
                 if (role.IsInPosition)
                 {
                     //送られてきたものに数値が含まれていたらそっちを再生する
-                    if (flag == 0)
+                    if (animateBit == 0)
                     {
                         if (BattleDataHolder.battleModeFlag == BATTLE_TYPE.WATCH || BattleDataHolder.battleModeFlag == BATTLE_TYPE.PVP_WATCH ||
                             BattleDataHolder.battleModeFlag == BATTLE_TYPE.REPLAY_BATTLE)
