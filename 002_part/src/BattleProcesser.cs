@@ -2288,9 +2288,7 @@ public class BattleProcesser : ProcesserBase
 
             // This uses the same "S|skill|tech|target" hex format as the manual tech command, so
             // auto and manual skills reach the server in the same form.
-            string s = "S|" + skillindex.ToString("X") + '|' + techIndex.ToString("X") + '|' + index.ToString("X");
-
-            Manager<BattleManager>.Instance.SendBattleCommond(s);
+            Manager<BattleManager>.Instance.SendBattleCommond("S|" + skillindex.ToString("X") + '|' + techIndex.ToString("X") + '|' + index.ToString("X"));
             return true;
         }
         else
@@ -2644,8 +2642,7 @@ public class BattleProcesser : ProcesserBase
                                 {
                                     targetIndex = index;
                                 }
-                                string str = "W|" + techIndex.ToString("X") + '|' + targetIndex.ToString("X");
-                                Manager<BattleManager>.Instance.SendBattleCommond(str);
+                                Manager<BattleManager>.Instance.SendBattleCommond("W|" + techIndex.ToString("X") + '|' + targetIndex.ToString("X"));
                                 commandSended = true;
                             }
 
@@ -2657,8 +2654,7 @@ public class BattleProcesser : ProcesserBase
             // server always receives a pet step.
             if (!commandSended)
             {
-                string str = "W|FF|FF";
-                Manager<BattleManager>.Instance.SendBattleCommond(str);
+                Manager<BattleManager>.Instance.SendBattleCommond("W|FF|FF");
             }
         }
     }
@@ -2752,13 +2748,11 @@ public class BattleProcesser : ProcesserBase
         {
             // The pet command is "W|tech|target" in hex. "W|FF|FF" is the fallback sent when no
             // usable tech is found.
-            string str = "W|" + petSkillIndex.ToString("X") + '|' + targetIndex.ToString("X");
-            Manager<BattleManager>.Instance.SendBattleCommond(str);
+            Manager<BattleManager>.Instance.SendBattleCommond("W|" + petSkillIndex.ToString("X") + '|' + targetIndex.ToString("X"));
         }
         else
         {
-            string str = "W|FF|FF";
-            Manager<BattleManager>.Instance.SendBattleCommond(str);
+            Manager<BattleManager>.Instance.SendBattleCommond("W|FF|FF");
         }
     }
 
@@ -2799,8 +2793,7 @@ public class BattleProcesser : ProcesserBase
         {
             if (index != -1)
             {
-                string s = "W|" + data.Index.ToString("X") + '|' + index.ToString("X");
-                Manager<BattleManager>.Instance.SendBattleCommond(s);
+                Manager<BattleManager>.Instance.SendBattleCommond("W|" + data.Index.ToString("X") + '|' + index.ToString("X"));
             }
             EndPetAction();
         }
