@@ -246,7 +246,7 @@ public class SkillCommand : BattleCommandBase
                     topEntry.EntryList.Add (commandEntry2);
                 }
 
-                if (!(subCmdArr [subCmdIndex + 1] != "FF"))
+                if (subCmdArr [subCmdIndex + 1] == "FF")
                 {
                     return;
                 }
