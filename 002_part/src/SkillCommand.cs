@@ -212,38 +212,38 @@ public class SkillCommand : BattleCommandBase
                 topEntry.Weapon = (WeaponType)getIntNum (subCmdArr [++subCmdIndex]);
                 topEntry.attackerIndex = getIntNum (subCmdArr [++subCmdIndex]);
                 actionRoleSet.Add (topEntry.attackerIndex);
-                CommandEntry commandEntry2 = new CommandEntry ();
-                commandEntry2.vicariousIndex = -1;
-                commandEntry2.panicflg = -1;
-                commandEntry2.attackerIndex = topEntry.attackerIndex;
-                commandEntry2.defenderindex = getIntNum (subCmdArr [++subCmdIndex]);
-                actionRoleSet.Add (commandEntry2.defenderindex);
-                commandEntry2.CommandFlag = (BM_FLAG)getIntNum (subCmdArr [++subCmdIndex]);
-                commandEntry2.num = getIntNum (subCmdArr [++subCmdIndex]);
-                topEntry.EntryList.Add (commandEntry2);
-                if (commandEntry2.CommandFlag.HasFlag (BM_FLAG.NORMAL))
+                CommandEntry commandEntry = new CommandEntry ();
+                commandEntry.vicariousIndex = -1;
+                commandEntry.panicflg = -1;
+                commandEntry.attackerIndex = topEntry.attackerIndex;
+                commandEntry.defenderindex = getIntNum (subCmdArr [++subCmdIndex]);
+                actionRoleSet.Add (commandEntry.defenderindex);
+                commandEntry.CommandFlag = (BM_FLAG)getIntNum (subCmdArr [++subCmdIndex]);
+                commandEntry.num = getIntNum (subCmdArr [++subCmdIndex]);
+                topEntry.EntryList.Add (commandEntry);
+                if (commandEntry.CommandFlag.HasFlag (BM_FLAG.NORMAL))
                 {
-                    commandEntry2 = new CommandEntry ();
-                    commandEntry2.vicariousIndex = -1;
-                    commandEntry2.panicflg = -1;
-                    commandEntry2.attackerIndex = topEntry.attackerIndex;
-                    commandEntry2.defenderindex = getIntNum (subCmdArr [++subCmdIndex]);
-                    actionRoleSet.Add (commandEntry2.defenderindex);
-                    commandEntry2.CommandFlag = (BM_FLAG)getIntNum (subCmdArr [++subCmdIndex]);
-                    commandEntry2.num = getIntNum (subCmdArr [++subCmdIndex]);
-                    if (commandEntry2.IsExDamage)
+                    commandEntry = new CommandEntry ();
+                    commandEntry.vicariousIndex = -1;
+                    commandEntry.panicflg = -1;
+                    commandEntry.attackerIndex = topEntry.attackerIndex;
+                    commandEntry.defenderindex = getIntNum (subCmdArr [++subCmdIndex]);
+                    actionRoleSet.Add (commandEntry.defenderindex);
+                    commandEntry.CommandFlag = (BM_FLAG)getIntNum (subCmdArr [++subCmdIndex]);
+                    commandEntry.num = getIntNum (subCmdArr [++subCmdIndex]);
+                    if (commandEntry.IsExDamage)
                     {
-                        commandEntry2.exnum = getIntNum (subCmdArr [++subCmdIndex]);
+                        commandEntry.exnum = getIntNum (subCmdArr [++subCmdIndex]);
                     }
 
                     // Only the second entry reads a vicarious index on BODYGUARD. The first and
                     // third entries keep -1.
-                    if (commandEntry2.CommandFlag.HasFlag (BM_FLAG.BODYGUARD))
+                    if (commandEntry.CommandFlag.HasFlag (BM_FLAG.BODYGUARD))
                     {
-                        commandEntry2.vicariousIndex = getIntNum (subCmdArr [++subCmdIndex]);
+                        commandEntry.vicariousIndex = getIntNum (subCmdArr [++subCmdIndex]);
                     }
 
-                    topEntry.EntryList.Add (commandEntry2);
+                    topEntry.EntryList.Add (commandEntry);
                 }
 
                 if (subCmdArr [subCmdIndex + 1] == "FF")
@@ -251,21 +251,21 @@ public class SkillCommand : BattleCommandBase
                     return;
                 }
 
-                commandEntry2 = new CommandEntry ();
-                commandEntry2.vicariousIndex = -1;
-                commandEntry2.panicflg = -1;
-                commandEntry2.attackerIndex = getIntNum (subCmdArr [++subCmdIndex]);
-                actionRoleSet.Add (commandEntry2.attackerIndex);
-                commandEntry2.defenderindex = getIntNum (subCmdArr [++subCmdIndex]);
-                actionRoleSet.Add (commandEntry2.defenderindex);
-                commandEntry2.CommandFlag = (BM_FLAG)getIntNum (subCmdArr [++subCmdIndex]);
-                commandEntry2.num = getIntNum (subCmdArr [++subCmdIndex]);
-                if (commandEntry2.IsExDamage)
+                commandEntry = new CommandEntry ();
+                commandEntry.vicariousIndex = -1;
+                commandEntry.panicflg = -1;
+                commandEntry.attackerIndex = getIntNum (subCmdArr [++subCmdIndex]);
+                actionRoleSet.Add (commandEntry.attackerIndex);
+                commandEntry.defenderindex = getIntNum (subCmdArr [++subCmdIndex]);
+                actionRoleSet.Add (commandEntry.defenderindex);
+                commandEntry.CommandFlag = (BM_FLAG)getIntNum (subCmdArr [++subCmdIndex]);
+                commandEntry.num = getIntNum (subCmdArr [++subCmdIndex]);
+                if (commandEntry.IsExDamage)
                 {
-                    commandEntry2.exnum = getIntNum (subCmdArr [++subCmdIndex]);
+                    commandEntry.exnum = getIntNum (subCmdArr [++subCmdIndex]);
                 }
 
-                topEntry.EntryList.Add (commandEntry2);
+                topEntry.EntryList.Add (commandEntry);
                 return;
             }
             case 73:
