@@ -39,11 +39,11 @@ public class SkillCommand : BattleCommandBase
     {
         entryInfoList = new List<EntryInfo> ();
         topEntry = new CommandEntry ();
-        int num = getIntNum (subCmdArr [++subCmdIndex]);
+        int skillAndLevel = getIntNum (subCmdArr [++subCmdIndex]);
         // The upper 16 bits hold the skill id and the lower 16 the level. For example, 0x00150003
         // gives skill 21 at level 3.
-        topEntry.SkillId = (num >> 16) & 65535;
-        topEntry.SkillLevel = num & 65535;
+        topEntry.SkillId = (skillAndLevel >> 16) & 65535;
+        topEntry.SkillLevel = skillAndLevel & 65535;
         switch (topEntry.SkillId)
         {
             // This layout has no target list. It is mp, weapon, attacker, then a single number,
