@@ -115,8 +115,8 @@ public class SkillCommand : BattleCommandBase
                     // This peeks at the next token without consuming it. 255 or a value in 0..19
                     // means no animator change follows. Any other value is read as
                     // ChangeAnimatorNo, and the two tokens after it are skipped.
-                    int intNum = getIntNum (subCmdArr [subCmdIndex + 1]);
-                    if (intNum == 255 || (intNum >= 0 && intNum < 20))
+                    int nextValue = getIntNum (subCmdArr [subCmdIndex + 1]);
+                    if (nextValue == 255 || (nextValue >= 0 && nextValue < 20))
                     {
                         commandEntry.ChangeAnimatorNo = 0;
                         topEntry.EntryList.Add (commandEntry);
@@ -485,8 +485,8 @@ public class SkillCommand : BattleCommandBase
             // This peeks ahead the same way as the multi-target skills. 255 or 0..19 leaves
             // ChangeAnimatorNo at 0, and any other value is consumed along with the two tokens
             // after it.
-            int intNum = getIntNum (subCmdArr [subCmdIndex + 1]);
-            if (intNum == 255 || (intNum >= 0 && intNum < 20))
+            int nextValue = getIntNum (subCmdArr [subCmdIndex + 1]);
+            if (nextValue == 255 || (nextValue >= 0 && nextValue < 20))
             {
                 commandEntry.ChangeAnimatorNo = 0;
                 topEntry.EntryList.Add (commandEntry);
