@@ -1632,16 +1632,15 @@ public class MapManager : MonoSingleton<MapManager>
                 dicNavigateNode[locId] = q;
             }
 
-            // Despite its name, this flag is true when not in battle, and arrows are shown only
-            // then.
-            bool isInBattle = !BattleDataHolder.IsInBattle;
+            // Arrows are shown only when not in battle.
+            bool notInBattle = !BattleDataHolder.IsInBattle;
             for (int i = 0, iMax = listMapTiles.Count; i < iMax; ++i)
             {
                 var tile = listMapTiles[i];
 
                 Quaternion q;
 
-                if (isInBattle && dicNavigateNode.TryGetValue(tile.locId, out q))
+                if (notInBattle && dicNavigateNode.TryGetValue(tile.locId, out q))
                 {
                     tile.ShowNavigate(q);
                 }
