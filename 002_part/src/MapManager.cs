@@ -1442,7 +1442,7 @@ public class MapManager : MonoSingleton<MapManager>
         // Saves the old center before invalidating it, so the view redraws at the same spot after
         // resizing.
         var lastLocation = curMapCenterLoc;
-        curMapCenterLoc = new Vector2Int(int.MinValue, int.MinValue);
+        curMapCenterLoc = invalidLocation;
         resizeMapView();
         internalDraw(lastLocation);
     }
@@ -1480,7 +1480,7 @@ public class MapManager : MonoSingleton<MapManager>
         buildingCenterOffset = buildingRect.center;
 
         // Forces the next internalDraw to run, since the tile offsets have changed.
-        curMapCenterLoc = new Vector2Int(int.MinValue, int.MinValue);
+        curMapCenterLoc = invalidLocation;
 
         // 计算newRect对应的Location范围
         float x1 = buildingRect.x;
