@@ -712,8 +712,8 @@ public class MapManager : MonoSingleton<MapManager>
                 return false;
             }
 
-            // Only hitData value 2 counts as walkable. RefreshNode uses 2 and 0 to match.
-            return m_CurrentMapData.hitData[x, y] == 2;
+            // Only E_Fly cells count as walkable. RefreshNode uses E_Fly and E_No to match.
+            return m_CurrentMapData.hitData[x, y] == (int)MapHit.E_Fly;
         }
         catch
         {
@@ -779,7 +779,7 @@ public class MapManager : MonoSingleton<MapManager>
             {
                 if (pos.y < m_CurrentMapData.size.y)
                 {
-                    mAStar.RefreshNode(pos, (byte)(walkable ? 2 : 0));
+                    mAStar.RefreshNode(pos, (byte)(walkable ? MapHit.E_Fly : MapHit.E_No));
                 }
             }
         }
@@ -792,7 +792,7 @@ public class MapManager : MonoSingleton<MapManager>
     /// <param name="walkable"></param>
     public void SetTargetPointWalkable(Vector2Int location, bool walkable)
     {
-        mAStar.RefreshNode(location, (byte)(walkable ? 2 : 0));
+        mAStar.RefreshNode(location, (byte)(walkable ? MapHit.E_Fly : MapHit.E_No));
     }
 
     /// <summary>
