@@ -450,7 +450,7 @@ public class MapData
                         cfg.Map.MapInfoConfig mapInfoConfig = cfg.ConfigManager.Instance.GetTbMapInfoConfig().GetOrDefault((int)spriteId);
                         if (mapInfoConfig != null)
                         {
-                            picHit = (int)mapInfoConfig.Hit;
+                            picHit = mapInfoConfig.Hit;
                         }
                         else
                         {
