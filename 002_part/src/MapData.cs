@@ -135,15 +135,13 @@ public class MapData
             int curIndex = 0;
             tileData = new ushort[width, height];
             hitData = new byte[width, height];
-            ushort data, oData;
             // Layer order in the body is ground, object, event; each row is read with x varying
             // fastest.
             for (int y = 0; y < height; y++)
             {
                 for (int x = 0; x < width; x++)
                 {
-                    data = BitConverter.ToUInt16(bodyBytes, curIndex);
-                    tileData[x, y] = data;
+                    tileData[x, y] = BitConverter.ToUInt16(bodyBytes, curIndex);
                     curIndex += shortLen;
                 }
             }
@@ -153,8 +151,7 @@ public class MapData
             {
                 for (int x = 0; x < width; x++)
                 {
-                    oData = BitConverter.ToUInt16(bodyBytes, curIndex);
-                    objectData[x, y] = oData;
+                    objectData[x, y] = BitConverter.ToUInt16(bodyBytes, curIndex);
                     curIndex += shortLen;
                 }
             }
