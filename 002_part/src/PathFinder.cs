@@ -326,10 +326,9 @@ public class PathFinder
         var retMapPoints = new List<MapPoint>();
         foreach (var warpInfo in s_MapWarpInfos)
         {
-            MapWarpInfo tWarpInfo = warpInfo;
-            if (tWarpInfo.from.mapIndex == mapIndex)
+            if (warpInfo.from.mapIndex == mapIndex)
             {
-                retMapPoints.Add(tWarpInfo.from);
+                retMapPoints.Add(warpInfo.from);
             }
         }
         return retMapPoints;
@@ -340,10 +339,9 @@ public class PathFinder
         var retMapPoints = new List<MapPoint>();
         foreach (var warpInfo in s_MapWarpInfos)
         {
-            MapWarpInfo tWarpInfo = warpInfo;
-            if (tWarpInfo.to.mapIndex == mapIndex)
+            if (warpInfo.to.mapIndex == mapIndex)
             {
-                retMapPoints.Add(tWarpInfo.to);
+                retMapPoints.Add(warpInfo.to);
             }
         }
 
