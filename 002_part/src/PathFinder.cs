@@ -128,8 +128,6 @@ public class PathFinder
                 // after the log.
                 try
                 {
-                    var fromItem = m_Graph[from].Item;
-                    var toItem = m_Graph[to].Item;
                     s_MapWarpInfos.Add(new MapWarpInfo() { from = m_Graph[from].Item, to = m_Graph[to].Item});
                 }
                 catch
