@@ -297,17 +297,17 @@ public class PathFinder
     /// <summary>
     /// 异步寻路，完成后在主线程回调
     /// </summary>
-    /// <param name="x"></param>
-    /// <param name="y"></param>
+    /// <param name="beginPoint"></param>
+    /// <param name="endPoint"></param>
     /// <param name="onGenerated"></param>
-    public void GeneratePathAsync(MapPoint x, MapPoint y, Action<List<MapPoint>> onGenerated)
+    public void GeneratePathAsync(MapPoint beginPoint, MapPoint endPoint, Action<List<MapPoint>> onGenerated)
     {
         // Only the newest request delivers; disposing the earlier one drops its callback. A search
         // that fails delivers no route.
         m_LastGenerateAction?.Dispose();
         m_LastGenerateAction = Observable.Start(() =>
         {
-            return GeneratePath(x, y);
+            return GeneratePath(beginPoint, endPoint);
         }).ObserveOnMainThread().Subscribe((path) =>
         {
             onGenerated?.Invoke(path);
