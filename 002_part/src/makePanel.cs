@@ -906,23 +906,23 @@ public class makePanel : UIPanel, IUIGeneral
 
             #region 制造布局
             case MAKE_TYPE_EVENT.RECIPE:
-                Proto_SC_Recipe m_Data = _obj as Proto_SC_Recipe;
+                Proto_SC_Recipe recipe = _obj as Proto_SC_Recipe;
                 // Recipe replies are told apart by their Type string: the type list, a single
                 // recipe's details, or a finished make.
-                if (m_Data.Type == "发送类型")
+                if (recipe.Type == "发送类型")
                 {
-                    this.m_recipeTypeData = m_Data.Data1;
+                    this.m_recipeTypeData = recipe.Data1;
                     this.RefreshLeftItemArrList();
                 }
-                else if (m_Data.Type == "发送制造数据")
+                else if (recipe.Type == "发送制造数据")
                 {
-                    this.canMake = m_Data.Data2.Canmake;
-                    this.RefreshMakeInfo(m_Data.Data2);
+                    this.canMake = recipe.Data2.Canmake;
+                    this.RefreshMakeInfo(recipe.Data2);
                     this.SetViewShowByType(MakeViewType.Make);
                 }
-                else if (m_Data.Type == "制造道具")
+                else if (recipe.Type == "制造道具")
                 {
-                    this.SetSuccessItemInfo(m_Data);
+                    this.SetSuccessItemInfo(recipe);
                 }
                 break;
             #endregion
