@@ -1436,7 +1436,7 @@ public class makePanel : UIPanel, IUIGeneral
             return null;
         }
         int itemIndex = itemData.mTreeItemIndex;
-        Proto_RecipeTypeInfo taskInfoData = this.m_recipeTypeData.List[itemIndex];
+        Proto_RecipeTypeInfo recipeTypeInfo = this.m_recipeTypeData.List[itemIndex];
 
         if (itemData.IsChild(index) == false)
         {
@@ -1463,7 +1463,7 @@ public class makePanel : UIPanel, IUIGeneral
                 item.IsInitHandlerCalled = true;
                 toggle.SetClickCallBack(OnExpandClicked);
             }
-            toggle.m_Txt_Name.text = taskInfoData.Name;
+            toggle.m_Txt_Name.text = recipeTypeInfo.Name;
             toggle.ItemIndex = itemIndex;
             toggle.IsClick = itemData.mIsExpand;
             return item;
@@ -1497,7 +1497,7 @@ public class makePanel : UIPanel, IUIGeneral
                 item.IsInitHandlerCalled = true;
                 child.Init(OnClickSecondBtnCallBack);
             }
-            child.SetData(itemChildData, itemIndex, childIndex, taskInfoData.Level);
+            child.SetData(itemChildData, itemIndex, childIndex, recipeTypeInfo.Level);
             // The highlight comes from the selection stored in MakeManager, not from local state.
             // Because of this, the selection survives the panel being closed and reopened.
             var flag = (Manager<MakeManager>.Instance.MakeChild == childIndex && Manager<MakeManager>.Instance.MakeTree == itemIndex);
