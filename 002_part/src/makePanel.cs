@@ -1500,8 +1500,8 @@ public class makePanel : UIPanel, IUIGeneral
             child.SetData(itemChildData, itemIndex, childIndex, recipeTypeInfo.Level);
             // The highlight comes from the selection stored in MakeManager, not from local state.
             // Because of this, the selection survives the panel being closed and reopened.
-            var flag = (Manager<MakeManager>.Instance.MakeChild == childIndex && Manager<MakeManager>.Instance.MakeTree == itemIndex);
-            child.SetItemSelected(flag, MakeViewType.Make);
+            var isSelected = (Manager<MakeManager>.Instance.MakeChild == childIndex && Manager<MakeManager>.Instance.MakeTree == itemIndex);
+            child.SetItemSelected(isSelected, MakeViewType.Make);
             return item;
         }
     }
