@@ -687,8 +687,7 @@ public class makePanel : UIPanel, IUIGeneral
                 }, index =>
                 {
                     var itemData = itemDatas[index];
-                    PROTO_ITEM_FLAG flg = itemData.data.Flg;
-                    if (flg.HasFlag(PROTO_ITEM_FLAG.PROTO_ITEM_FLAG_APPRAISAL))
+                    if (itemData.data.Flg.HasFlag(PROTO_ITEM_FLAG.PROTO_ITEM_FLAG_APPRAISAL))
                     {
                         if (itemData.data.Type == 38 || itemData.data.Type == 39)
                         {
