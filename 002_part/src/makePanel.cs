@@ -1775,7 +1775,7 @@ public class makePanel : UIPanel, IUIGeneral
         m_GemStoneItems.Clear();
         // Like the cost count, this skips the first eight entries. Only items whose Id appears in
         // the manager's gem table are listed.
-        for (var i = 8; i < lst.Count; i++)
+        for (var i = MakeManager.maxItemSize; i < lst.Count; i++)
         {
             var itemData = lst[i];
             if (itemData != null && itemData.useFlag == 1 && allGemIdDic.ContainsKey(itemData.data.Id))
@@ -1973,7 +1973,7 @@ public class makePanel : UIPanel, IUIGeneral
         }
         var maxConfig = m_GemCostConfig.DataList[m_GemCostConfig.DataList.Count - 1];
         // Bag scanning starts at the ninth entry; the first eight entries are never counted.
-        for (var i = 8; i < lst.Count; i++)
+        for (var i = MakeManager.maxItemSize; i < lst.Count; i++)
         {
             var itemData = lst[i];
             if (itemData != null && itemData.useFlag == 1)
