@@ -1081,8 +1081,8 @@ public partial class familyPanel
 		kind.collector.gameObject.SetActive(true);
 		var info = familyListInfo[index];
 		// Marks the row whose name equals the player's own family name.
-		var b = info.Name == PlayerDataHolder.playerData.familyName;
-		kind.SetTempInfo(info, index, b);
+		var isOwnFamily = info.Name == PlayerDataHolder.playerData.familyName;
+		kind.SetTempInfo(info, index, isOwnFamily);
 		var toggle = kind.collector.GetComponent<Toggle>();
 		toggle.isOn = false;
 		toggle.group = m_GRoll_RightFamilyList.GetComponent<ToggleGroup>();
