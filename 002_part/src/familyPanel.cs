@@ -1065,25 +1065,25 @@ public partial class familyPanel
 	
 	private void OnRightFamilyListCellCallBack(int index, GameObject _obj)
 	{
-		Com_FamilyListTemplate kind;
+		Com_FamilyListTemplate template;
 		int hashCode = _obj.GetInstanceID();
 		if (m_rightFamilyListDic.ContainsKey(hashCode))
 		{
-			kind = m_rightFamilyListDic[hashCode];
+			template = m_rightFamilyListDic[hashCode];
 		}
 		else
 		{
-			kind = new Com_FamilyListTemplate();
-			kind.InitGeneralObjects(_obj);
-			m_rightFamilyListDic.Add(hashCode, kind);
+			template = new Com_FamilyListTemplate();
+			template.InitGeneralObjects(_obj);
+			m_rightFamilyListDic.Add(hashCode, template);
 		}
 
-		kind.collector.gameObject.SetActive(true);
+		template.collector.gameObject.SetActive(true);
 		var info = familyListInfo[index];
 		// Marks the row whose name equals the player's own family name.
 		var isOwnFamily = info.Name == PlayerDataHolder.playerData.familyName;
-		kind.SetTempInfo(info, index, isOwnFamily);
-		var toggle = kind.collector.GetComponent<Toggle>();
+		template.SetTempInfo(info, index, isOwnFamily);
+		var toggle = template.collector.GetComponent<Toggle>();
 		toggle.isOn = false;
 		toggle.group = m_GRoll_RightFamilyList.GetComponent<ToggleGroup>();
 		toggle.onValueChanged.RemoveAllListeners();
@@ -1118,23 +1118,23 @@ public partial class familyPanel
 	
 	private void MemberListCellCallBack(int rIndex, GameObject rObj)
 	{
-		Com_FamilyMemberListTemplate kind;
+		Com_FamilyMemberListTemplate template;
 		int hashCode = rObj.GetInstanceID();
 		if (m_MemberListDic.ContainsKey(hashCode))
 		{
-			kind = m_MemberListDic[hashCode];
+			template = m_MemberListDic[hashCode];
 		}
 		else
 		{
-			kind = new Com_FamilyMemberListTemplate();
-			kind.InitGeneralObjects(rObj);
-			m_MemberListDic.Add(hashCode, kind);
+			template = new Com_FamilyMemberListTemplate();
+			template.InitGeneralObjects(rObj);
+			m_MemberListDic.Add(hashCode, template);
 		}
 		
-		kind.collector.gameObject.SetActive(true);
+		template.collector.gameObject.SetActive(true);
 		var info = memberListInfo[rIndex];
-		kind.SetTempInfo(info, rIndex);
-		var toggle = kind.collector.GetComponent<Toggle>();
+		template.SetTempInfo(info, rIndex);
+		var toggle = template.collector.GetComponent<Toggle>();
 		toggle.group = m_GRoll_FamilyMemberScrollView.GetComponent<ToggleGroup>();
 		toggle.onValueChanged.RemoveAllListeners();
 		// The operation popup opens only if the player's rank may act on the selected member.
