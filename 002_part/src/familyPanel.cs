@@ -1184,7 +1184,7 @@ public partial class familyPanel
 		{
 			if (PlayerDataHolder.playerData.familyName == String.Empty)
 			{
-				LeftOnClick(0);
+				LeftOnClick((int)LeftPageType.List);
 			}
 			else
 			{
