@@ -283,14 +283,14 @@ public class Com_Item : IUIGeneral
             // non-empty label.
             if (isisAppaisal)
             {
-                bool b = false;
+                bool hasLabel = false;
                 cfg.Item.ItemConfig itemConfig = Manager<cfg.ConfigManager>.Instance.GetTbItemConfig().GetOrDefault(info.Id);
                 if (itemConfig != null && !string.IsNullOrEmpty(itemConfig.Label))
                 {
-                    b = true;
+                    hasLabel = true;
                 }
 
-                if (b)
+                if (hasLabel)
                 {
                     this.m_Img_Label.gameObject.SetActive(true);
                     this.m_Txt_Label.text = itemConfig.Label;
