@@ -102,15 +102,15 @@ public CustomButton m_Btn_Buy;
             case (int)FLASHSALE_SHOP_TYPE.FLASHSALE_SHOP_TYPE_CRYSTAL:
                 // Crystal and gold rewards take their icon and name from currency config rows 0
                 // and 1 and have no click-through.
-                var tb = Manager<cfg.ConfigManager>.Instance.GetTbCurrencyTypeConfig().GetOrDefault(0);
-                m_Com_Item.SetCurrenyData(tb.Image, info.Money);
-                m_Txt_Name.text = tb.Name;
+                var crystalConfig = Manager<cfg.ConfigManager>.Instance.GetTbCurrencyTypeConfig().GetOrDefault(0);
+                m_Com_Item.SetCurrenyData(crystalConfig.Image, info.Money);
+                m_Txt_Name.text = crystalConfig.Name;
                 m_Com_Item.Button.onClick = null;
                 break;
             case (int)FLASHSALE_SHOP_TYPE.FLASHSALE_SHOP_TYPE_GOLD:
-                var tb2 = Manager<cfg.ConfigManager>.Instance.GetTbCurrencyTypeConfig().GetOrDefault(1);
-                m_Com_Item.SetCurrenyData(tb2.Image, info.Money);
-                m_Txt_Name.text = tb2.Name;
+                var goldConfig = Manager<cfg.ConfigManager>.Instance.GetTbCurrencyTypeConfig().GetOrDefault(1);
+                m_Com_Item.SetCurrenyData(goldConfig.Image, info.Money);
+                m_Txt_Name.text = goldConfig.Name;
                 m_Com_Item.Button.onClick = null;
                 break;
             case (int)FLASHSALE_SHOP_TYPE.FLASHSALE_SHOP_TYPE_OBJECT:
