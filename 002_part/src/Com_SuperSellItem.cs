@@ -130,9 +130,9 @@ public CustomButton m_Btn_Buy;
         switch (m_Info.BuyType)
         {
             case 1:
-                var imageAlt = Manager<RoleManager>.Instance.GetCurrenyResName(PROTO_CURRENCY.PROTO_CURRENCY_GOLD);
-                m_Txt_Origin.text = string.Format("原价：<sprite={0}><color=#ec6e23>{1}</color>", Manager<ChatManager>.Instance.OtherAssetDic[imageAlt], m_Info.OrgPrice.ToString());
-                m_Txt_Sell.text = string.Format("{0}：<sprite={1}><color=#ec6e23>{2}</color>", sellName, Manager<ChatManager>.Instance.OtherAssetDic[imageAlt], m_Info.NowPrice.ToString());
+                var gold = Manager<RoleManager>.Instance.GetCurrenyResName(PROTO_CURRENCY.PROTO_CURRENCY_GOLD);
+                m_Txt_Origin.text = string.Format("原价：<sprite={0}><color=#ec6e23>{1}</color>", Manager<ChatManager>.Instance.OtherAssetDic[gold], m_Info.OrgPrice.ToString());
+                m_Txt_Sell.text = string.Format("{0}：<sprite={1}><color=#ec6e23>{2}</color>", sellName, Manager<ChatManager>.Instance.OtherAssetDic[gold], m_Info.NowPrice.ToString());
                 break;
             case 2:
                 var crystal = Manager<RoleManager>.Instance.GetCurrenyResName(PROTO_CURRENCY.PROTO_CURRENCY_CRYSTAL);
