@@ -1313,7 +1313,7 @@ public class ItemInfoPanel : UIPanel,IUIGeneral
     /// <param name="data"></param>
     private void SetPetExpItem(Proto_ItemData data)
     {
-        if (data.Type == 56) //宠物经验道具
+        if (data.Type == (uint)PROTO_ITEM_TYPE.PROTO_ITEM_TYPE_EQUIP) //宠物经验道具
         {
             // For type 56, the Equip fields hold pet experience data. AttackPower holds the
             // collect state and DefencePower / Agility hold current / max experience.
