@@ -921,8 +921,7 @@ public class PetInfoPanel : UIPanel, IUIGeneral
                     this.m_NowSelect = m_Skills[index].m_Obj_Select;
                     this.m_NowSelect.SetActive(true);
 
-                    Proto_TechData temp = (Proto_TechData)_param;
-                    Manager<SkillManager>.Instance.ShowSkill(temp, Vector2.zero);
+                    Manager<SkillManager>.Instance.ShowSkill((Proto_TechData)_param, Vector2.zero);
                 });
 
             if (info.PetSkills[i].Use)
