@@ -1066,12 +1066,12 @@ public class PetMainPanel : UIPanel, IUIGeneral
     void OnClickResetMutationCallback()
     {
         List<ItemData> items = PlayerDataHolder.GetItemDatasFromUid(m_Uid);
-        int Mutation = Manager<ConfigManager>.Instance.GetTbPetResetBaseConfig().MutationItem;
+        int mutationItemId = Manager<ConfigManager>.Instance.GetTbPetResetBaseConfig().MutationItem;
         if (items.Count > 0)
         {
             for (int i = 0; i < items.Count; i++)
             {
-				if (items[i].data != null && items[i].data.Id == Mutation)
+				if (items[i].data != null && items[i].data.Id == mutationItemId)
                 {
                     Proto_CS_PetMutation pro = new Proto_CS_PetMutation();
                     pro.Type = "面板宠物变异";
