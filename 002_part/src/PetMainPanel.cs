@@ -670,17 +670,17 @@ public class PetMainPanel : UIPanel, IUIGeneral
             // blocked. This keeps the reroll from losing its pet or its panel partway through.
             // _obj must be a boxed bool for this event.
             case PET_TYPE_EVENT.RESETING:
-                bool res = (bool)_obj;
+                bool resetting = (bool)_obj;
                 for (int i = 0; i < m_ComPetHeads.Length; i++)
                 {
-                    m_ComPetHeads[i].Toggle.interactable = !res;
+                    m_ComPetHeads[i].Toggle.interactable = !resetting;
                 }
                 for (int i = 0; i < m_TabToggles.Length; i++)
                 {
-                    m_TabToggles[i].interactable = !res;
+                    m_TabToggles[i].interactable = !resetting;
                 }
-                m_Btn_Background.interactable = !res;
-                m_Btn_Close.interactable = !res;
+                m_Btn_Background.interactable = !resetting;
+                m_Btn_Close.interactable = !resetting;
                 break;
             // _obj is expected to be a Proto_SC_PetMutation. The as cast gives null for any other
             // type.
