@@ -874,8 +874,7 @@ public class CharacterCreationPanel : UIPanel, IUIGeneral
         // Any whitespace anywhere in the name is rejected, not just at the ends.
         for (int i = 0; i < name.Length; i++)
         {
-            bool b = char.IsWhiteSpace(name[i]);
-            if (b == true)
+            if (char.IsWhiteSpace(name[i]))
             {
                 Manager<NotifyManager>.Instance.Tip("名字里面不可以有空白！",false);
                 Singleton<AudioUtil>.Instance.PlaySE(220);
@@ -972,7 +971,7 @@ public class CharacterCreationPanel : UIPanel, IUIGeneral
                 }
                 // After the list is replaced, the slot may no longer exist or may have no key.
                 // Both cases go to the error tip instead of indexing past the end.
-                if (m_Index < (int)Singleton<DataCenterHotfix>.Instance.Account.Count && !string.IsNullOrEmpty(Singleton<DataCenterHotfix>.Instance.Account[m_Index].cdkey))
+                if (m_Index < Singleton<DataCenterHotfix>.Instance.Account.Count && !string.IsNullOrEmpty(Singleton<DataCenterHotfix>.Instance.Account[m_Index].cdkey))
                 {
                     // 进入已有账号
                     PlayerDataHolder.accountId = Singleton<DataCenterHotfix>.Instance.Account[m_Index].cdkey;
