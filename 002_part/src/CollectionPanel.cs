@@ -289,7 +289,7 @@ public class CollectionPanel : UIPanel, IUIGeneral
         PlayerDataHolder.OnPlayerDataChanged += OnPlayerDataChanged;
         //按钮相关监听
         m_Btn_Background.onClick.AddListener(Close);
-        (m_Btn_Close as Button).onClick.AddListener(Close);
+        m_Btn_Close.onClick.AddListener(Close);
 
         //初始化物品背景
         m_BackObjs = new GameObject[3];
@@ -320,12 +320,12 @@ public class CollectionPanel : UIPanel, IUIGeneral
         mImgStatusAnimator = m_Img_Status.gameObject.GetComponent<SimpleAnimator>();
 
         //查看手册
-        (m_Btn_Manual as Button).onClick.AddListener(() =>
+        m_Btn_Manual.onClick.AddListener(() =>
         {
             UIManager.GetUIPanel<collectionTipPanel>().Open(m_Info.Level);
         });
         //删除物品
-        (m_Btn_DelItem as Button).onClick.AddListener(() =>
+        m_Btn_DelItem.onClick.AddListener(() =>
         {
             if (m_SelectItemIndex > -1)
             {
@@ -431,7 +431,6 @@ public class CollectionPanel : UIPanel, IUIGeneral
 
         m_Btn_Start.onClick.AddListener(() =>
         {
-            Proto_CS_Area data = new Proto_CS_Area();
             // Flg is 0 when idle and otherwise the 1-based number of the running page, so Flg - 1
             // indexes the name array.
             if (m_Info.Flg != 0)
