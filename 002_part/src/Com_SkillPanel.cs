@@ -521,14 +521,14 @@ public class Com_SkillPanel : IUIGeneral
 
     }
 
-    void TechCallBack(MagicData data1, Proto_TechData data2)
+    void TechCallBack(MagicData magic, Proto_TechData tech)
     {
-        m_Txt_SkillDescribe.text = data2.Memo;
-        m_magicData = data1;
-        m_techData = data2;
+        m_Txt_SkillDescribe.text = tech.Memo;
+        m_magicData = magic;
+        m_techData = tech;
 
         //这里判断该技能是否需要单独配置使用按钮
-        if (data1.skillId == 223 || data1.skillId == 224)
+        if (magic.skillId == 223 || magic.skillId == 224)
         {
             m_Btn_UseSkillBtn.gameObject.SetActive(true);
         } else
