@@ -289,13 +289,13 @@ public class Com_FigurePanel : IUIGeneral
             prefab.button.onClick?.Invoke();
         }
     }
-    private void ShowRoleDraw(int roldIconId)
+    private void ShowRoleDraw(int index)
     {
-        nowindex = roldIconId;
+        nowindex = index;
         // The model id is the list entry plus 2, and the colour button shifts from this same
         // value. For example, entry 100 gives 102. The colour step also resets to 0 here, so each
         // newly picked portrait starts on its first colour.
-        currentAnimationId = (uint)(CharacterAndRidePetsPortraitData.MinCharacterImage[roldIconId] + 2);
+        currentAnimationId = CharacterAndRidePetsPortraitData.MinCharacterImage[index] + 2;
         currentColorNum = 0;
         mObjPortraitAnimSys.SetCharacter(currentAnimationId);
         InitPlayerPet();
