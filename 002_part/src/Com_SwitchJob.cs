@@ -130,21 +130,21 @@ public class Com_SwitchJob : IUIGeneral
             m_SchemeId = joblist[index].Index;
             m_Detele = joblist[index].Del;
             //填充信息
-           cfg.Skill.JobsConfig jobmeoy = Manager<cfg.ConfigManager>.Instance.GetTbJobsConfig().GetOrDefault(m_JobId);
+           cfg.Skill.JobsConfig jobConfig = Manager<cfg.ConfigManager>.Instance.GetTbJobsConfig().GetOrDefault(m_JobId);
 
-            if (!string.IsNullOrEmpty(jobmeoy.JOBFLG))
+            if (!string.IsNullOrEmpty(jobConfig.JOBFLG))
             {
                 // JOBFLG is the sprite file name inside the common atlas folder; an empty value
                 // clears the sprite instead.
-                SpriteLoaderExtension.LoadSpriteFromProject(m_Img_JobFlg, "assets/res/art/ui/atlastex/common_elravex/" + jobmeoy.JOBFLG + ".png");
+                SpriteLoaderExtension.LoadSpriteFromProject(m_Img_JobFlg, "assets/res/art/ui/atlastex/common_elravex/" + jobConfig.JOBFLG + ".png");
             }
             else
             {
                 SpriteLoader.Get(m_Img_JobFlg.gameObject).SetToNull();
             }
             
-            m_Txt_Name.text = jobmeoy.JOBSNAME;
-            m_name = jobmeoy.JOBSNAME;
+            m_Txt_Name.text = jobConfig.JOBSNAME;
+            m_name = jobConfig.JOBSNAME;
 
             m_Btn_Delete.gameObject.SetActive(m_Detele);
             // Compared with the scheme's own Index, not the list position.
