@@ -17,17 +17,17 @@ public class Com_GreenBatEpx : IUIGeneral
     public TextMeshProUGUI m_Txt_Value;
 
     /// <summary>
-    /// max of -1 means the level is capped: the bar is filled and shows "MAX". Otherwise min is the
-    /// current value, e.g. 40 and 200 give "40/200".
+    /// max of -1 means the level is capped: the bar is filled and shows "MAX". Otherwise value is
+    /// shown against max, e.g. 40 and 200 give "40/200".
     /// </summary>
-    public void SetData(long min, long max)
+    public void SetData(long value, long max)
     {
         m_Slider.minValue = 0;
         if (max != -1)
         {
             m_Slider.maxValue = max;
-            m_Slider.value = min;
-            m_Txt_Value.text = $"{min}/{max}";
+            m_Slider.value = value;
+            m_Txt_Value.text = $"{value}/{max}";
         }
         else
         {
@@ -41,12 +41,12 @@ public class Com_GreenBatEpx : IUIGeneral
     /// Shows the ratio as a percentage with two decimals, e.g. 1 and 3 give "33.33%". With max 0
     /// the float division gives infinity or NaN.
     /// </summary>
-    public void SetPersentsData(float min, float max)
+    public void SetPersentsData(float value, float max)
     {
         m_Slider.minValue = 0;
         m_Slider.maxValue = max;
-        m_Slider.value = min;
-        float percents = min / max *100;
+        m_Slider.value = value;
+        float percents = value / max *100;
         m_Txt_Value.text = percents.ToString("F2")+"%";
     }
     
