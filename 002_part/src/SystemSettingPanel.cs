@@ -348,13 +348,13 @@ public class SystemSettingPanel : UIPanel,IUIGeneral
 
         // The volume sliders hold 0..N steps. The audio manager receives ten times the step, so
         // step 7 becomes volume 70.
-        m_USld_Sound.value = (float)GameConfig.systemConfig.SEVolume;
-        m_USld_music.value = (float)GameConfig.systemConfig.BGMVolume;
-        m_USld_SpecialLeft.value = (float)GameConfig.systemConfig.specialScreenLeft;
-        m_USld_SpecialRight.value = (float)GameConfig.systemConfig.specialScreenRight;
+        m_USld_Sound.value = GameConfig.systemConfig.SEVolume;
+        m_USld_music.value = GameConfig.systemConfig.BGMVolume;
+        m_USld_SpecialLeft.value = GameConfig.systemConfig.specialScreenLeft;
+        m_USld_SpecialRight.value = GameConfig.systemConfig.specialScreenRight;
         m_Txt_ScreenLeft.text = GameConfig.systemConfig.specialScreenLeft.ToString();
         m_Txt_ScreenRight.text = GameConfig.systemConfig.specialScreenRight.ToString();
-        m_USld_Brightness.value = (float)GameConfig.systemConfig.brightness;
+        m_USld_Brightness.value = GameConfig.systemConfig.brightness;
 
         // Vertical sync is stored as a string in PlayerPrefs. A missing key or text that cannot be
         // parsed falls back to 0, which means off.
@@ -411,7 +411,7 @@ public class SystemSettingPanel : UIPanel,IUIGeneral
 
         // Applied after the listener is added but without notify, so opening the panel does not
         // reset the camera PPU.
-        m_USld_Camera.SetValueWithoutNotify((float)MonoSingleton<CameraManager>.instance.CurPPU);
+        m_USld_Camera.SetValueWithoutNotify(MonoSingleton<CameraManager>.instance.CurPPU);
         m_Txt_Camera.text = MonoSingleton<CameraManager>.instance.CurPPU.ToString();
 
         m_Btn_RepareBattle.onClick.AddListener(OnClickRepareBattle);
