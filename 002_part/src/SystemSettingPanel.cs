@@ -748,8 +748,8 @@ public class SystemSettingPanel : UIPanel,IUIGeneral
         // The group and server are looked up by the indices held in LoginManager. Those indices
         // must be valid for the current server list.
         var group = DataCenterHotfix.serverList.ListServer[Manager<LoginManager>.Instance.GroupIndex];
-        var grp = group.Servers[Manager<LoginManager>.Instance.ServerIndex];
-        m_Txt_Server.text = group.GroupName + "-" + grp.name;
+        var server = group.Servers[Manager<LoginManager>.Instance.ServerIndex];
+        m_Txt_Server.text = group.GroupName + "-" + server.name;
     }
 
     protected override void Update()
@@ -1003,20 +1003,20 @@ public class SystemSettingPanel : UIPanel,IUIGeneral
     /// </summary>
     private void SetCamera(int type)
     {
-        int num = 137;
+        int ppu = 137;
         switch (type)
         {
             case 0:
-                num = 137;
+                ppu = 137;
                 break;
             case 1:
-                num = 150;
+                ppu = 150;
                 break;
             case 2:
-                num = 125;
+                ppu = 125;
                 break;
         }
-        MonoSingleton<CameraManager>.instance.SetMainCameraPPU(num);
+        MonoSingleton<CameraManager>.instance.SetMainCameraPPU(ppu);
     }
 
     /// <summary>
@@ -1026,21 +1026,21 @@ public class SystemSettingPanel : UIPanel,IUIGeneral
     private void NowCamera()
     {
         int curPPU = MonoSingleton<CameraManager>.instance.CurPPU;
-        int nomal;
+        int index;
         if (curPPU == 125)
         {
-            nomal = 2;
+            index = 2;
         }
         else if(curPPU == 150)
         {
-            nomal = 1;
+            index = 1;
         }
         else
         {
-            nomal = 0;
+            index = 0;
         }
 
-       m_CameraSizeToggle[nomal].SetIsOnWithoutNotify(true);
+       m_CameraSizeToggle[index].SetIsOnWithoutNotify(true);
     }
     private void OnSystemToggleChanged(bool ison)
     {
