@@ -627,7 +627,7 @@ public class ActivityPanel : UIPanel, IUIGeneral
     /// </summary>
     void RefreshRedPoint(Proto_SC_RedPoint info)
     {
-        if ((int)info.Type == (int)PROTO_REDPOINT_TYPE.PROTO_REDPOINT_TYPE_ACTIVITY)
+        if (info.Type == PROTO_REDPOINT_TYPE.PROTO_REDPOINT_TYPE_ACTIVITY)
         {
             for (int i = 0; i < info.Dots.Count; i++)
             {
