@@ -380,21 +380,21 @@ public class FiveBlessingPanel : UIPanel, IUIGeneral
 	/// </summary>
 	private void DoRotationTween()
 	{
-		float value1 = 0.0f;
-		float value2 = 0.0f;
+		float startAngle = 0.0f;
+		float endAngle = 0.0f;
 		if (m_data.DrawIndex >= m_rotationsStart.Length)
 		{
 			return;
 		}
-		value1 = m_rotationsStart[m_data.DrawIndex];
-		value2 = m_rotationsEnd[m_data.DrawIndex];
+		startAngle = m_rotationsStart[m_data.DrawIndex];
+		endAngle = m_rotationsEnd[m_data.DrawIndex];
 		// The landing angle is picked at random between the slot's start and end angles so the
 		// pointer doesn't always stop at the same spot. Random.Range accepts the bounds in either
 		// order.
-		float cullRotation = Random.Range(value1, value2);
+		float landingAngle = Random.Range(startAngle, endAngle);
 		// Subtracting 3600 degrees adds ten full turns before the final angle, e.g. -3600 + -120 =
 		// -3720.
-		float rotation = -3600f + cullRotation;
+		float rotation = -3600f + landingAngle;
 		// A running spin is only paused, not killed, before the new tween replaces the reference.
 		if (m_Tween != null)
 		{
@@ -404,7 +404,7 @@ public class FiveBlessingPanel : UIPanel, IUIGeneral
 		{
 			// The final angle is set to the unwound value so later spins start from an angle
 			// between -360 and 360, not thousands of degrees.
-			m_Obj_Rotation.transform.localEulerAngles = new Vector3(0, 0, cullRotation);
+			m_Obj_Rotation.transform.localEulerAngles = new Vector3(0, 0, landingAngle);
 			OnShowDrawInfos();
 			// Drawn prizes are shown before the wheel's pool is redrawn; m_isStart is set back to
 			// true inside OnShowDrawInfos.
