@@ -325,18 +325,18 @@ public class FiveBlessingPanel : UIPanel, IUIGeneral
 	{
 		// Seconds until the event ends, by server time. For example, 90061 seconds gives a
 		// TimeSpan of 1 day, 1 hour, 1 minute, shown as "01天01时01分".
-		int endTime = m_data.EndTime - TimeManager.GetServerTime();
-		System.TimeSpan ts = System.TimeSpan.FromSeconds(endTime);
+		int secondsLeft = m_data.EndTime - TimeManager.GetServerTime();
+		System.TimeSpan ts = System.TimeSpan.FromSeconds(secondsLeft);
 		m_Txt_Time.text = string.Format("活动剩余时间：<color=#DDDF06>{0:D2}天{1:D2}时{2:D2}分</color>", ts.Days, ts.Hours, ts.Minutes);
 		// One timer is reused for the panel's lifetime. Later refreshes only reset its loop count
 		// to the new remaining seconds and restart it.
 		if (m_Time == null)
 		{
-			m_Time = Timer.Create(OnTimeCall, 1.0f, endTime, false);
+			m_Time = Timer.Create(OnTimeCall, 1.0f, secondsLeft, false);
 		}
 		else
 		{
-			m_Time.SetLoop(endTime);
+			m_Time.SetLoop(secondsLeft);
 		}
 		m_Time.ReStart();
 		// The pool is copied so the click closures below capture a list that a later m_data
