@@ -469,7 +469,6 @@ public class FiveBlessingPanel : UIPanel, IUIGeneral
 	private void WishOnCellValid(int rIndex, GameObject rObj)
 	{
 		Proto_AwardData data = m_data.WishLists[rIndex];
-		int index = rIndex;
 		// Cells are keyed by their GameObject hash because the loop grid recycles objects. The
 		// same object maps back to the same Com_Item even when it shows a different row.
 		int code = rObj.GetHashCode();
@@ -494,7 +493,7 @@ public class FiveBlessingPanel : UIPanel, IUIGeneral
 			{
 				// The id sent to the server is the row index plus one (row 0 becomes 1). Zero
 				// stays the value used before any choice.
-				m_wishItemId = index + 1;
+				m_wishItemId = rIndex + 1;
 				m_wishItemCode = code;
 			}
 		});
