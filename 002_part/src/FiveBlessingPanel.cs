@@ -298,23 +298,23 @@ public class FiveBlessingPanel : UIPanel, IUIGeneral
 	{
 		if (rType == ACTIVITY_TYPE_EVENT.FIVE_BLESSING)
 		{
-			Proto_SC_FiveCharDraw temp = (Proto_SC_FiveCharDraw)obj;
-			if (temp.Type == "活动信息")
+			Proto_SC_FiveCharDraw reply = (Proto_SC_FiveCharDraw)obj;
+			if (reply.Type == "活动信息")
 			{
-				m_data = temp;
+				m_data = reply;
 				OnRefreshUI();
 			}
 			// A winning draw starts the wheel animation first. The draw list and the prize refresh
 			// are deferred to the tween's OnComplete so the result isn't shown before the wheel
 			// stops.
-			if (temp.Type == "新春福运转盘抽中奖励")
+			if (reply.Type == "新春福运转盘抽中奖励")
 			{
-				m_data = temp;
+				m_data = reply;
 				DoRotationTween();
 			}
 			// A failed draw only unlocks the spin button again; m_data and the UI stay as they
 			// were.
-			if (temp.Type == "新春福运转盘失败")
+			if (reply.Type == "新春福运转盘失败")
 			{
 				m_isStart = true;
 			}
