@@ -364,16 +364,16 @@ public class RouteSelectPanel : UIPanel, IUIGeneral
 
     /// <summary>
     /// Saves the chosen group and server both in the login manager and in PlayerPrefs as strings so
-    /// the choice survives a restart. flg true means an empty slot, which opens character creation
+    /// the choice survives a restart. isNew true means an empty slot, which opens character creation
     /// for that slot index; false logs in with the stored account at that index.
     /// </summary>
-    private void OnSelectPlayer( bool flg,int index)
+    private void OnSelectPlayer( bool isNew,int index)
     {
         Manager<LoginManager>.Instance.GroupIndex = m_GroupIndex;
         Manager<LoginManager>.Instance.ServerIndex = m_ServerIndex;
         PlayerPrefs.SetString("GroupIndex", m_GroupIndex.ToString());
         PlayerPrefs.SetString("ServerIndex", m_ServerIndex.ToString());
-        if (flg)
+        if (isNew)
         {
             UIManager.GetUIPanel<CharacterCreationPanel>().Open(index);
         }

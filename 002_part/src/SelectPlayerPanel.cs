@@ -139,9 +139,9 @@ public class SelectPlayerPanel : UIPanel, IUIGeneral
         m_Com_Roles = null;
     }
 
-    private void OnSelectPlayer( bool flg,int index)
+    private void OnSelectPlayer( bool isNew,int index)
     {
-        m_Callback?.Invoke(flg, index);
+        m_Callback?.Invoke(isNew, index);
         Close();
     }
 }
