@@ -111,7 +111,7 @@ public class SelectPlayerPanel : UIPanel, IUIGeneral
         {
             max = 5;
         }
-        bool flg = false;
+        bool foundEmptyAccount = false;
         for (int i = 0; i < max; i++)
         {
             m_Com_Roles[i].collector.gameObject.SetActive(true);
@@ -119,14 +119,14 @@ public class SelectPlayerPanel : UIPanel, IUIGeneral
             // no extra empty slot is added.
             if (!m_Com_Roles[i].SetData(Singleton<DataCenterHotfix>.Instance.Account[i], i, OnSelectPlayer))
             {
-                flg = true;
+                foundEmptyAccount = true;
                 break;
             }
         }
 
         // An empty create slot goes right after the last account, only when fewer than five slots
         // are used. With 3 accounts it fills slot 3; with 0 accounts it fills slot 0.
-        if (max != 5 && !flg)
+        if (max != 5 && !foundEmptyAccount)
         {
             m_Com_Roles[max].collector.gameObject.SetActive(true);
             m_Com_Roles[max].SetData(null, max, OnSelectPlayer);
