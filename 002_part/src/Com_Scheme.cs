@@ -69,13 +69,13 @@ public class Com_Scheme : IUIGeneral
     public void InitGeneralObjects(ReferenceCollector collector)
     {
         this.collector = collector;
-        var str_1 = this.collector.ReferenceMap;
+        var objs = this.collector.ReferenceMap;
         // The ReferenceMap slots are read by position, so the prefab's reference order must match
         // these indices.
-        m_Obj_SelectScheme = str_1[0] as GameObject;
-        m_Txt_SchemeName = str_1[1] as TextMeshProUGUI;
-        m_Txt_UnSchemeName = str_1[2] as TextMeshProUGUI;
-        m_Btn_ChangeName = str_1[3] as CustomButton;
+        m_Obj_SelectScheme = objs[0] as GameObject;
+        m_Txt_SchemeName = objs[1] as TextMeshProUGUI;
+        m_Txt_UnSchemeName = objs[2] as TextMeshProUGUI;
+        m_Btn_ChangeName = objs[3] as CustomButton;
         // OnInit runs only after the fields are filled, because it adds a listener to
         // m_Btn_ChangeName.
         OnInit();

@@ -181,102 +181,102 @@ public class Com_SkillPanel : IUIGeneral
         this.collector = collector;
         // Slots 4 to 19 are the sixteen skill slots and 25 to 34 are the ten technique slots;
         // adding a reference to the prefab moves every later index.
-        var str_1 = this.collector.ReferenceMap;
-        m_Txt_Job = str_1[0] as TextMeshProUGUI;
-        m_Txt_SkillNum = str_1[1] as TextMeshProUGUI;
-        m_Btn_Add = str_1[2] as CustomButton;
-        m_URollv_Skill = str_1[3] as ScrollRect;
+        var objs = this.collector.ReferenceMap;
+        m_Txt_Job = objs[0] as TextMeshProUGUI;
+        m_Txt_SkillNum = objs[1] as TextMeshProUGUI;
+        m_Btn_Add = objs[2] as CustomButton;
+        m_URollv_Skill = objs[3] as ScrollRect;
 
 
         m_Com_Skill1 = new Com_Skill();
-        m_Com_Skill1.InitGeneralObjects(str_1[4] as ExportUI);
+        m_Com_Skill1.InitGeneralObjects(objs[4] as ExportUI);
 
         m_Com_Skill2 = new Com_Skill();
-        m_Com_Skill2.InitGeneralObjects(str_1[5] as ExportUI);
+        m_Com_Skill2.InitGeneralObjects(objs[5] as ExportUI);
 
         m_Com_Skill3 = new Com_Skill();
-        m_Com_Skill3.InitGeneralObjects(str_1[6] as ExportUI);
+        m_Com_Skill3.InitGeneralObjects(objs[6] as ExportUI);
         
         m_Com_Skill4 = new Com_Skill();
-        m_Com_Skill4.InitGeneralObjects(str_1[7] as ExportUI);
+        m_Com_Skill4.InitGeneralObjects(objs[7] as ExportUI);
         
         m_Com_Skill5 = new Com_Skill();
-        m_Com_Skill5.InitGeneralObjects(str_1[8] as ExportUI);
+        m_Com_Skill5.InitGeneralObjects(objs[8] as ExportUI);
         
         m_Com_Skill6 = new Com_Skill();
-        m_Com_Skill6.InitGeneralObjects(str_1[9] as ExportUI);
+        m_Com_Skill6.InitGeneralObjects(objs[9] as ExportUI);
         
         m_Com_Skill7 = new Com_Skill();
-        m_Com_Skill7.InitGeneralObjects(str_1[10] as ExportUI);
+        m_Com_Skill7.InitGeneralObjects(objs[10] as ExportUI);
         
         m_Com_Skill8 = new Com_Skill();
-        m_Com_Skill8.InitGeneralObjects(str_1[11] as ExportUI);
+        m_Com_Skill8.InitGeneralObjects(objs[11] as ExportUI);
 
         m_Com_Skill9 = new Com_Skill();
-        m_Com_Skill9.InitGeneralObjects(str_1[12] as ExportUI);
+        m_Com_Skill9.InitGeneralObjects(objs[12] as ExportUI);
 
         m_Com_Skill10 = new Com_Skill();
-        m_Com_Skill10.InitGeneralObjects(str_1[13] as ExportUI);
+        m_Com_Skill10.InitGeneralObjects(objs[13] as ExportUI);
 
         m_Com_Skill11 = new Com_Skill();
-        m_Com_Skill11.InitGeneralObjects(str_1[14] as ExportUI);
+        m_Com_Skill11.InitGeneralObjects(objs[14] as ExportUI);
 
         m_Com_Skill12 = new Com_Skill();
-        m_Com_Skill12.InitGeneralObjects(str_1[15] as ExportUI);
+        m_Com_Skill12.InitGeneralObjects(objs[15] as ExportUI);
 
         m_Com_Skill13 = new Com_Skill();
-        m_Com_Skill13.InitGeneralObjects(str_1[16] as ExportUI);
+        m_Com_Skill13.InitGeneralObjects(objs[16] as ExportUI);
 
         m_Com_Skill14 = new Com_Skill();
-        m_Com_Skill14.InitGeneralObjects(str_1[17] as ExportUI);
+        m_Com_Skill14.InitGeneralObjects(objs[17] as ExportUI);
 
         m_Com_Skill15 = new Com_Skill();
-        m_Com_Skill15.InitGeneralObjects(str_1[18] as ExportUI);
+        m_Com_Skill15.InitGeneralObjects(objs[18] as ExportUI);
 
         m_Com_Skill16 = new Com_Skill();
-        m_Com_Skill16.InitGeneralObjects(str_1[19] as ExportUI);
+        m_Com_Skill16.InitGeneralObjects(objs[19] as ExportUI);
 
 
-        m_Img_Drag = str_1[20] as Image;
-        m_Txt_Level = str_1[21] as TextMeshProUGUI;
-        m_USld_SkillEXPSlider = str_1[22] as Slider;
-        m_Txt_SkillEXPValue = str_1[23] as TextMeshProUGUI;
+        m_Img_Drag = objs[20] as Image;
+        m_Txt_Level = objs[21] as TextMeshProUGUI;
+        m_USld_SkillEXPSlider = objs[22] as Slider;
+        m_Txt_SkillEXPValue = objs[23] as TextMeshProUGUI;
 
-        m_URollv_Tech = str_1[24] as ScrollRect;
+        m_URollv_Tech = objs[24] as ScrollRect;
 
         m_Com_Tech1 = new Com_Tech();
-        m_Com_Tech1.InitGeneralObjects(str_1[25] as ExportUI);
+        m_Com_Tech1.InitGeneralObjects(objs[25] as ExportUI);
         
         m_Com_Tech2 = new Com_Tech();
-        m_Com_Tech2.InitGeneralObjects(str_1[26] as ExportUI);
+        m_Com_Tech2.InitGeneralObjects(objs[26] as ExportUI);
         
         m_Com_Tech3 = new Com_Tech();
-        m_Com_Tech3.InitGeneralObjects(str_1[27] as ExportUI);
+        m_Com_Tech3.InitGeneralObjects(objs[27] as ExportUI);
         
         m_Com_Tech4 = new Com_Tech();
-        m_Com_Tech4.InitGeneralObjects(str_1[28] as ExportUI);
+        m_Com_Tech4.InitGeneralObjects(objs[28] as ExportUI);
         
         m_Com_Tech5 = new Com_Tech();
-        m_Com_Tech5.InitGeneralObjects(str_1[29] as ExportUI);
+        m_Com_Tech5.InitGeneralObjects(objs[29] as ExportUI);
         
         m_Com_Tech6 = new Com_Tech();
-        m_Com_Tech6.InitGeneralObjects(str_1[30] as ExportUI);
+        m_Com_Tech6.InitGeneralObjects(objs[30] as ExportUI);
         
         m_Com_Tech7 = new Com_Tech();
-        m_Com_Tech7.InitGeneralObjects(str_1[31] as ExportUI); 
+        m_Com_Tech7.InitGeneralObjects(objs[31] as ExportUI); 
         
         m_Com_Tech8 = new Com_Tech();
-        m_Com_Tech8.InitGeneralObjects(str_1[32] as ExportUI);
+        m_Com_Tech8.InitGeneralObjects(objs[32] as ExportUI);
         
         m_Com_Tech9 = new Com_Tech();
-        m_Com_Tech9.InitGeneralObjects(str_1[33] as ExportUI);
+        m_Com_Tech9.InitGeneralObjects(objs[33] as ExportUI);
         
         m_Com_Tech10 = new Com_Tech();
-        m_Com_Tech10.InitGeneralObjects(str_1[34] as ExportUI);
+        m_Com_Tech10.InitGeneralObjects(objs[34] as ExportUI);
 
-        m_Obj_NoSkillText = str_1[35] as GameObject;
-        m_Txt_SkillDescribe = str_1[36] as TextMeshProUGUI;
-        m_Btn_UseSkillBtn = str_1[37] as CustomButton;
+        m_Obj_NoSkillText = objs[35] as GameObject;
+        m_Txt_SkillDescribe = objs[36] as TextMeshProUGUI;
+        m_Btn_UseSkillBtn = objs[37] as CustomButton;
         // OnInit must come last, because it copies the skill and tech fields that were just built
         // into its arrays.
         OnInit();

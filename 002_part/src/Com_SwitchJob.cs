@@ -87,16 +87,16 @@ public class Com_SwitchJob : IUIGeneral
     public void InitGeneralObjects(ReferenceCollector collector)
     {
         this.collector = collector;
-        var str_1 = this.collector.ReferenceMap;
-        m_Obj_Info = str_1[0]  as GameObject;
-        m_Img_Selected = str_1[1] as Image;
-        m_Img_JobFlg = str_1[2] as Image;
-        m_Txt_Name = str_1[3] as TextMeshProUGUI;
-        m_Btn_Selected = str_1[4] as Button;
-        m_Btn_Delete = str_1[5] as CustomButton;
-        m_Img_Curr = str_1[6] as Image;
-        m_Obj_Lock = str_1[7] as GameObject;
-        m_Btn_Lock = str_1[8] as Button;
+        var objs = this.collector.ReferenceMap;
+        m_Obj_Info = objs[0]  as GameObject;
+        m_Img_Selected = objs[1] as Image;
+        m_Img_JobFlg = objs[2] as Image;
+        m_Txt_Name = objs[3] as TextMeshProUGUI;
+        m_Btn_Selected = objs[4] as Button;
+        m_Btn_Delete = objs[5] as CustomButton;
+        m_Img_Curr = objs[6] as Image;
+        m_Obj_Lock = objs[7] as GameObject;
+        m_Btn_Lock = objs[8] as Button;
         OnInit();
     }
     public void ClearGeneralObjects()
